@@ -1,0 +1,122 @@
+using System;
+using UnityEngine;
+using System.Collections.Generic;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.IO;
+
+
+public class mapData:MonoBehaviour {
+
+	public ContainedMapData savedMapData;
+
+	public static mapData MapData;
+
+	public void Awake(){
+
+		DontDestroyOnLoad (this.gameObject);
+
+		MapData = this;
+		savedMapData = new ContainedMapData ();
+	}
+
+	public void Save(int currentMap){
+		BinaryFormatter formatter = new BinaryFormatter ();
+		string mapName = "/bfgl.dat";
+		switch (currentMap){
+		case 1:
+			mapName = "/bfgl.dat";
+			break;
+		case 2:
+			mapName = "/bfglFT.dat";
+			break;
+		case 3:
+			mapName = "/bfglNC.dat";
+			break;
+		}
+		FileStream fileStream = File.Open (Application.persistentDataPath + mapName, FileMode.Create);
+		formatter.Serialize (fileStream, savedMapData);
+		fileStream.Close ();
+	}
+
+	public bool Load(int targetMap){
+		string mapName = "/bfgl.dat";
+		switch (targetMap){
+		case 1:
+			mapName = "/bfgl.dat";
+			break;
+		case 2:
+			mapName = "/bfglFT.dat";
+			break;
+		case 3:
+			mapName = "/bfglNC.dat";
+			break;
+		}
+		if (File.Exists (Application.persistentDataPath + mapName)) {
+			BinaryFormatter formatter = new BinaryFormatter ();
+			FileStream fileStream = File.Open (Application.persistentDataPath + mapName, FileMode.Open);
+
+			savedMapData = (ContainedMapData)formatter.Deserialize (fileStream);
+			fileStream.Close ();
+			return true;
+		}
+		return false;
+	}
+}
+
+[System.Serializable]
+public class ContainedMapData{
+
+	public bool loaded = false;
+	public int turnNumber;
+	public int chapter;
+	public int lastMainMission;
+	public bool vitria;
+	public bool turnEndProcessing;
+	public bool playerIsCurrent;
+
+	[System.Serializable]
+	public struct missionData{
+		public string prefabName;
+		public bool missionDone;
+		public bool objective1rewarded;
+		public bool bonusRewardObtained;
+		public int turnPoped;
+	}
+	public List<missionData> missions = new List<missionData>();
+
+	public bool mapBattleTyDone;
+	public bool mapBattleImpDone;
+	public bool mapMovement;
+	public bool mapPlanet;
+
+	public List<int[]> caseChecked = new List<int[]>();
+
+	[System.Serializable]
+	public struct boostCardData{
+		public string prefabName;
+		public bool favorite;
+	}
+	public List<boostCardData> boostCards = new List<boostCardData>();
+
+	[System.Serializable]
+	public struct shipCardData{
+		public string prefabName;
+		public bool favorite;
+	}
+	public List<shipCardData> shipCardsImp = new List<shipCardData>();
+	public List<shipCardData> shipCardsBlood = new List<shipCardData>();
+	public List<string> tyranidShipCards = new List<string>();
+
+	[System.Serializable]
+	public struct fleetData{
+		public int faction;
+		public int[] mapPosition;
+		public bool actionTaken;
+	}
+
+	public List<fleetData> playerFleets = new List<fleetData>();
+	public List<fleetData> tyranidFleets = new List<fleetData>();
+
+	public int[] planetChargesVitra = new int[2];
+	public int[] planetChargesCryptus = new int[4];
+}
