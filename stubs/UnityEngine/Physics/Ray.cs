@@ -1,0 +1,48 @@
+// Stand-in for UnityEngine.Ray and UnityEngine.RaycastHit (what a ray query gives back).
+
+namespace UnityEngine
+{
+    /// <summary>A half-line: an origin and a unit direction.</summary>
+    public struct Ray
+    {
+        private Vector3 m_Origin;
+        private Vector3 m_Direction;
+
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            m_Origin = origin;
+            m_Direction = direction.normalized;
+        }
+
+        public Vector3 origin
+        {
+            get { return m_Origin; }
+            set { m_Origin = value; }
+        }
+
+        public Vector3 direction
+        {
+            get { return m_Direction; }
+            set { m_Direction = value.normalized; }
+        }
+
+        public Vector3 GetPoint(float distance)
+        {
+            return m_Origin + m_Direction * distance;
+        }
+    }
+
+    /// <summary>One hit of a ray or sphere query: where, how far along, the surface normal and the collider.</summary>
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; internal set; }
+
+        public Transform transform
+        {
+            get { return collider != null ? collider.transform : null; }
+        }
+    }
+}
