@@ -20,11 +20,13 @@ namespace UnityEngine
         // Pairs of colliders that touched at the last step, by their two instance ids.
         static Dictionary<long, Collider[]> touching = new Dictionary<long, Collider[]>();
 
+#pragma warning disable CA2255 // the stand-in registers its step with the engine's loop when the assembly loads
         [ModuleInitializer]
         internal static void Register()
         {
             Engine.physicsStep = Step;
         }
+#pragma warning restore CA2255
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
