@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Collider, BoxCollider, CapsuleCollider and SphereCollider: the shapes the
+// Stand-in for UnityEngine.Collider, BoxCollider, and CapsuleCollider: the shapes the
 // physics queries and the trigger messages work on. Sizes are local; the world shape comes from the
 // object's Transform (position, rotation, lossyScale).
 
@@ -34,20 +34,6 @@ namespace UnityEngine
             return PhysicsShape.Box(t.TransformPoint(center),
                 r * new Vector3(1f, 0f, 0f), r * new Vector3(0f, 1f, 0f), r * new Vector3(0f, 0f, 1f),
                 new Vector3(Abs(size.x * s.x) / 2f, Abs(size.y * s.y) / 2f, Abs(size.z * s.z) / 2f));
-        }
-    }
-
-    public class SphereCollider : Collider
-    {
-        public Vector3 center = Vector3.zero;
-        public float radius = 0.5f;
-
-        internal override PhysicsShape WorldShape()
-        {
-            Transform t = transform;
-            Vector3 s = t.lossyScale;
-            float scale = Mathf.Max(Abs(s.x), Mathf.Max(Abs(s.y), Abs(s.z)));
-            return PhysicsShape.Sphere(t.TransformPoint(center), Abs(radius) * scale);
         }
     }
 
