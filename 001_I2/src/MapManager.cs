@@ -511,12 +511,12 @@ public class MapManager : MonoBehaviour
         data.playerFleets.Clear();
         foreach (GameObject fleet in player.fleets)
         {
-            data.playerFleets.Add(fleetSaved(fleet, ArmyList.faction.imperium));
+            data.playerFleets.Add(saveFleet(fleet, ArmyList.faction.imperium));
         }
         data.tyranidFleets.Clear();
         foreach (GameObject fleet in tyranid.fleets)
         {
-            data.tyranidFleets.Add(fleetSaved(fleet, ArmyList.faction.tyranids));
+            data.tyranidFleets.Add(saveFleet(fleet, ArmyList.faction.tyranids));
         }
 
         if (planetCharges.singleton != null)
@@ -538,7 +538,7 @@ public class MapManager : MonoBehaviour
     /// A fleet placed in the scene has no faction given: it is the side's own (imperium for the
     /// player, tyranids).
     /// </summary>
-    private ContainedMapData.fleetData fleetSaved(GameObject fleet, ArmyList.faction sideFaction)
+    private ContainedMapData.fleetData saveFleet(GameObject fleet, ArmyList.faction sideFaction)
     {
         ContainedMapData.fleetData fleetSaved = new ContainedMapData.fleetData();
         ArmyList.faction faction;
