@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using ArabicSupport;
 
 public partial class GameManager : Photon.MonoBehaviour
 {

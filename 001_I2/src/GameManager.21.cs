@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System.Linq;
-using DG.Tweening;
 using System;
 using I2.Loc;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using ArabicSupport;
 
 
 public partial class GameManager : Photon.MonoBehaviour

@@ -11,7 +11,6 @@ using TMPro;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
 using UnityEngine.Purchasing;
-using Stores;
 
 public partial class GameManager : Photon.MonoBehaviour {
 

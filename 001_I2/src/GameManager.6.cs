@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
-using ArabicSupport;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using System.Linq;

@@ -6,8 +6,6 @@ using UnityEngine;
 using UnityEngine.UI; //à ajouter pour utiliser les éléments d'UI de Unity
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
-using Sound;
-using RoutineSystem;
 
 public partial class GameManager : Photon.MonoBehaviour //Singleton
 {

@@ -8,9 +8,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.SocialPlatforms;
 using GooglePlayGames;
-using UnityEngine.Purchasing.Extension;
-using ArabicSupport;
-using Effect = Player.Effect;
 #endregion
 
 /*#############################

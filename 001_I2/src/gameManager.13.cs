@@ -3,13 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
 using I2.Loc;
 
-using UnityStandardAssets.ImageEffects;
 
 
 public partial class GameManager : Photon.MonoBehaviour  {
