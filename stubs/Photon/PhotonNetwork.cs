@@ -407,7 +407,7 @@ public static class PhotonNetwork
             Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Verify the Prefab is in a Resources folder (and not in a subfolder)");
             return null;
         }
-        GameObject go = (GameObject)Object.Instantiate(prefab, position, rotation);
+        GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
         PhotonView[] views = go.GetComponentsInChildren<PhotonView>(true);
         if (views.Length == 0)
             views = new[] { go.AddComponent<PhotonView>() };
