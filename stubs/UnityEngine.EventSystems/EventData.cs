@@ -1,0 +1,34 @@
+// Stands in for UnityEngine.EventSystems.BaseEventData and PointerEventData: what a pointer event carries.
+namespace UnityEngine.EventSystems
+{
+    public class BaseEventData
+    {
+        private readonly EventSystem m_EventSystem;
+
+        public BaseEventData(EventSystem eventSystem)
+        {
+            m_EventSystem = eventSystem;
+        }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton
+        {
+            Left = 0,
+            Right = 1,
+            Middle = 2
+        }
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+        }
+
+        // -1 is the mouse's left button, a touch has its finger id.
+        public int pointerId { get; set; } = -1;
+
+        public Vector2 position { get; set; }
+
+        public InputButton button { get; set; }
+    }
+}
