@@ -14,27 +14,33 @@ namespace UnityEngine.Events
     [System.Serializable]
     public class UnityEvent : UnityEventBase
     {
-        private readonly List<UnityAction> listeners = new List<UnityAction>();
+        // Runtime listeners only: they are not part of the serialized event, as in Unity.
+        [System.NonSerialized] private List<UnityAction> listeners;
+
+        private List<UnityAction> Calls
+        {
+            get { return listeners ?? (listeners = new List<UnityAction>()); }
+        }
 
         public void AddListener(UnityAction call)
         {
-            listeners.Add(call);
+            Calls.Add(call);
         }
 
         public void RemoveListener(UnityAction call)
         {
-            listeners.RemoveAll(l => l == call);
+            Calls.RemoveAll(l => l == call);
         }
 
         public void RemoveAllListeners()
         {
-            listeners.Clear();
+            Calls.Clear();
         }
 
         // Calls the listeners as they were when the call began: one added meanwhile waits for the next Invoke.
         public void Invoke()
         {
-            foreach (UnityAction listener in listeners.ToArray())
+            foreach (UnityAction listener in Calls.ToArray())
             {
                 listener();
             }
@@ -44,26 +50,32 @@ namespace UnityEngine.Events
     [System.Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+        // Runtime listeners only: they are not part of the serialized event, as in Unity.
+        [System.NonSerialized] private List<UnityAction<T0>> listeners;
+
+        private List<UnityAction<T0>> Calls
+        {
+            get { return listeners ?? (listeners = new List<UnityAction<T0>>()); }
+        }
 
         public void AddListener(UnityAction<T0> call)
         {
-            listeners.Add(call);
+            Calls.Add(call);
         }
 
         public void RemoveListener(UnityAction<T0> call)
         {
-            listeners.RemoveAll(l => l == call);
+            Calls.RemoveAll(l => l == call);
         }
 
         public void RemoveAllListeners()
         {
-            listeners.Clear();
+            Calls.Clear();
         }
 
         public void Invoke(T0 arg0)
         {
-            foreach (UnityAction<T0> listener in listeners.ToArray())
+            foreach (UnityAction<T0> listener in Calls.ToArray())
             {
                 listener(arg0);
             }
