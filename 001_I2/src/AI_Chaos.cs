@@ -1533,4 +1533,170 @@ public class AI_Chaos : I_ArtificialIntelligence {
             Debug.LogError("Error : " + e.Message + ". " + e.StackTrace);
         }
     }
+
+    /// <summary>
+    /// Escort movement. An escort closes on its objective the way a cruiser does, with its own
+    /// profile: its speed, its distance before turning and its rotation. In a squadron only the
+    /// first ship rolls for the squadron's order; the ships still in formation were given that
+    /// order with it, so they follow squadOrder without a roll of their own.
+    /// </summary>
+    protected override void ComputeMovementsEscort() {
+        try {
+            var ship = GameManager.singleton.currentUnit;
+            var prof = ship.GetComponent<ShipProfile>();
+
+            if (!prof.notInSquadron && !prof.squadron.GetComponent<Squadron>().firstInSquad) {
+                CurrentOrder = squadOrder;
+            } else {
+                CurrentOrder = getCustomOrder(ship);
+                if (prof.currentOrder != GameManager.orders.braceForImpact &&
+                    CurrentOrder != "No Order" &&
+                    CurrentOrder != "Collision" && !roll(ship) && numberOfReroll > 0) {
+                    numberOfReroll--;
+                    canGetOrder = true;
+                    roll(ship);
+                }
+            }
+
+            var target = GetBestBestWeaponChoice(ship);
+            var oC = getClosestObjectiveShip(ship);
+            if (oC == null) {
+                oC = new GameObject();
+                oC.transform.position = Vector3.zero;
+            }
+
+            var validTarget = oC.transform.position;
+            var dist = Vector3.Distance(ship.transform.position, validTarget);
+
+            if (isMovementObjective() && getMovementObjectiveGameObject(ship)) {
+                validTarget = getClosestZone(getMovementObjectiveGameObject(ship).objectiveZones, ship).transform
+                    .position;
+            } else if (isDestroyObjective() && getDestroyObjectiveGameObject(ship) &&
+                       getClosestDestructionObj(getDestroyObjectiveGameObject(ship).objectiveTargets, ship)) {
+                validTarget = getClosestDestructionObj(getDestroyObjectiveGameObject(ship).objectiveTargets, ship)
+                    .transform.position;
+            } else if (isMasterObjective() && getMasterObjectiveGameObject() &&
+                       getClosestMasteringObj(ship)) {
+                validTarget = getClosestMasteringObj(ship).transform.position;
+            }
+
+            var objective = validTarget;
+
+            if (!isMovementObjective() || getMovementObjectiveGameObject(ship) == null) {
+                // A broadside-only escort within one move aims 10 units to the side of its target.
+                if (dist < prof.Speed && target && !HasWeaponsInList(prof.frontWeapons)) {
+                    if (HasWeaponsInList(prof.starboardWeapons) ||
+                        HasWeaponsInList(prof.portsideWeapons)) {
+                        var rotator = oC.transform.right.normalized;
+
+                        if (target.GetComponent<ShipWeapon>().side == 1) {
+                            validTarget = validTarget + rotator * -10f;
+                        } else if (target.GetComponent<ShipWeapon>().side == 2) {
+                            validTarget = validTarget + rotator * 10f;
+                        }
+                    }
+                }
+
+                if (dist > prof.Speed) {
+                    validTarget = validTarget + oC.transform.forward.normalized * 40f;
+                }
+            }
+
+            if (isRecupObjective()) {
+                validTarget = getObjectiveGameObject(missionObjective.objectiveType.keepOrDestroy, null).transform
+                    .position;
+            }
+
+            if (CurrentOrder == "Collision") {
+                var celest = getDangerousCelestial(ship);
+                if (celest != null) {
+                    validTarget =
+                        Vector3.Distance(ship.transform.position,
+                            celest.transform.position + 1f *
+                            (celest.transform.right *
+                             (celest.GetComponent<BoxCollider>().size.x + prof.baseSize))) <
+                        Vector3.Distance(ship.transform.position,
+                            celest.transform.position + -1f *
+                            (celest.transform.right *
+                             (celest.GetComponent<BoxCollider>().size.x + prof.baseSize)))
+                            ? celest.transform.position + 1f *
+                              (celest.transform.right *
+                               (celest.GetComponent<BoxCollider>().size.x +
+                                prof.baseSize *
+                                4f))
+                            : celest.transform.position + -1f *
+                              (celest.transform.right *
+                               (celest.GetComponent<BoxCollider>().size.x +
+                                prof.baseSize *
+                                4f));
+                }
+            }
+
+            var direction = validTarget - ship.transform.position;
+            var angle = Vector3.Angle(ship.transform.forward, direction);
+            if (Vector3.Cross(ship.transform.forward, direction).y < 0) {
+                angle = -angle;
+            }
+
+            var dist2 = Vector3.Distance(ship.transform.position, objective);
+
+            var toGo = prof.Speed;
+            var executedAngle = 0f;
+            var forwardMovement = 0f;
+            var toDeduce = 0f;
+
+            // Lock on advances to just inside weapon range, clamped between mandatory and full
+            // speed. An escort with no gun to choose (a fire ship) closes on the target itself.
+            var distFromObjective = dist2 - (target ? target.GetComponent<ShipWeapon>().range : 0);
+            if (distFromObjective <= prof.MandatorySpeed) {
+                distFromObjective = prof.MandatorySpeed;
+            }
+
+            if (distFromObjective >= prof.Speed) {
+                distFromObjective = prof.Speed;
+            }
+
+            if (CurrentOrder == ScriptLocalization.UI.instinctAllAhead) {
+                toGo = prof.Speed;
+            } else if (CurrentOrder == ScriptLocalization.UI.instinctRetros) {
+                toGo = 0;
+                executedAngle = prof.MaxRotation;
+            } else if (CurrentOrder == ScriptLocalization.UI.instinctLockOn) {
+                toGo = distFromObjective;
+            } else if (CurrentOrder == ScriptLocalization.UI.instinctReload || CurrentOrder == "No Order" || CurrentOrder == "Collision") {
+                var toGoBis = prof.Speed;
+                if (prof.MandatorySpeed < prof.ToTurn) {
+                    toGo = prof.ToTurn;
+                } else {
+                    toGo = prof.MandatorySpeed;
+                }
+
+                toGoBis -= toGo;
+
+                if (Mathf.Abs(angle) < prof.MaxRotation) {
+                    executedAngle = angle;
+                } else {
+                    executedAngle = prof.MaxRotation * (angle < 0 ? -1 : 1);
+                }
+
+                forwardMovement = toGoBis;
+                if (!isMovementObjective()) {
+                    forwardMovement = 0;
+                }
+            } else if (CurrentOrder == ScriptLocalization.UI.instinctNewHeading) {
+                toGo = prof.ToTurn;
+                executedAngle = prof.MaxRotation * (angle < 0 ? -1 : 1);
+                forwardMovement = prof.ToTurnBis - prof.ToTurn;
+                if ((Mathf.Abs(angle) - prof.MaxRotation) > prof.MaxRotation) {
+                    toDeduce = prof.MaxRotation * (angle < 0 ? -1 : 1);
+                } else {
+                    toDeduce = (Mathf.Abs(angle) - prof.MaxRotation) * (angle < 0 ? -1 : 1);
+                }
+            }
+
+            MoveRotateShip(toGo, executedAngle, forwardMovement, toDeduce);
+        } catch (Exception e) {
+            Debug.LogError("Error : " + e.Message + ". " + e.StackTrace);
+        }
+    }
 }

@@ -1832,4 +1832,205 @@ public class AI_Imperium : I_ArtificialIntelligence
             Debug.LogError("Error : " + e.Message + ". " + e.StackTrace);
         }
     }
+
+    /// <summary>
+    /// Escort movement. An escort closes on its objective the way a cruiser does, with its own
+    /// profile: its speed, its distance before turning and its rotation. In a squadron only the
+    /// first ship rolls for the squadron's order; the ships still in formation were given that
+    /// order with it, so they follow squadOrder without a roll of their own.
+    /// </summary>
+    protected override void ComputeMovementsEscort()
+    {
+        try
+        {
+            GameObject ship = GameManager.singleton.currentUnit;
+            ShipProfile profile = ship.GetComponent<ShipProfile>();
+
+            if (!profile.notInSquadron && !profile.squadron.GetComponent<Squadron>().firstInSquad)
+            {
+                CurrentOrder = squadOrder;
+            }
+            else
+            {
+                CurrentOrder = getCustomOrder(ship);
+
+                if (profile.currentOrder != GameManager.orders.braceForImpact && CurrentOrder != "No Order" && CurrentOrder != "Collision" && !roll(ship))
+                {
+                    if (numberOfReroll > 0)
+                    {
+                        numberOfReroll--;
+                        canGetOrder = true;
+                        roll(ship);
+                    }
+                }
+            }
+
+            GameObject weapon = GetBestBestWeaponChoice(ship);
+
+            GameObject target = getClosestObjectiveShip(ship);
+            if (target == null)
+            {
+                target = new GameObject();
+                target.transform.position = Vector3.zero;
+            }
+            Vector3 cible = target.transform.position;
+
+
+            float dist = Vector3.Distance(ship.transform.position, cible);
+
+            if (isMovementObjective() && getMovementObjectiveGameObject(ship))
+            {
+                cible = getClosestZone(getMovementObjectiveGameObject(ship).objectiveZones, ship).transform.position;
+            }
+            else if (isDestroyObjective() && getDestroyObjectiveGameObject(ship) && getClosestDestructionObj(getDestroyObjectiveGameObject(ship).objectiveTargets, ship))
+            {
+                cible = getClosestDestructionObj(getDestroyObjectiveGameObject(ship).objectiveTargets, ship).transform.position;
+            }
+            else if (isMasterObjective() && getMasterObjectiveGameObject() && getClosestMasteringObj(ship))
+            {
+                cible = getClosestMasteringObj(ship).transform.position;
+            }
+
+            Vector3 ajusted = cible;
+
+
+            if (!isMovementObjective() || getMovementObjectiveGameObject(ship) == null)
+            {
+                //broadside only escorts come side ward
+                if (dist < profile.Speed && weapon && !HasWeaponsInList(profile.frontWeapons))
+                {
+                    if (HasWeaponsInList(profile.starboardWeapons) || HasWeaponsInList(profile.portsideWeapons))
+                    {
+                        if (weapon.GetComponent<ShipWeapon>().side == 1)
+                        {
+                            cible += target.transform.right.normalized * -10;
+                        }
+                        else if (weapon.GetComponent<ShipWeapon>().side == 2)
+                        {
+                            cible += target.transform.right.normalized * 10;
+                        }
+                    }
+                }
+
+                //if ennemy far away then go in a foward line
+                if (dist > profile.Speed)
+                {
+                    cible += target.transform.forward.normalized * 40;
+                }
+            }
+
+            //objective recup
+            if (isRecupObjective())
+            {
+                cible = getObjectiveGameObject(missionObjective.objectiveType.keepOrDestroy, null).transform.position;
+            }
+
+
+            if (CurrentOrder == "Collision")
+            {
+                GameObject dangerousCelestial = getDangerousCelestial(ship);
+                if (dangerousCelestial != null)
+                {
+                    // Same side choice as the cruiser: the nearer side of the celestial body, then
+                    // a target pushed baseSize * 4 past its edge on that side.
+                    cible = Vector3.Distance(ship.transform.position, dangerousCelestial.transform.position + 1 * (dangerousCelestial.transform.right * (dangerousCelestial.GetComponent<BoxCollider>().size.x + profile.baseSize))) < Vector3.Distance(ship.transform.position, dangerousCelestial.transform.position + -1 * (dangerousCelestial.transform.right * (dangerousCelestial.GetComponent<BoxCollider>().size.x + profile.baseSize)))
+                               ? dangerousCelestial.transform.position + 1 * (dangerousCelestial.transform.right * (dangerousCelestial.GetComponent<BoxCollider>().size.x + profile.baseSize * 4))
+                               : dangerousCelestial.transform.position + -1 * (dangerousCelestial.transform.right * (dangerousCelestial.GetComponent<BoxCollider>().size.x + profile.baseSize * 4));
+                }
+
+            }
+
+
+            Vector3 direction = cible - ship.transform.position;
+            float angle = Vector3.Angle(ship.transform.forward, direction);
+            Vector3 cross = Vector3.Cross(ship.transform.forward, direction);
+            if (cross.y < 0)
+            {
+                angle = -angle;
+            }
+
+
+            float remainingDistance = Vector3.Distance(ship.transform.position, ajusted);
+            float weaponTargetDist = profile.Speed;
+            float lateralDistanceTarg = 0;
+            float lateralDistanceToTarg = 0;
+            float diagonalForwardLateral = 0;
+            // Distance left to close before the chosen weapon reaches, clamped to [MandatorySpeed,
+            // Speed]. An escort with no gun to choose (a fireship) closes on the target itself.
+            float advanceInWeaponRange = remainingDistance - (weapon ? weapon.GetComponent<ShipWeapon>().range : 0);
+            if (advanceInWeaponRange <= profile.MandatorySpeed)
+            {
+                advanceInWeaponRange = profile.MandatorySpeed;
+            }
+            if (advanceInWeaponRange >= profile.Speed)
+            {
+                advanceInWeaponRange = profile.Speed;
+            }
+
+
+            if (CurrentOrder == ScriptLocalization.UI.instinctAllAhead)
+            {
+                weaponTargetDist = profile.Speed;
+            }
+            else if (CurrentOrder == ScriptLocalization.UI.instinctRetros)
+            {
+                weaponTargetDist = 0;
+                lateralDistanceTarg = profile.MaxRotation;
+            }
+            else if (CurrentOrder == ScriptLocalization.UI.instinctLockOn)
+            {
+                weaponTargetDist = advanceInWeaponRange;
+            }
+            else if (CurrentOrder == ScriptLocalization.UI.instinctReload || CurrentOrder == "No Order" || CurrentOrder == "Collision")
+            {
+                //move at least up to the turn, then turn onto the destination
+                float speedDiagonal = profile.Speed;
+
+                if (profile.MandatorySpeed < profile.ToTurn)
+                {
+                    weaponTargetDist = profile.ToTurn;
+                }
+                else
+                {
+                    weaponTargetDist = profile.MandatorySpeed;
+                }
+                speedDiagonal -= weaponTargetDist;
+
+                if (Mathf.Abs(angle) < profile.MaxRotation)
+                {
+                    lateralDistanceTarg = angle;
+                }
+                else
+                {
+                    lateralDistanceTarg = profile.MaxRotation * (angle < 0 ? -1 : 1);
+                }
+                //the remaining speed only goes to a movement objective
+                diagonalForwardLateral = speedDiagonal;
+                if (!isMovementObjective())
+                {
+                    diagonalForwardLateral = 0;
+                }
+            }
+            else if (CurrentOrder == ScriptLocalization.UI.instinctNewHeading)
+            {
+                weaponTargetDist = profile.ToTurn;
+                lateralDistanceTarg = profile.MaxRotation * (angle < 0 ? -1 : 1);
+                diagonalForwardLateral = profile.ToTurnBis - profile.ToTurn;
+
+                if (Mathf.Abs(angle) - profile.MaxRotation > profile.MaxRotation)
+                {
+                    lateralDistanceToTarg = profile.MaxRotation * (angle < 0 ? -1 : 1);
+                }
+                else
+                {
+                    lateralDistanceToTarg = (Mathf.Abs(angle) - profile.MaxRotation) * (angle < 0 ? -1 : 1);
+                }
+            }
+            MoveRotateShip(weaponTargetDist, lateralDistanceTarg, diagonalForwardLateral, lateralDistanceToTarg);
+        }
+        catch (Exception e)
+        {
+            Debug.LogError("Error : " + e.Message + ". " + e.StackTrace);
+        }
+    }
 }

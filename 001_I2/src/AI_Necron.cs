@@ -1350,4 +1350,212 @@ public class AI_Necron : I_ArtificialIntelligence
         }
     }
 
+    /// <summary>
+    /// Escort movement. An escort closes on its objective the way a cruiser does, with its own
+    /// profile: its speed, its distance before turning and its rotation. Like the battleship it
+    /// uses the necron rule that all ahead does not stop the turn. In a squadron only the first
+    /// ship rolls for the squadron's order; the ships still in formation were given that order
+    /// with it, so they follow squadOrder without a roll of their own.
+    /// </summary>
+    override protected void ComputeMovementsEscort()
+    {
+        try
+        {
+            GameObject _unit = GameManager.singleton.currentUnit;
+            ShipProfile _nProfile = _unit.GetComponent<ShipProfile>();
+
+            if (!_nProfile.notInSquadron && !_nProfile.squadron.GetComponent<Squadron>().firstInSquad)
+            {
+                CurrentOrder = squadOrder;
+            }
+            else
+            {
+                CurrentOrder = getCustomOrder(_unit);
+                if (_nProfile.currentOrder != GameManager.orders.braceForImpact && CurrentOrder != "No Order" && CurrentOrder != "Collision" && !roll(_unit) && numberOfReroll > 0)
+                {
+                    numberOfReroll--;
+                    canGetOrder = true;
+                    roll(_unit);
+                }
+            }
+
+            GameObject _wpnBestChoice = GetBestBestWeaponChoice(_unit);
+            GameObject _highPriorityTarget = getClosestObjectiveShip(_unit);
+            if (_highPriorityTarget == null)
+            {
+                _highPriorityTarget = new GameObject();
+                _highPriorityTarget.transform.position = Vector3.zero;
+            }
+
+            Vector3 _objective = _highPriorityTarget.transform.position;
+            float _distance = Vector3.Distance(_unit.transform.position, _objective);
+
+            if (isMovementObjective() && getMovementObjectiveGameObject(_unit))
+            {
+                _objective = getClosestZone(getMovementObjectiveGameObject(_unit).objectiveZones, _unit).transform.position;
+            }
+            else if (isDestroyObjective() && getDestroyObjectiveGameObject(_unit) && getClosestDestructionObj(getDestroyObjectiveGameObject(_unit).objectiveTargets, _unit))
+            {
+                _objective = getClosestDestructionObj(getDestroyObjectiveGameObject(_unit).objectiveTargets, _unit).transform.position;
+            }
+            else if (isMasterObjective() && getMasterObjectiveGameObject() && getClosestMasteringObj(_unit))
+            {
+                _objective = getClosestMasteringObj(_unit).transform.position;
+            }
+            else if (isRecupObjective())
+            {
+                _objective = getObjectiveGameObject(missionObjective.objectiveType.keepOrDestroy, null).transform.position;
+            }
+
+            Vector3 _target = _objective;
+            // The side and forward offsets apply only when the escort is not heading for a
+            // movement zone.
+            if (!isMovementObjective() || getMovementObjectiveGameObject(_unit) == null)
+            {
+                if (_distance < _nProfile.Speed && _wpnBestChoice && !HasWeaponsInList(_nProfile.frontWeapons))
+                {
+                    if (HasWeaponsInList(_nProfile.starboardWeapons) || HasWeaponsInList(_nProfile.portsideWeapons))
+                    {
+                        Vector3 _objectiveSidePosition = _highPriorityTarget.transform.right.normalized;
+                        if (_wpnBestChoice.GetComponent<ShipWeapon>().side == 1)
+                        {
+                            _objective += _objectiveSidePosition * -10;
+                        }
+                        else if (_wpnBestChoice.GetComponent<ShipWeapon>().side == 2)
+                        {
+                            _objective += _objectiveSidePosition * 10;
+                        }
+                    }
+                }
+
+                if (_distance > _nProfile.Speed)
+                {
+                    _objective += _highPriorityTarget.transform.forward.normalized * 40;
+                }
+            }
+
+            if (CurrentOrder == "Collision")
+            {
+                GameObject _obstacle = getDangerousCelestial(_unit);
+                if (_obstacle != null)
+                {
+                    _objective = Vector3.Distance(_unit.transform.position, _obstacle.transform.position + 1 * (_obstacle.transform.right * (_obstacle.GetComponent<BoxCollider>().size.x + _nProfile.baseSize))) <
+                Vector3.Distance(_unit.transform.position, _obstacle.transform.position + -1 * (_obstacle.transform.right * (_obstacle.GetComponent<BoxCollider>().size.x + _nProfile.baseSize))) ? _obstacle.transform.position + 1 * (_obstacle.transform.right * (_obstacle.GetComponent<BoxCollider>().size.x + _nProfile.baseSize * 4)) : _obstacle.transform.position + -1 * (_obstacle.transform.right * (_obstacle.GetComponent<BoxCollider>().size.x + _nProfile.baseSize * 4));
+                }
+            }
+
+            Vector3 _vector = _objective - _unit.transform.position;
+            float _targetAngle = Vector3.Angle(_unit.transform.forward, _vector);
+            if (Vector3.Cross(_unit.transform.forward, _vector).y < 0)
+            {
+                _targetAngle = -_targetAngle;
+            }
+
+            // Range is measured to the target before the side and forward offsets.
+            float _distanceWpn = Vector3.Distance(_unit.transform.position, _target);
+
+            float _speed = _nProfile.Speed;
+            float _trnAngle = 0;
+            float _trnAngle2 = 0;
+            float _extraSpeed = 0;
+            // Speed needed to bring the target just inside weapon range, clamped to
+            // [MandatorySpeed, Speed]. An escort with no gun to choose closes on the target
+            // itself.
+            float _modifSpeed = _distanceWpn - (_wpnBestChoice ? _wpnBestChoice.GetComponent<ShipWeapon>().range : 0);
+            if (_modifSpeed <= _nProfile.MandatorySpeed)
+            {
+                _modifSpeed = _nProfile.MandatorySpeed;
+            }
+            if (_modifSpeed >= _nProfile.Speed)
+            {
+                _modifSpeed = _nProfile.Speed;
+            }
+
+            if (CurrentOrder == ScriptLocalization.UI.instinctAllAhead)
+            {
+                // As for the battleship: the first leg is the larger of MandatorySpeed and twice
+                // ToTurn, then the turn, then what is left of Speed.
+                float _allAheadSpeed = _nProfile.Speed;
+                if (_nProfile.MandatorySpeed < (_nProfile.ToTurn * 2))
+                {
+                    _speed = _nProfile.ToTurn * 2;
+                }
+                else
+                {
+                    _speed = _nProfile.MandatorySpeed;
+                }
+                _allAheadSpeed -= _speed;
+
+                if (Mathf.Abs(_targetAngle) < _nProfile.MaxRotation)
+                {
+                    _trnAngle = _targetAngle;
+                }
+                else
+                {
+                    _trnAngle = _nProfile.MaxRotation * (_targetAngle < 0 ? -1 : 1);
+                }
+
+                _extraSpeed = _allAheadSpeed;
+            }
+            else if (CurrentOrder == ScriptLocalization.UI.instinctRetros)
+            {
+                _speed = 0;
+                _trnAngle = _nProfile.MaxRotation;
+            }
+            else if (CurrentOrder == ScriptLocalization.UI.instinctLockOn)
+            {
+                _speed = _modifSpeed;
+            }
+            else if (CurrentOrder == ScriptLocalization.UI.instinctReload || CurrentOrder == "No Order" || CurrentOrder == "Collision")
+            {
+                float _modifSpeed2 = _nProfile.Speed;
+                if (_nProfile.MandatorySpeed < _nProfile.ToTurn)
+                {
+                    _speed = _nProfile.ToTurn;
+                }
+                else
+                {
+                    _speed = _nProfile.MandatorySpeed;
+                }
+                _modifSpeed2 -= _speed;
+
+                if (Mathf.Abs(_targetAngle) < _nProfile.MaxRotation)
+                {
+                    _trnAngle = _targetAngle;
+                }
+                else
+                {
+                    _trnAngle = _nProfile.MaxRotation * (_targetAngle < 0 ? -1 : 1);
+                }
+
+                _extraSpeed = _modifSpeed2;
+
+                if (!isMovementObjective())
+                {
+                    _extraSpeed = 0;
+                }
+            }
+            else if (CurrentOrder == ScriptLocalization.UI.instinctNewHeading)
+            {
+                _speed = _nProfile.ToTurn;
+                _trnAngle = _nProfile.MaxRotation * (_targetAngle < 0 ? -1 : 1);
+                _extraSpeed = _nProfile.ToTurnBis - _nProfile.ToTurn;
+                if (Mathf.Abs(_targetAngle) - _nProfile.MaxRotation > _nProfile.MaxRotation)
+                {
+                    _trnAngle2 = _nProfile.MaxRotation * (_targetAngle < 0 ? -1 : 1);
+                }
+                else
+                {
+                    _trnAngle2 = (Mathf.Abs(_targetAngle) - _nProfile.MaxRotation) * (_targetAngle < 0 ? -1 : 1);
+                }
+            }
+
+            MoveRotateShip(_speed, _trnAngle, _extraSpeed, _trnAngle2);
+        }
+        catch (Exception e)
+        {
+            Debug.LogError("Error : " + e.Message + ". " + e.StackTrace);
+        }
+    }
+
 }

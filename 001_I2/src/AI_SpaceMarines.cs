@@ -1651,4 +1651,196 @@ public class AI_SpaceMarines : I_ArtificialIntelligence
             Debug.LogError("Error : " + e.Message + ". " + e.StackTrace);
         }
     }
+
+    /// <summary>
+    /// Escort movement. An escort closes on its objective the way a cruiser does, with its own
+    /// profile: its speed, its distance before turning and its rotation. In a squadron only the
+    /// first ship rolls for the squadron's order; the ships still in formation were given that
+    /// order with it, so they follow squadOrder without a roll of their own.
+    /// </summary>
+    protected override void ComputeMovementsEscort()
+    {
+        try
+        {
+            GameObject ship = GameManager.singleton.currentUnit;
+            ShipProfile profile = ship.GetComponent<ShipProfile>();
+
+            if (!profile.notInSquadron && !profile.squadron.GetComponent<Squadron>().firstInSquad)
+            {
+                CurrentOrder = squadOrder;
+            }
+            else
+            {
+                CurrentOrder = getCustomOrder(ship);
+
+                if (profile.currentOrder != GameManager.orders.braceForImpact
+                    && CurrentOrder != "No Order"
+                    && CurrentOrder != "Collision"
+                    && roll(ship) == false && numberOfReroll > 0)
+                {
+                    numberOfReroll--;
+                    canGetOrder = true;
+                    roll(ship);
+                }
+            }
+
+            GameObject weapon = GetBestBestWeaponChoice(ship);
+            GameObject closestObjectiveShip = getClosestObjectiveShip(ship);
+            if (closestObjectiveShip == null)
+            {
+                closestObjectiveShip = new GameObject();
+                closestObjectiveShip.transform.position = Vector3.zero;
+            }
+            Vector3 objective = closestObjectiveShip.transform.position;
+            float objShipDist = Vector3.Distance(ship.transform.position, objective);
+            if (isMovementObjective() && getMovementObjectiveGameObject(ship))
+            {
+                objective = getClosestZone(getMovementObjectiveGameObject(ship).objectiveZones, ship).transform.position;
+            }
+            else if (isDestroyObjective() && getDestroyObjectiveGameObject(ship) && getClosestDestructionObj(getDestroyObjectiveGameObject(ship).objectiveTargets, ship))
+            {
+                objective = getClosestDestructionObj(getDestroyObjectiveGameObject(ship).objectiveTargets, ship).transform.position;
+            }
+            else if (isMasterObjective() && getMasterObjectiveGameObject() && getClosestMasteringObj(ship))
+            {
+                objective = getClosestMasteringObj(ship).transform.position;
+            }
+            Vector3 objec = objective;
+
+            if (!isMovementObjective() || getMovementObjectiveGameObject(ship) == null)
+            {
+                // A broadside-only escort within one move aims 10 units to the side of its target.
+                if (objShipDist < profile.Speed && weapon && HasWeaponsInList(profile.frontWeapons) == false)
+                {
+                    if (HasWeaponsInList(profile.starboardWeapons) || HasWeaponsInList(profile.portsideWeapons))
+                    {
+                        Vector3 vect = closestObjectiveShip.transform.right.normalized;
+
+                        if (weapon.GetComponent<ShipWeapon>().side == 1)
+                        {
+                            objective += vect * -10;
+                        }
+                        else if (weapon.GetComponent<ShipWeapon>().side == 2)
+                        {
+                            objective += vect * 10;
+                        }
+                    }
+                }
+
+                if (objShipDist > profile.Speed)
+                {
+                    objective += closestObjectiveShip.transform.forward.normalized * 40;
+                }
+            }
+
+            if (isRecupObjective())
+            {
+                objective = getObjectiveGameObject(missionObjective.objectiveType.keepOrDestroy, null).transform.position;
+            }
+
+            if (CurrentOrder == "Collision")
+            {
+
+                GameObject celestial = getDangerousCelestial(ship);
+                if (celestial != null)
+                {
+                    objective = Vector3.Distance(ship.transform.position, celestial.transform.position + 1 * (celestial.transform.right * (celestial.GetComponent<BoxCollider>().size.x + profile.baseSize))) <
+                        Vector3.Distance(ship.transform.position, celestial.transform.position + -1f * (celestial.transform.right * (celestial.GetComponent<BoxCollider>().size.x + profile.baseSize))) ?
+                    celestial.transform.position + 1 * (celestial.transform.right * (celestial.GetComponent<BoxCollider>().size.x + profile.baseSize * 4)) :
+                    celestial.transform.position + -1f * (celestial.transform.right * (celestial.GetComponent<BoxCollider>().size.x + profile.baseSize * 4));
+
+                }
+            }
+
+            Vector3 direction = objective - ship.transform.position;
+            float angle = Vector3.Angle(ship.transform.forward, direction);
+            Vector3 cross = Vector3.Cross(ship.transform.forward, direction);
+            if (cross.y < 0)
+            {
+                angle = -angle;
+            }
+
+            float distBRWeapon = Vector3.Distance(ship.transform.position, objec);
+
+            float speed = profile.Speed;
+            float toRotate = 0f;
+            float toRotateBis = 0f;
+            float toRotateBisBis = 0f;
+
+            // Lock-on moves just far enough to bring the target into weapon range, clamped between
+            // MandatorySpeed and Speed. An escort with no gun to choose (a fireship) closes on the
+            // target itself.
+            float optimalSpeed = distBRWeapon - (weapon ? weapon.GetComponent<ShipWeapon>().range : 0);
+            if (optimalSpeed <= profile.MandatorySpeed)
+            {
+                optimalSpeed = profile.MandatorySpeed;
+            }
+            if (optimalSpeed >= profile.Speed)
+            {
+                optimalSpeed = profile.Speed;
+            }
+            if (CurrentOrder == ScriptLocalization.UI.instinctAllAhead)
+            {
+                speed = profile.Speed;
+                toRotate = 0;
+            }
+            else if (CurrentOrder == ScriptLocalization.UI.instinctRetros)
+            {
+                speed = 0;
+                toRotate = profile.MaxRotation;
+            }
+            else if (CurrentOrder == ScriptLocalization.UI.instinctLockOn)
+            {
+                speed = optimalSpeed;
+            }
+            else if (CurrentOrder == ScriptLocalization.UI.instinctReload || CurrentOrder == "No Order" || CurrentOrder == "Collision")
+            {
+                //Speed =  MandatorySpeed + Reload
+                float reloadSpeed = profile.Speed;
+                if (profile.MandatorySpeed < profile.ToTurn)
+                {
+                    speed = profile.ToTurn;
+                }
+                else
+                {
+                    speed = profile.MandatorySpeed;
+                }
+
+                reloadSpeed -= speed;
+                if (Mathf.Abs(angle) < profile.MaxRotation)
+                {
+                    toRotate = angle;
+                }
+                else
+                {
+                    toRotate = profile.MaxRotation * (angle < 0 ? -1 : 1);
+                }
+                toRotateBis = reloadSpeed;
+                if (!isMovementObjective())
+                {
+                    toRotateBis = 0;
+                }
+            }
+            else if (CurrentOrder == ScriptLocalization.UI.instinctNewHeading)
+            {
+                speed = profile.ToTurn;
+                toRotate = profile.MaxRotation * (angle < 0 ? -1 : 1);
+                toRotateBis = profile.ToTurnBis - profile.ToTurn;
+                if (Mathf.Abs(angle) - profile.MaxRotation > profile.MaxRotation)
+                {
+                    toRotateBisBis = profile.MaxRotation * (angle < 0 ? -1 : 1);
+                }
+                else
+                {
+                    toRotateBisBis = (Mathf.Abs(angle) - profile.MaxRotation) * (angle < 0 ? -1 : 1);
+                }
+            }
+
+            MoveRotateShip(speed, toRotate, toRotateBis, toRotateBisBis);
+        }
+        catch (System.Exception e)
+        {
+            Debug.LogError("Error : " + e.Message + ". " + e.StackTrace);
+        }
+    }
 }

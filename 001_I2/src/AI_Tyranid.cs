@@ -1483,4 +1483,140 @@ public class AI_Tyranid : I_ArtificialIntelligence {
 			Debug.LogError("Error : " + e.Message + ". " + e.StackTrace);
 		}
 	}
+
+	/// <summary>
+	/// Escort movement. An escort closes on its goal the way a cruiser does, with its own profile:
+	/// its speed, its distance before turning and its rotation. The order was already chosen by
+	/// StepInstinctive or StepCustomOrder, once for a whole squadron.
+	/// </summary>
+	protected override void ComputeMovementsEscort() {
+		try {
+			GameObject ship = GameManager.singleton.currentUnit;
+			GameObject weapon = GetBestBestWeaponChoice (ship);
+
+			GameObject closestShip = getClosestObjectiveShip(ship);
+
+			if (closestShip == null) {
+				closestShip = new GameObject ();
+				closestShip.transform.position = Vector3.zero;
+			}
+
+			Vector3 targetPosition = closestShip.transform.position;
+			
+			if (isMovementObjective () && getMovementObjectiveGameObject (ship)) {
+				targetPosition = getClosestZone (getMovementObjectiveGameObject (ship).objectiveZones, ship).transform.position;
+			} else if (isDestroyObjective () && getDestroyObjectiveGameObject (ship) && getClosestDestructionObj (getDestroyObjectiveGameObject (ship).objectiveTargets, ship)) {
+				targetPosition = getClosestDestructionObj (getDestroyObjectiveGameObject (ship).objectiveTargets, ship).transform.position;
+			} else if (isMasterObjective () && getMasterObjectiveGameObject () && getClosestMasteringObj (ship)) {
+				targetPosition = getClosestMasteringObj (ship).transform.position;
+			}
+			
+			if (instinct && CurrentOrder == ScriptLocalization.UI.instinctLockOn) {
+				targetPosition = closestShip.transform.position;
+			}
+			
+			float distToTravel = Vector3.Distance(ship.transform.position, targetPosition);
+			Vector3 targetPositionUnchanged = targetPosition;
+
+			bool bypassSideOffset = false;
+
+			// Out of reach with claws or tentacles, the escort aims 15 units along the target's
+			// forward axis instead of at its centre.
+			if (distToTravel > ship.GetComponent<ShipProfile>().Speed && weapon) {
+				if (weapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.claws
+				    || weapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.tentacle) {
+					targetPosition = targetPosition + closestShip.transform.forward.normalized * 15.0f;
+
+					bypassSideOffset = true;
+				}
+			}
+
+			if (!bypassSideOffset && weapon && !HasWeaponsInList (ship.GetComponent<ShipProfile> ().frontWeapons)) {
+				if(HasWeaponsInList (ship.GetComponent<ShipProfile> ().starboardWeapons) || HasWeaponsInList (ship.GetComponent<ShipProfile> ().portsideWeapons)) {
+					if (weapon.GetComponent<ShipWeapon> ().side == 1) {
+						targetPosition = targetPosition + (closestShip.transform.right.normalized * -1f * ((float)weapon.GetComponent<ShipWeapon> ().range / 2f));
+					} else if (weapon.GetComponent<ShipWeapon> ().side == 2) {
+						targetPosition = targetPosition + (closestShip.transform.right.normalized * ((float)weapon.GetComponent<ShipWeapon> ().range / 2f));
+					}
+				}
+			}
+
+			Vector3 diff = targetPosition - ship.transform.position;
+			float rotation = Vector3.Angle(ship.transform.forward, diff);
+			
+			Vector3 cross = Vector3.Cross(ship.transform.forward, diff);
+			
+			if (cross.y < 0f) {
+				rotation = -rotation;
+			}
+
+			Vector2 angleReachable = getAngleReachable (weapon);
+
+			float unchangedDistToTravel = Vector3.Distance(ship.transform.position, targetPositionUnchanged);
+
+			ShipProfile shipProfile = ship.GetComponent<ShipProfile> ();
+
+			float velocity = shipProfile.Speed;
+			float rotationImpulse = 0.0f;
+			float thrustImpulse = 0.0f;
+			float dirImpulse = 0.0f;
+
+			// Distance left once weapon range is taken off, clamped between mandatory and full
+			// speed. An escort with no weapon to choose closes on the goal itself.
+			float withRangeDistToTravel = unchangedDistToTravel - (weapon ? weapon.GetComponent<ShipWeapon>().range : 0);
+
+			if (withRangeDistToTravel <= shipProfile.MandatorySpeed) {
+				withRangeDistToTravel = shipProfile.MandatorySpeed;
+			}
+
+			if (withRangeDistToTravel >= shipProfile.Speed) {
+				withRangeDistToTravel = shipProfile.Speed;
+			}
+
+			if (CurrentOrder == ScriptLocalization.UI.instinctAllAhead) {
+				velocity = shipProfile.Speed;
+			} else if (CurrentOrder == ScriptLocalization.UI.instinctRetros) {
+				velocity = 0.0f;
+
+				rotationImpulse = shipProfile.MaxRotation;
+			} else if (CurrentOrder == ScriptLocalization.UI.instinctLockOn) {
+				velocity = withRangeDistToTravel;
+			} else if (CurrentOrder == ScriptLocalization.UI.instinctReload || CurrentOrder == "No Order" || CurrentOrder == ScriptLocalization.UI.instinctWander || CurrentOrder == ScriptLocalization.UI.instinctBoard) {
+				// The escort moves its turn distance, turns, then thrusts with the rest. With no
+				// distance before turning, it turns first and moves after.
+				float distanceTravelled = withRangeDistToTravel;
+
+				velocity = shipProfile.ToTurn;
+
+				distanceTravelled -= velocity;
+
+				if (rotation >= angleReachable.x && rotation <= angleReachable.y) {
+					if (Mathf.Abs (rotation) < shipProfile.MaxRotation) {
+						rotationImpulse = rotation;
+					} else {
+						rotationImpulse = shipProfile.MaxRotation * (rotation < 0 ? -1 : 1);
+					}
+				} else {
+					rotationImpulse = shipProfile.MaxRotation * (rotation < 0 ? -1 : 1);
+				}
+
+				thrustImpulse = distanceTravelled;
+			} else if (CurrentOrder == ScriptLocalization.UI.instinctNewHeading) {
+				velocity = shipProfile.ToTurn;
+
+				rotationImpulse = shipProfile.MaxRotation * (rotation < 0 ? -1 : 1);
+				thrustImpulse = (shipProfile.ToTurnBis - shipProfile.ToTurn);
+
+				if(Mathf.Abs(rotation) - shipProfile.MaxRotation > shipProfile.MaxRotation) {
+					dirImpulse = shipProfile.MaxRotation * (rotation < 0 ? -1 : 1);
+				}  else {
+					dirImpulse = (Mathf.Abs(rotation) - shipProfile.MaxRotation) * (rotation < 0 ? -1 : 1);
+				}
+			}
+
+			MoveRotateShip (velocity, rotationImpulse, thrustImpulse, dirImpulse);
+		} catch (System.Exception e) {
+			Debug.LogError("Error : " + e.Message + ". " + e.StackTrace);
+		}
+	}
 }
