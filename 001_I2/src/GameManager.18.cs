@@ -6,56 +6,6 @@ using System.Linq;
 public partial class GameManager : Photon.MonoBehaviour {
 
     // The all-powerful game rules manager.
-    [HideInInspector]
-    public float selectTimer;
-    [HideInInspector]
-    public int examID = 0;
-
-    //TURN ORDER VARIABLES
-    [HideInInspector]
-    public GCPlayer currentPlayer;
-
-    [HideInInspector]
-    public GCPlayer originalP1;
-
-    [HideInInspector]
-    public GameObject currentUnit;
-
-    [HideInInspector]
-    public gameMode mode;
-
-    [HideInInspector]
-    public UIManager uiManager;
-
-    [HideInInspector]
-    public ShipUI shipUI;
-
-    private bool canAct;
-
-    [HideInInspector]
-    public GameObject braceShip;
-
-    [HideInInspector]
-    public Camera mainCam;
-
-    [HideInInspector]
-    public I_ArtificialIntelligence AI_Behaviour;
-
-
-    [HideInInspector]
-    public StatsBattleData statsData;
-
-    [HideInInspector]
-    public bool OrdnanceColliding;
-
-    [HideInInspector]
-    public int[] stats;
-
-    [HideInInspector]
-    public bool ordnanceMovementOver;
-
-    [HideInInspector]
-    public bool movementOver;
 
     IEnumerator resolveTorp(GameObject ordnance, GameObject targetShip)
     {

@@ -10,42 +10,8 @@ using System.Collections.Generic;
 
 public partial class GameManager : Photon.MonoBehaviour
 {
-	[HideInInspector]
-	public DialogueDisplay dialogueUI;
-	[HideInInspector]
-	public GCPlayer currentPlayer;
-	[HideInInspector]
-	public GameObject currentUnit;
-	public GameObject selectedWeapon;
-	[HideInInspector]
-	public GameObject targettedShip;
-	[HideInInspector]
-	public gameMode mode;
-	[HideInInspector]
-	public UIManager uiManager;
-	[HideInInspector]
-	public boardingUI uiBoarding;
-	[HideInInspector]
-	public ShipUI shipUI;
-	private bool canAct;
-	[HideInInspector]
-	public GameObject braceShip;
-	[HideInInspector]
-	public Camera mainCam;
-	public bool boardingInProgress;
 	int dice1;
 	int dice2;
-	[HideInInspector]
-	public Color blueColor;
-	[HideInInspector]
-	public Color orangeColor;
-	[HideInInspector]
-	public int[] stats;
-	[HideInInspector]
-	public List<GameObject> boardings;
-	private List<GameObject> shipsToNoOne;
-	[HideInInspector]
-	public bool TentacleAttackFinished;
 
 	IEnumerator processBoarding(GameObject boardingToResolve)
 	{

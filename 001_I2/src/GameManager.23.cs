@@ -8,42 +8,6 @@ using UnityEngine.SceneManagement;
 
 public partial class GameManager : Photon.MonoBehaviour {
 
-	[HideInInspector]
-	public float selectTimer = 0;
-
-	[HideInInspector]
-	public int examID = 0;
-	[HideInInspector]
-	public EventsManager eventsManager = null;
-
-	[HideInInspector]
-	public int turnPhase = 0;
-
-	[HideInInspector]
-	public GCPlayer currentPlayer;
-
-	[HideInInspector]
-	public GCPlayer originalP1;
-	[HideInInspector]
-	public GCPlayer originalP2;
-
-	[HideInInspector]
-	public GameObject currentUnit;
-
-	public GameObject selectedWeapon;
-
-	[HideInInspector]
-	public gameMode mode;
-
-	[HideInInspector]
-	public Camera mainCam;
-
-	[HideInInspector]
-	public StatsBattleData statsData;
-
-	[HideInInspector]
-	public List <GCPlayer> players;
-
 	private void calculateDamage(GameObject target, int damages, bool bombardment, bool pyroAcid, bool bioPlasma, bool shieldable, Vector3 incomingDamageDirection, int shieldBypass = 0) {
 		
 

@@ -8,40 +8,6 @@ using UnityEngine.UI;
 public partial class GameManager : Photon.MonoBehaviour 
 {
 
-	public bool CanAct { get; set; }
- 
-
-
-	private bool cheater = false;
-	private bool surrendBool = false;
-	private GCPlayer surrendPlayer;
-
-	[HideInInspector] public gameMission mission;
-
-	[HideInInspector] public int turnPhase;
-
-	[HideInInspector] public GCPlayer currentPlayer ;
-	
-	[HideInInspector] public GCPlayer originalP1;
-	[HideInInspector] public GCPlayer originalP2;
-
-	[HideInInspector] public GameObject currentUnit ;
-	public GameObject selectedWeapon ;
-	[HideInInspector] public GameObject targettedShip ;
-	
-	private ArmyList armyP1;
-	private ArmyList armyP2;
-
-	[HideInInspector] public gameMode mode ;
-
-	[HideInInspector] public UIManager uiManager;
-	[HideInInspector] public ShipUI shipUI;
-	[HideInInspector] public GameObject novaTemplate;
-	[HideInInspector] public Color blueColor;
-	[HideInInspector] public Color orangeColor;
-	public Sprite[] missionIcon;
-
-
 	private bool canValidateMovement()
 	{
 		if (!CanAct || currentUnit == null)
