@@ -10,8 +10,6 @@ using System.Collections.Generic;
 
 public partial class GameManager : Photon.MonoBehaviour
 {
-	int dice1;
-	int dice2;
 
 	IEnumerator processBoarding(GameObject boardingToResolve)
 	{

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Dialogue;
+using static Dialogue;
 
 /// <summary>
 /// Classe Mission.
