@@ -144,7 +144,7 @@ public class AI_Imperium : I_ArtificialIntelligence
             float shipDist = closestShip ? Vector3.Distance(closestShip.transform.position, waves.transform.position) : float.MaxValue;
             switch (ordType)
             {
-                case OrdnanceProfile.ordnanceType.torpedo:
+                case OrdnanceProfile.ordnanceType.torpedoe:
                 case OrdnanceProfile.ordnanceType.boardingTorpedoe:
                     {
                         // A torpedo goes for the nearer of enemy torpedoes ahead and the nearest

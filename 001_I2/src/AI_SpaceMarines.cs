@@ -145,7 +145,7 @@ public class AI_SpaceMarines : I_ArtificialIntelligence
             float ordnancesDist = closestOrdnances ? Vector3.Distance(closestOrdnances.transform.position, waves.transform.position) : float.MaxValue;
             float shipDist = closestShip ? Vector3.Distance(closestShip.transform.position, waves.transform.position) : float.MaxValue;
 
-            if (type == OrdnanceProfile.ordnanceType.torpedo || type == OrdnanceProfile.ordnanceType.boardingTorpedoe)
+            if (type == OrdnanceProfile.ordnanceType.torpedoe || type == OrdnanceProfile.ordnanceType.boardingTorpedoe)
             {
                 GameObject target = ordnancesDist < shipDist ? closestOrdnances : closestShip;
                 if(getClosestTargetInFront(GameManager.singleton.currentUnit))

@@ -55,12 +55,12 @@ public class DiceUI : MonoBehaviour {
             Vector2 spreadOffset = UnityEngine.Random.insideUnitCircle.normalized;
             // The spread distance and the scale below are doubled at zoom level0 so the dice keep
             // their visual spacing.
-            pos = hit.transform.position + new Vector3(spreadOffset.x,0, spreadOffset.y) * (GameManager.singleton.zoomLevel == ZoomState.level0 ? 4 : 2);
+            pos = hit.transform.position + new Vector3(spreadOffset.x,0, spreadOffset.y) * (GameManager.singleton.zoomLevel == GameManager.cameraZoom.strategic ? 4 : 2);
             hit = checkPos(pos);
         }
         die.transform.position = pos;
 
-        float scale = GameManager.singleton.zoomLevel == ZoomState.level0 ? 2 : 1;
+        float scale = GameManager.singleton.zoomLevel == GameManager.cameraZoom.strategic ? 2 : 1;
         die.transform.localScale = new Vector3(scale, scale, scale);
         // Yaw is randomized so identical faces don't look identical; only x and z decide which
         // face is up.

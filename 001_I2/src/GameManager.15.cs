@@ -271,7 +271,7 @@ public partial class GameManager : Photon.MonoBehaviour
 				// Armour depends on facing: a prow hit uses FrontArmor, any other side uses Armor,
 				// and ordnance waves always use 6.
 				shipSide sSide = sideShot(target, shootingShip);
-				int ARM = target.CompareTag("ordnanceWave") ? 6 : (sSide == shipSide.Prow) ? target.GetComponent<ShipProfile>().FrontArmor : target.GetComponent<ShipProfile>().Armor;
+				int ARM = target.CompareTag("ordnanceWave") ? 6 : (sSide == shipSide.front) ? target.GetComponent<ShipProfile>().FrontArmor : target.GetComponent<ShipProfile>().Armor;
                 // Dice show up between the target and the camera, offset by half the shooter's
                 // baseSize plus 2.
                 Vector3 impactPoint = (target.transform.position + (new Vector3(mainCam.transform.position.x, 0, mainCam.transform.position.z) - shootingShip.transform.position).normalized * (shootingShip.GetComponent<ShipProfile>().baseSize / 2 + 2));

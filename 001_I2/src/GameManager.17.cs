@@ -98,7 +98,7 @@ public partial class GameManager : Photon.MonoBehaviour
             }
         }
 
-        if (ordnance.GetComponent<OrdnanceWave>().ordnances[0].GetComponent<OrdnanceProfile>().type == OrdnanceProfile.ordnanceType.simple)
+        if (ordnance.GetComponent<OrdnanceWave>().ordnances[0].GetComponent<OrdnanceProfile>().type == OrdnanceProfile.ordnanceType.torpedoe)
         {
             if (ordnance.GetComponent<OrdnanceWave>().canTurn)
             {

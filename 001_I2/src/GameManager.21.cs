@@ -198,10 +198,10 @@ public partial class GameManager : Photon.MonoBehaviour
 			if (board.ship2.GetComponent<ShipProfile>().Crippled) {
 				bonusShip1 += 2;
 			}
-			if (board.ship1.GetComponent<ShipProfile>().currentOrder != ShipProfile.order.none) {
+			if (board.ship1.GetComponent<ShipProfile>().currentOrder != GameManager.orders.none) {
 				bonusShip2++;
 			}
-			if (board.ship2.GetComponent<ShipProfile>().currentOrder != ShipProfile.order.none) {
+			if (board.ship2.GetComponent<ShipProfile>().currentOrder != GameManager.orders.none) {
 				bonusShip1++;
 			}
 			if (board.ship1.GetComponent<ShipProfile>().faction == ArmyList.faction.spaceMarines || board.ship1.GetComponent<ShipProfile>().faction == ArmyList.faction.fleshTearer) {
@@ -596,10 +596,10 @@ public partial class GameManager : Photon.MonoBehaviour
 		if (ship2.GetComponent<ShipProfile> ().Crippled) {
 			bonusShip1 += 2;
 		}
-		if (ship1.GetComponent<ShipProfile> ().currentOrder != ShipProfile.order.none) {
+		if (ship1.GetComponent<ShipProfile> ().currentOrder != GameManager.orders.none) {
 			bonusShip2++;
 		}
-		if (ship2.GetComponent<ShipProfile> ().currentOrder != ShipProfile.order.none) {
+		if (ship2.GetComponent<ShipProfile> ().currentOrder != GameManager.orders.none) {
 			bonusShip1++;
 		}
 		if (ship1.GetComponent<ShipProfile>().faction == ArmyList.faction.spaceMarines || ship1.GetComponent<ShipProfile>().faction == ArmyList.faction.fleshTearer) {

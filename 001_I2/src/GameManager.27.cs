@@ -10,7 +10,7 @@ public partial class GameManager : Photon.MonoBehaviour {
         }
         // A ship that has moved, turned or has an order other than none or brace must pass
         // validation before leaving it; for computer players the validation is forced.
-        if (currentUnit != null  && turnPhase == 0 && (currentUnit.GetComponent<CurrentState> ().movedThisTurn > 0 || currentUnit.GetComponent<CurrentState>().hasTurned || ( ( currentUnit.GetComponent<ShipProfile>().currentOrder != GameManager.orders.noOrder && currentUnit.GetComponent<ShipProfile>().currentOrder != GameManager.orders.braceForImpact )))) {
+        if (currentUnit != null  && turnPhase == 0 && (currentUnit.GetComponent<CurrentState> ().movedThisTurn > 0 || currentUnit.GetComponent<CurrentState>().hasTurned || ( ( currentUnit.GetComponent<ShipProfile>().currentOrder != GameManager.orders.none && currentUnit.GetComponent<ShipProfile>().currentOrder != GameManager.orders.braceForImpact )))) {
             if (!validateMovement (!currentPlayer.human))
                 return;
         }

@@ -378,7 +378,7 @@ public partial class GameManager : Photon.MonoBehaviour
 						}
 					}else if(cumulatedDoubleTouchMagnitude > 2){
 						cumulatedDoubleTouchMagnitude = 0;
-						if(zoomLevel!=cameraZoom.far){
+						if(zoomLevel!=cameraZoom.strategic){
 							changeZoomLevel(true);
 						}
 					}
@@ -827,7 +827,7 @@ public partial class GameManager : Photon.MonoBehaviour
 					}else if(cumulatedDoubleTouchMagnitude > 2){
 						//Zoom In 1 Level
 						cumulatedDoubleTouchMagnitude = 0;
-						if(zoomLevel!=cameraZoom.far){
+						if(zoomLevel!=cameraZoom.strategic){
 							changeZoomLevel(true);
 						}
 					}

@@ -185,7 +185,7 @@ public partial class GameManager : Photon.MonoBehaviour
 				// Orders are offered only when no sepulchre critical is present, the player may
 				// still give orders, the ship has none yet, it is in its squadron, and that
 				// squadron has not been ordered.
-				if (!ship.GetComponent<ShipProfile>().criticalDamages.Contains(criticalDamage.sepulchreOrder) && currentPlayer.canGiveOrder && component2.currentOrder == orders.noOrder && !component2.outOfSquadron && (component2.squadron == null || !component2.squadron.GetComponent<Squadron>().orderGiven))
+				if (!ship.GetComponent<ShipProfile>().criticalDamages.Contains(criticalDamage.sepulchreOrder) && currentPlayer.canGiveOrder && component2.currentOrder == orders.none && !component2.outOfSquadron && (component2.squadron == null || !component2.squadron.GetComponent<Squadron>().orderGiven))
 				{
 					givingOrder = true;
 					shipUI.displayOrders();

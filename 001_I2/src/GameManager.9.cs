@@ -411,7 +411,7 @@ public partial class GameManager : Photon.MonoBehaviour //Singleton
             // (except for Necrons), the table limit, and celestial objects. Clouds are ignored by
             // Necrons and Tyranids.
             if (hit.collider.gameObject.CompareTag("ship") && hit.collider.gameObject.GetComponent<ShipProfile>().owner != currentUnit.GetComponent<ShipProfile>().owner
-                || hit.collider.gameObject.CompareTag("ordnance") && (hit.collider.gameObject.GetComponent<OrdnanceProfile>().owner != currentUnit.GetComponent<ShipProfile>().owner || hit.collider.gameObject.GetComponent<OrdnanceProfile>().type == OrdnanceProfile.ordnanceType.blastmarker)
+                || hit.collider.gameObject.CompareTag("ordnance") && (hit.collider.gameObject.GetComponent<OrdnanceProfile>().owner != currentUnit.GetComponent<ShipProfile>().owner || hit.collider.gameObject.GetComponent<OrdnanceProfile>().type == OrdnanceProfile.ordnanceType.torpedoe)
                 || hit.collider.gameObject.CompareTag("blast") && profile.faction != ArmyList.faction.necron
                 || hit.collider.gameObject.name == "TableLimit" || hit.collider.gameObject.CompareTag("celestial") && (hit.collider.gameObject.GetComponent<celestian>().celestianType != celestian.EcelestianType.cloud || profile.faction != ArmyList.faction.necron)
                 && (hit.collider.gameObject.GetComponent<celestian>().celestianType != celestian.EcelestianType.cloud || profile.faction != ArmyList.faction.tyranids))

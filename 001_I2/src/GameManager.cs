@@ -87,7 +87,7 @@ public partial class GameManager : Photon.MonoBehaviour
 	[HideInInspector] public int examID;
 	// UI DE DEPLOIEMENT
 	private GameObject deployUI;
-	public shipSide solarDirection = shipSide.starboard;
+	public shipSide solarDirection = shipSide.right;
 	public spaceRegion solarRegion = spaceRegion.primaryBiosphere;
 	// LE COMPAS EST AFFICHE OU PAS
 	private GameObject sunDirectionCompass;

@@ -264,11 +264,11 @@ public partial class GameManager : Photon.MonoBehaviour  {
                             {
                                 if (!targetShip.GetComponent<ShipProfile>().criticalDamages.Contains(criticalDamage.sepulchreLD))
                                 {
-                                    gameObject.GetPhotonView().RPC("inflictCritical", PhotonTargets.All, new object[] { targetShip.GetPhotonView().viewID, (int)criticalNumber.SepulchreLD });
+                                    gameObject.GetPhotonView().RPC("inflictCritical", PhotonTargets.All, new object[] { targetShip.GetPhotonView().viewID, (int)criticalDamage.sepulchreLD });
                                 }
                                 if (!targetShip.GetComponent<ShipProfile>().criticalDamages.Contains(criticalDamage.sepulchreOrder))
                                 {
-                                    gameObject.GetPhotonView().RPC("inflictCritical", PhotonTargets.All, new object[] { targetShip.GetPhotonView().viewID, (int)criticalNumber.SepulchreOrder });
+                                    gameObject.GetPhotonView().RPC("inflictCritical", PhotonTargets.All, new object[] { targetShip.GetPhotonView().viewID, (int)criticalDamage.sepulchreOrder });
                                 }
                             }
                             // Ordnance within 20 units of the shooter is listed once, excluding
@@ -278,7 +278,7 @@ public partial class GameManager : Photon.MonoBehaviour  {
                             List<GameObject> nearbyOrdnanceList = new List<GameObject>();
                             foreach(Collider c in nearbyOrdnance)
                             {
-                                if(c.gameObject.CompareTag("ordnance") && !nearbyOrdnanceList.Contains(c.gameObject) && c.gameObject.GetComponent<OrdnanceProfile>().type != OrdnanceProfile.ordnanceType.grappin && c.gameObject.GetComponent<OrdnanceProfile>().type != OrdnanceProfile.ordnanceType.mine)
+                                if(c.gameObject.CompareTag("ordnance") && !nearbyOrdnanceList.Contains(c.gameObject) && c.gameObject.GetComponent<OrdnanceProfile>().type != OrdnanceProfile.ordnanceType.boardingTorpedoe && c.gameObject.GetComponent<OrdnanceProfile>().type != OrdnanceProfile.ordnanceType.mine)
                                 {
                                     nearbyOrdnanceList.Add(c.gameObject);
                                 }

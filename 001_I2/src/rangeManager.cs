@@ -255,7 +255,7 @@ public class rangeManager : MonoBehaviour
         // Each arc gets its own copy of the flags, because a weapon can cover several arcs.
         // frontAndSides lights the prow and both sides, full lights all four, and bothSides lights
         // only starboard and portside.
-        if (weapon.arcOfFire == GameManager.weaponArcs.prow || weapon.arcOfFire == GameManager.weaponArcs.frontAndSides || weapon.arcOfFire == GameManager.weaponArcs.full)
+        if (weapon.arcOfFire == GameManager.weaponArcs.front || weapon.arcOfFire == GameManager.weaponArcs.frontAndSides || weapon.arcOfFire == GameManager.weaponArcs.full)
         {
             transform.Find("prowArc").gameObject.SetActive(true);
             // Battery, bombardment and lightningarc weapons always fill the 15 and 30 bands
