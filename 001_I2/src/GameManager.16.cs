@@ -465,9 +465,9 @@ public partial class GameManager : Photon.MonoBehaviour
         }
         else
         {
-            // A Fighter-category launcher always releases from its own position, even for
+            // A defense launcher always releases from its own position, even for
             // torpedoes.
-            if (selectedWeapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.torpedoe && launchingShip.GetComponent<ShipProfile>().ShipCategory != ShipProfile.Category.Fighter)
+            if (selectedWeapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.torpedoe && launchingShip.GetComponent<ShipProfile>().ShipCategory != ShipProfile.shipCategory.defense)
             {
                 instantiatePosition = launchingShip.transform.position + (launchingShip.transform.forward * (1 + launchingShip.GetComponent<ShipProfile>().baseSize / 2f));
                 instantiateQuaternion = Quaternion.LookRotation(launchingShip.transform.forward, Vector3.up);
@@ -480,15 +480,15 @@ public partial class GameManager : Photon.MonoBehaviour
         }
 
         GameObject wave = PhotonNetwork.Instantiate("ordnanceWave", instantiatePosition, instantiateQuaternion, 0);
-        // A wave launched by a Fighter-category ship can turn freely.
-        if (launchingShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.Category.Fighter)
+        // A wave launched by a defense can turn freely.
+        if (launchingShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.defense)
         {
             wave.GetComponent<OrdnanceWave>().maxTurn = 360f;
         }
 
-        // Fighter-category launchers never enter the reload state; every other launcher has to
+        // Defense launchers never enter the reload state; every other launcher has to
         // reload after firing.
-        if (selectedWeapon.GetComponent<ShipWeapon>().owningShip.GetComponent<ShipProfile>().ShipCategory != ShipProfile.Category.Fighter)
+        if (selectedWeapon.GetComponent<ShipWeapon>().owningShip.GetComponent<ShipProfile>().ShipCategory != ShipProfile.shipCategory.defense)
         {
             selectedWeapon.GetComponent<ShipWeapon>().needReload = true;
             selectedWeapon.GetComponent<ShipWeapon>().owningShip.GetComponent<ShipProfile>().hasToReload = true;
@@ -514,7 +514,7 @@ public partial class GameManager : Photon.MonoBehaviour
 
         foreach (GameObject weapon in selectedWeapons)
         {
-            if (selectedWeapon.GetComponent<ShipWeapon>().owningShip.GetComponent<ShipProfile>().ShipCategory != ShipProfile.Category.Fighter)
+            if (selectedWeapon.GetComponent<ShipWeapon>().owningShip.GetComponent<ShipProfile>().ShipCategory != ShipProfile.shipCategory.defense)
             {
                 weapon.GetComponent<ShipWeapon>().needReload = true;
             }
@@ -523,7 +523,7 @@ public partial class GameManager : Photon.MonoBehaviour
 
         foreach (GameObject weapon in squadronOtherWeapons)
         {
-            if (selectedWeapon.GetComponent<ShipWeapon>().owningShip.GetComponent<ShipProfile>().ShipCategory != ShipProfile.Category.Fighter)
+            if (selectedWeapon.GetComponent<ShipWeapon>().owningShip.GetComponent<ShipProfile>().ShipCategory != ShipProfile.shipCategory.defense)
             {
                 weapon.GetComponent<ShipWeapon>().needReload = true;
                 weapon.GetComponent<ShipWeapon>().owningShip.GetComponent<ShipProfile>().hasToReload = true;

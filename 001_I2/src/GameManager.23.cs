@@ -193,14 +193,14 @@ public partial class GameManager : Photon.MonoBehaviour {
 			}
 		}
 		// Faction and category offsets move the roll into a separate block of critical ids.
-		// Example: a tyranid 2d6 of 7 becomes id 18. A light escorter's 7 becomes 29.
+		// Example: a tyranid 2d6 of 7 becomes id 18. A defense's 7 becomes 29.
 		if(target.GetComponent<ShipProfile>().faction == ArmyList.faction.tyranids) {
 			critRoll += 11;
 		}
 		else if(target.GetComponent<ShipProfile>().faction == ArmyList.faction.necron) {
 			critRoll += 35;
 		}
-		else if(target.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.lightEscorter) {
+		else if(target.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.defense) {
 			critRoll += 22;
 		}
 		GetComponent<PhotonView>().RPC("inflictCritical", PhotonTargets.All, target.GetPhotonView().viewID, critRoll);
@@ -308,7 +308,7 @@ public partial class GameManager : Photon.MonoBehaviour {
 				else if(target.GetComponent<ShipProfile>().faction == ArmyList.faction.necron) {
 					critRoll += 35;
 				}
-				else if(target.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.lightEscorter) {
+				else if(target.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.defense) {
 					critRoll += 22;
 				}
 				GetComponent<PhotonView>().RPC("inflictCritical", PhotonTargets.All, target.GetPhotonView().viewID, critRoll);
@@ -417,10 +417,10 @@ public partial class GameManager : Photon.MonoBehaviour {
 								);
 
 						}
-						// Escorters, light escorters and hulks don't count toward the attacking
+						// Escorters, defenses and hulks don't count toward the attacking
 						// ship's kill tally.
 						if(targetProfile.ShipCategory != ShipProfile.shipCategory.escorter && targetProfile.ShipCategory != ShipProfile.shipCategory.blazingHulk
-							&& targetProfile.ShipCategory != ShipProfile.shipCategory.lightEscorter && targetProfile.ShipCategory != ShipProfile.shipCategory.driftingHulk
+							&& targetProfile.ShipCategory != ShipProfile.shipCategory.defense && targetProfile.ShipCategory != ShipProfile.shipCategory.driftingHulk
 							&& currentUnit && currentUnit.GetComponent<ShipProfile>()) {
 							currentUnit.GetComponent<ShipProfile>().numberOfShipsKilled += 1;
 						}
@@ -469,7 +469,7 @@ public partial class GameManager : Photon.MonoBehaviour {
 							);
 					}
 					if(targetProfile.ShipCategory != ShipProfile.shipCategory.escorter && targetProfile.ShipCategory != ShipProfile.shipCategory.blazingHulk
-						&& targetProfile.ShipCategory != ShipProfile.shipCategory.lightEscorter && targetProfile.ShipCategory != ShipProfile.shipCategory.driftingHulk
+						&& targetProfile.ShipCategory != ShipProfile.shipCategory.defense && targetProfile.ShipCategory != ShipProfile.shipCategory.driftingHulk
 						&& currentUnit && currentUnit.GetComponent<ShipProfile>()) {
 						currentUnit.GetComponent<ShipProfile>().numberOfShipsKilled += 1;
 					}

@@ -35,7 +35,7 @@ public partial class GameManager : Photon.MonoBehaviour
                     }
                     else
                     {
-                        if (c.gameObject.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.ship)
+                        if (c.gameObject.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.defense)
                         {
                             photonView.RPC("inflictCritical", PhotonTargets.All, c.gameObject.GetPhotonView().viewID, 29);
                         }
@@ -392,13 +392,13 @@ public partial class GameManager : Photon.MonoBehaviour
 
     /// <summary>
     /// A hulk drifts straight ahead as its only movement. Escort hulks move a rolled distance, but
-    /// ship-category hulks always move zero.
+    /// defense hulks always move zero.
     /// </summary>
     void moveHulk(GameObject hulk)
     {
         hulk.GetComponent<CurrentState>().hasTurned = true;
         hulk.GetComponent<ShipProfile>().allAheadDistance = Dice.cumulatedDices(6, 4);
-        if (hulk.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.ship)
+        if (hulk.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.defense)
         {
             hulk.GetComponent<ShipProfile>().allAheadDistance = 0;
         }

@@ -452,7 +452,7 @@ public partial class GameManager : Photon.MonoBehaviour
             case ArmyList.faction.tyranids:
                 return profile.ShipCategory == ShipProfile.shipCategory.battleship ? 9 : 7;
             default:
-                return profile.ShipCategory == ShipProfile.shipCategory.battleship ? profile.ShipClass == ShipProfile.shipClass.battleship ? 10 : 9 : profile.ShipCategory == ShipProfile.shipCategory.cruiser ? 8 : 7;
+                return profile.ShipCategory == ShipProfile.shipCategory.battleship ? profile.prettyCategory == ShipProfile.EprettyCategory.battleship ? 10 : 9 : profile.ShipCategory == ShipProfile.shipCategory.cruiser ? 8 : 7;
         }
     }
 

@@ -367,9 +367,9 @@ public partial class GameManager : Photon.MonoBehaviour
                         //skip square units too
                         go.GetComponent<CurrentState>().actionTaken = true;
 
-                        // Squadrons stay selectable. Ships with a lost orbit drift toward their
+                        // Defenses stay selectable. Ships with a lost orbit drift toward their
                         // orbit body by 1d6 on the owning client, which syncs the move.
-                        if(go.GetComponent<ShipProfile>().ShipCategory != ArmyList.shipCategory.squadron)
+                        if(go.GetComponent<ShipProfile>().ShipCategory != ShipProfile.shipCategory.defense)
                             go.GetComponent<CurrentState>().setAvailable(false);
                         else if (PhotonNetwork.offlineMode || currentPlayer.externalID == PhotonNetwork.player.ID)
                         {
