@@ -64,10 +64,9 @@ public class WeaponComparer : IComparer<GameObject>
 		ShipWeapon rhsw=rhs.GetComponent<ShipWeapon>();
 		ShipWeapon.weaponType lht=lhsw.type;
 		ShipWeapon.weaponType rht=rhsw.type;
-		// Claws are mapped to melee weapons here, but the type is only read again to test for
-		// tentacles, so this changes no result.
-		lht=(lht==ShipWeapon.weaponType.claws)?ShipWeapon.weaponType.meleeweapon:lht;
-		rht=(rht==ShipWeapon.weaponType.claws)?ShipWeapon.weaponType.meleeweapon:rht;
+		// Claws are counted as tentacles here, so both close combat weapons sort as force 99.
+		lht=(lht==ShipWeapon.weaponType.claws)?ShipWeapon.weaponType.tentacle:lht;
+		rht=(rht==ShipWeapon.weaponType.claws)?ShipWeapon.weaponType.tentacle:rht;
 	    int lhf=lhsw.force;
 		int rhf=rhsw.force;
 		// Tentacles always count as force 99, so they sort ahead of any weapon with a lower force.

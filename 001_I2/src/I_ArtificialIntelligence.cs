@@ -831,7 +831,7 @@ public abstract class I_ArtificialIntelligence : MonoBehaviour
         {
             if (hit.collider.gameObject.CompareTag("celestial"))
             {
-                if (hit.collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.singularity || hit.collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mine || hit.collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField)
+                if (hit.collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.asteroid || hit.collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mine || hit.collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField)
                 {
                     return false;
                 }
@@ -855,7 +855,7 @@ public abstract class I_ArtificialIntelligence : MonoBehaviour
         {
             if (hit.collider.gameObject.CompareTag("celestial"))
             {
-                if (hit.collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.singularity || hit.collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField)
+                if (hit.collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.asteroid || hit.collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField)
                 {
                     return true;
                 }
@@ -872,7 +872,7 @@ public abstract class I_ArtificialIntelligence : MonoBehaviour
         {
             if (hit.collider.gameObject.CompareTag("celestial"))
             {
-                if (hit.collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.singularity || hit.collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField)
+                if (hit.collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.asteroid || hit.collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField)
                 {
                     return hit.collider.gameObject;
                 }

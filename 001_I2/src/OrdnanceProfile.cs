@@ -65,11 +65,11 @@ public class OrdnanceProfile : MonoBehaviour
         }
         if (target.gameObject.CompareTag("celestial"))
         {
-            if (target.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.blackhole ||
+            if (target.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.asteroid ||
                 target.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField)
             {
 
-                // Each black hole or minefield counts only once per wave per turn, because the
+                // Each asteroid field or minefield counts only once per wave per turn, because the
                 // list is cleared in resetOrdnances.
                 if (!wave.GetComponent<OrdnanceWave>().objectAlreadyEncountered.Contains(target.gameObject))
                 {

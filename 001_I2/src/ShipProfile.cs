@@ -765,7 +765,7 @@ public class ShipProfile : MonoBehaviour
                     }
                 }
             }
-            else if (base.gameObject.GetComponent<CurrentState>().movedThisTurn > 0f && collider.gameObject.CompareTag("celestial") && (collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.asteroids || collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField) && base.gameObject.GetComponent<CurrentState>().movedThisTurn > 0f && !this.encounteredAsteroids.Contains(collider.gameObject))
+            else if (base.gameObject.GetComponent<CurrentState>().movedThisTurn > 0f && collider.gameObject.CompareTag("celestial") && (collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.asteroid || collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField) && base.gameObject.GetComponent<CurrentState>().movedThisTurn > 0f && !this.encounteredAsteroids.Contains(collider.gameObject))
             {
                 this.encounteredAsteroids.Add(collider.gameObject);
                 GameManager.singleton.collisionWithAsteroid(base.gameObject, collider.gameObject);
@@ -803,7 +803,7 @@ public class ShipProfile : MonoBehaviour
                     }
                 }
             }
-            else if (base.gameObject.GetComponent<CurrentState>().movedThisTurn > 0f && collider.gameObject.CompareTag("celestial") && (collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.asteroids || collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField) && base.gameObject.GetComponent<CurrentState>().movedThisTurn > 0f && !this.encounteredAsteroids.Contains(collider.gameObject))
+            else if (base.gameObject.GetComponent<CurrentState>().movedThisTurn > 0f && collider.gameObject.CompareTag("celestial") && (collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.asteroid || collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField) && base.gameObject.GetComponent<CurrentState>().movedThisTurn > 0f && !this.encounteredAsteroids.Contains(collider.gameObject))
             {
                 this.encounteredAsteroids.Add(collider.gameObject);
                 GameManager.singleton.collisionWithAsteroid(base.gameObject, collider.gameObject);
@@ -836,7 +836,7 @@ public class ShipProfile : MonoBehaviour
         list.AddRange(Physics.OverlapSphere(base.gameObject.transform.position, 0.1f));
         foreach (Collider current in list)
         {
-            if (current.gameObject.CompareTag("celestial") && (current.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.asteroids || current.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField))
+            if (current.gameObject.CompareTag("celestial") && (current.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.asteroid || current.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField))
             {
                 return current.gameObject;
             }
