@@ -142,7 +142,7 @@ public partial class GameManager : Photon.MonoBehaviour
             {
                 // && binds tighter than ||. The check passes either for a listed target in a
                 // through-zone objective, or for any capital ship in an any-capital objective.
-                if (objective.objType == missionObjective.objectiveType.movementThroughZone && objective.objectiveTargets.Contains(clickedShip) || objective.objType == missionObjective.objectiveType.movementAnyCapital && clickedShip.CompareTag("ship") && clickedShip.GetComponent<ShipProfile>().capitalShip)
+                if (objective.objType == missionObjective.objectiveType.movement && objective.objectiveTargets.Contains(clickedShip) || objective.objType == missionObjective.objectiveType.movementAnyCapital && clickedShip.CompareTag("ship") && clickedShip.GetComponent<ShipProfile>().capitalShip)
                 {
                     RaycastHit hit;
                     // The ray is cast downward from one unit above the ship, over 5 units, against
@@ -168,7 +168,7 @@ public partial class GameManager : Photon.MonoBehaviour
 
             foreach (missionObjective objective in mission.player2objectives)
             {
-                if (objective.objType == missionObjective.objectiveType.movementThroughZone && objective.objectiveTargets.Contains(clickedShip) || objective.objType == missionObjective.objectiveType.movementAnyCapital && clickedShip.CompareTag("ship") && clickedShip.GetComponent<ShipProfile>().capitalShip)
+                if (objective.objType == missionObjective.objectiveType.movement && objective.objectiveTargets.Contains(clickedShip) || objective.objType == missionObjective.objectiveType.movementAnyCapital && clickedShip.CompareTag("ship") && clickedShip.GetComponent<ShipProfile>().capitalShip)
                 {
                     RaycastHit hit;
                     if (Physics.Raycast(clickedShip.transform.position + Vector3.up, Vector3.up * -1, out hit, 5, deploymentLayer))

@@ -85,7 +85,7 @@ public partial class GameManager : Photon.MonoBehaviour
             {
                 foreach (missionObjective mO in mission.player2objectives)
                 {
-                    if (mO.objType == missionObjective.objectiveType.destroyOrdnances && mO.objectiveTargets.Contains(ship))
+                    if (mO.objType == missionObjective.objectiveType.destruction && mO.objectiveTargets.Contains(ship))
                     {
                         selectTimer = 1f;
 

@@ -443,7 +443,7 @@ public partial class GameManager : Photon.MonoBehaviour
 			uiManager.gameObject.transform.Find("Menu").Find("Mission").GetChild(index).gameObject.GetComponent<TextMeshProUGUI>().text 
 			+= "\n" + obj.targetCount.ToString() + " / " + obj.targetNumber.ToString();
 		}
-		else if(obj.objType == missionObjective.objectiveType.capture)
+		else if(obj.objType == missionObjective.objectiveType.getAndKeep)
 		{
 			uiManager.gameObject.transform.Find("Menu").Find("Mission").GetChild(index).gameObject.GetComponent<TextMeshProUGUI>().text 
 			+= "\n" + obj.targetCount.ToString() + " / " + obj.targetNumber.ToString();

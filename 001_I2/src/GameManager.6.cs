@@ -920,7 +920,7 @@ public partial class GameManager : Photon.MonoBehaviour {
 					UnlockAchievement("ACHIEVEMENT_ID_ONLINE_WIN_FACTION_A");
 				else if(originalP1Faction == ArmyList.faction.tyranids)
 					UnlockAchievement("ACHIEVEMENT_ID_ONLINE_WIN_FACTION_B");
-				else if(originalP1Faction == ArmyList.faction.chaosSpaceMarines)
+				else if(originalP1Faction == ArmyList.faction.chaos)
 					UnlockAchievement("ACHIEVEMENT_ID_ONLINE_WIN_FACTION_C");
 
 			}

@@ -94,7 +94,7 @@ public class battleCardUI : MonoBehaviour {
 
 		// Reading .materials gives each renderer its own material instances. Setting "_secondus"
 		// therefore only changes this preview copy and not the shared asset.
-		if(profile.faction == ArmyList.faction.custodes && profile.owner.secondus){
+		if(profile.faction == ArmyList.faction.spaceMarines && profile.owner.secondus){
 			List<MeshRenderer> meshs = new List<MeshRenderer>();
 			shipPreview.transform.GetComponentsInChildren(true, meshs);
 			foreach(MeshRenderer m in meshs){

@@ -40,9 +40,9 @@ public class planetCharges : MonoBehaviour {
 			if (charges [orbit] == 4) {
 				charges [orbit] = 0;
 				if (orbit == 1) {
-					addReinforcement (2, true, ArmyList.faction.impossible, MapManager.singleton.Vitria ? planetPositionInVitriaOrbit [orbit] : planetPositionInCryptusOrbit [orbit]);
+					addReinforcement (2, true, ArmyList.faction.imperium, MapManager.singleton.Vitria ? planetPositionInVitriaOrbit [orbit] : planetPositionInCryptusOrbit [orbit]);
 				} else {
-					addReinforcement (1, true, orbit == 2 && MapManager.singleton.lastMainMissionDone >=5 ? ArmyList.faction.genestealer : ArmyList.faction.impossible, MapManager.singleton.Vitria ? planetPositionInVitriaOrbit [orbit] : planetPositionInCryptusOrbit [orbit]);
+					addReinforcement (1, true, orbit == 2 && MapManager.singleton.lastMainMissionDone >=5 ? ArmyList.faction.spaceMarines : ArmyList.faction.imperium, MapManager.singleton.Vitria ? planetPositionInVitriaOrbit [orbit] : planetPositionInCryptusOrbit [orbit]);
 				}
 			}
 		} else if (charges [orbit] < 0 && !player) {
