@@ -233,7 +233,7 @@ public partial class GameManager : Photon.MonoBehaviour
 
 		// if you are hiding ships with the state manager, they can be shot at on solo and nova cannon scenario
 		// this checks whether they can be shot, etc
-		if ((currentPlayer.human && mode.gameModeVar == gameMode.gameModes.solo) ||
+		if ((currentPlayer.human && mode.gameModeVar == gameMode.EGameMode.campaign) ||
 		    (SceneManager.GetActiveScene().name == "CH_SM_4"))
 		{
 			foreach (GameObject ship in shipsToNoOne)

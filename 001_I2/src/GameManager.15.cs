@@ -548,7 +548,7 @@ public partial class GameManager : Photon.MonoBehaviour
 
         // In campaign the colour follows whether the active player is human; elsewhere only the
         // secondus player is recoloured yellow and the other keeps its default.
-        if (mode.gameModeVar == gameMode.EGameMode.campagne)
+        if (mode.gameModeVar == gameMode.EGameMode.campaign)
         {
             Color col = (currentPlayer.human) ? blueColor : yellowColor;
             if (torp)

@@ -37,10 +37,10 @@ public partial class GameManager : Photon.MonoBehaviour
 
         GameObject tempPlayer = PhotonNetwork.Instantiate("GCPlayer", Vector3.zero, Quaternion.identity, 0);
 
-        // This is true only for a networked client that is not the master. Some tutorial scenes
+        // This is true only for a networked client that is not the master. Some campaign scenes
         // force it to true regardless of who is master.
         bool secsec = !PhotonNetwork.offlineMode && !PhotonNetwork.isMasterClient;
-        if (this.mode.gameModeVar == gameMode.EGameMode.tutorial)
+        if (this.mode.gameModeVar == gameMode.EGameMode.campaign)
         {
             if (SceneManager.GetActiveScene().name.StartsWith("MS")
                 || SceneManager.GetActiveScene().name.StartsWith("MB")
@@ -78,7 +78,7 @@ public partial class GameManager : Photon.MonoBehaviour
         }
 
         string playerName = PhotonNetwork.offlineMode ? ScriptLocalization.UI.Player + " " + ScriptLocalization.UI.One : PhotonNetwork.player.name;
-        if (mode.gameModeVar == gameMode.EGameMode.tutorial || mode.gameModeVar == gameMode.EGameMode.challenge)
+        if (mode.gameModeVar == gameMode.EGameMode.campaign || mode.gameModeVar == gameMode.EGameMode.challenge)
         {
             playerName = ScriptLocalization.UI.Player;
         }
@@ -116,7 +116,7 @@ public partial class GameManager : Photon.MonoBehaviour
                 // Tutorial and exam use the prefab's base leadership; every other mode rolls it
                 // with calculateCdt.
                 int leadership;
-                if (mode.gameModeVar == gameMode.EGameMode.tutorial || mode.gameModeVar == gameMode.EGameMode.examen)
+                if (mode.gameModeVar == gameMode.EGameMode.campaign || mode.gameModeVar == gameMode.EGameMode.examen)
                 {
                     leadership = tempShip.GetComponent<ShipProfile>().baseLeadership;
                 }
@@ -205,10 +205,10 @@ public partial class GameManager : Photon.MonoBehaviour
             tempPlayer = PhotonNetwork.Instantiate("GCPlayer", Vector3.zero, Quaternion.identity, 0);
             tempPlayer.GetComponent<GCPlayer>().color = yellowColor;
 
-            // The second player gets the opposite secsec of the first, except in tutorial scenes
+            // The second player gets the opposite secsec of the first, except in campaign scenes
             // whose name starts with "MS".
             secsec = true;
-            if (this.mode.gameModeVar == gameMode.EGameMode.tutorial)
+            if (this.mode.gameModeVar == gameMode.EGameMode.campaign)
             {
                 if (SceneManager.GetActiveScene().name.StartsWith("MS"))
                 {
@@ -234,7 +234,7 @@ public partial class GameManager : Photon.MonoBehaviour
             gameObject.GetPhotonView().RPC("addPlayer", PhotonTargets.All, tempPlayer.GetPhotonView().viewID, PhotonNetwork.offlineMode ? 1 : PhotonNetwork.player.ID, PhotonNetwork.offlineMode ? ScriptLocalization.UI.Player + " " + ScriptLocalization.UI.Two : PhotonNetwork.player.name, secsec, armyP2 != null ? armyP2.numberOfShips : 0, reroll);
 
             // In these modes the offline second player is computer-controlled.
-            if (mode.gameModeVar == gameMode.EGameMode.tutorial || mode.gameModeVar == gameMode.EGameMode.examen || mode.gameModeVar == gameMode.EGameMode.skirmish || mode.gameModeVar == gameMode.EGameMode.challenge)
+            if (mode.gameModeVar == gameMode.EGameMode.campaign || mode.gameModeVar == gameMode.EGameMode.examen || mode.gameModeVar == gameMode.EGameMode.skirmish || mode.gameModeVar == gameMode.EGameMode.challenge)
             {
                 tempPlayer.GetComponent<GCPlayer>().human = false;
             }
@@ -254,7 +254,7 @@ public partial class GameManager : Photon.MonoBehaviour
                     string name = armyP2.shipNames[h];
 
                     int leadership;
-                    if (mode.gameModeVar == gameMode.EGameMode.tutorial || mode.gameModeVar == gameMode.EGameMode.examen)
+                    if (mode.gameModeVar == gameMode.EGameMode.campaign || mode.gameModeVar == gameMode.EGameMode.examen)
                     {
                         leadership = tempShip.GetComponent<ShipProfile>().baseLeadership;
                     }
@@ -513,7 +513,7 @@ public partial class GameManager : Photon.MonoBehaviour
 
         // Only the master, or an offline game, rolls the sun, and the result is sent to the others
         // through syncSolar.
-        if (mode.gameModeVar != gameMode.EGameMode.tutorial && mode.gameModeVar != gameMode.EGameMode.examen
+        if (mode.gameModeVar != gameMode.EGameMode.campaign && mode.gameModeVar != gameMode.EGameMode.examen
             && (PhotonNetwork.offlineMode || PhotonNetwork.player.isMasterClient))
         {
             // A d6 sets the sun's side: 1 gives left, 6 gives right, 2 or 3 gives front, and 4 or
@@ -595,7 +595,7 @@ public partial class GameManager : Photon.MonoBehaviour
 
             initSunLight();
         }
-        else if (mode.gameModeVar == gameMode.EGameMode.tutorial || mode.gameModeVar == gameMode.EGameMode.examen)
+        else if (mode.gameModeVar == gameMode.EGameMode.campaign || mode.gameModeVar == gameMode.EGameMode.examen)
         {
             initSunLight();
         }
@@ -711,7 +711,7 @@ public partial class GameManager : Photon.MonoBehaviour
         // hotseat and skirmish generate it locally.
         if (mode.gameModeVar == gameMode.EGameMode.hotseatbattle
             || mode.gameModeVar == gameMode.EGameMode.skirmish
-            || (mode.gameModeVar == gameMode.EGameMode.tutorial && SceneManager.GetActiveScene().name == "battle")
+            || (mode.gameModeVar == gameMode.EGameMode.campaign && SceneManager.GetActiveScene().name == "battle")
             || (mode.gameModeVar == gameMode.EGameMode.networkbattle && PhotonNetwork.isMasterClient))
         {//generation of random asteroids 
             generateTerrain();
@@ -793,14 +793,14 @@ public partial class GameManager : Photon.MonoBehaviour
         foreach (Rect wall in respect4Anomalies)
         {
             // Type 0 is ice asteroids, type 1 is rock asteroids and type 2 is cloud. Network and
-            // hotseat battles pick a random type for each cell. The battle tutorial picks the type
+            // hotseat battles pick a random type for each cell. The campaign "battle" scene picks the type
             // from the sun region, and any other case keeps ice.
             int groundType = 0;
             if (mode.gameModeVar == gameMode.EGameMode.hotseatbattle || mode.gameModeVar == gameMode.EGameMode.networkbattle)
             {
                 groundType = UnityEngine.Random.Range(0, 3);
             }
-            else if (mode.gameModeVar == gameMode.EGameMode.tutorial)
+            else if (mode.gameModeVar == gameMode.EGameMode.campaign)
             {
                 if (SceneManager.GetActiveScene().name == "battle")
                 {

@@ -410,7 +410,7 @@ public partial class GameManager : Photon.MonoBehaviour {
 						GetComponent<PhotonView>().RPC("RPCShareNumberOfShipsDestroyed", PhotonTargets.Others, nbPlayer, 1);
 
 						player.score += targetProfile.pointValue;
-						if(mode.gameModeVar == gameMode.EGameMode.scenario && !originalP2.human) {
+						if(mode.gameModeVar == gameMode.EGameMode.campaign && !originalP2.human) {
 							IncrementAchievement(
 								"ACHIEVEMENT_ID_PLACEHOLDER",
 								0.0
@@ -462,7 +462,7 @@ public partial class GameManager : Photon.MonoBehaviour {
 					statsData.playersData[nbPlayer].numberOfShipDestroyed++;
 					GetComponent<PhotonView>().RPC("RPCShareNumberOfShipsDestroyed", PhotonTargets.Others, nbPlayer, 1);
 					player.score += targetProfile.pointValue * ((targetProfile.faction == ArmyList.faction.necron) ? 2 : 1);        //Necrons gives X2 points
-					if(mode.gameModeVar == gameMode.EGameMode.scenario && !originalP2.human) {
+					if(mode.gameModeVar == gameMode.EGameMode.campaign && !originalP2.human) {
 						IncrementAchievement(
 							"ACHIEVEMENT_ID_PLACEHOLDER",
 							0.0
@@ -510,7 +510,7 @@ public partial class GameManager : Photon.MonoBehaviour {
 					continue;       //no points for the owner of the destroyed ship
 				}
 				player.score += target.GetComponent<ShipProfile>().pointValue;
-				if(mode.gameModeVar == gameMode.EGameMode.scenario && !originalP2.human) {
+				if(mode.gameModeVar == gameMode.EGameMode.campaign && !originalP2.human) {
 					IncrementAchievement(
 						"ACHIEVEMENT_ID_PLACEHOLDER",
 						0.0

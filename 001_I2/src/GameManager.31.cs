@@ -378,9 +378,9 @@ public partial class GameManager : Photon.MonoBehaviour
         }
 
         data.decorums.Clear();
-        // Scenery is saved in every mode except versus and challenge. In those two modes it is
+        // Scenery is saved in every mode except campaign and challenge. In those two modes it is
         // still saved when the active scene is "battle".
-        if (((mode.gameModeVar != gameMode.EGameMode.versus) && (mode.gameModeVar != gameMode.EGameMode.challenge)) || (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "battle"))
+        if (((mode.gameModeVar != gameMode.EGameMode.campaign) && (mode.gameModeVar != gameMode.EGameMode.challenge)) || (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "battle"))
         {
             GameObject[] celestials = GameObject.FindGameObjectsWithTag("celestial");
             foreach (GameObject o in celestials)

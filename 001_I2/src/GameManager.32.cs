@@ -504,9 +504,9 @@ public partial class GameManager : Photon.MonoBehaviour
 				cel.GetComponent<celestian>().owner=originalP1;
 			}
 		}
-		// Decorums are restored in any mode except tutorial, and in tutorial only when the active
+		// Decorums are restored in any mode except campaign, and in campaign only when the active
 		// scene is "battle".
-		if(mode.gameModeVar!=gameMode.EGameMode.tutorial|| SceneManager.GetActiveScene().name=="battle"){
+		if(mode.gameModeVar!=gameMode.EGameMode.campaign|| SceneManager.GetActiveScene().name=="battle"){
 			foreach (ContainedBattleData.DecorumData dd in containerData.decorums)
 			{
 				try{

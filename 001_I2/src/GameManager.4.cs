@@ -316,7 +316,7 @@ public partial class GameManager : Photon.MonoBehaviour
         // save.
         if (save && !battleEnded)
         {
-            if (mode.gameModeVar == gameMode.EGameMode.normal || mode.gameModeVar == gameMode.EGameMode.skirmish || mode.gameModeVar == gameMode.EGameMode.hotseatbattle || mode.gameModeVar == gameMode.EGameMode.challenge)
+            if (mode.gameModeVar == gameMode.EGameMode.campaign || mode.gameModeVar == gameMode.EGameMode.skirmish || mode.gameModeVar == gameMode.EGameMode.hotseatbattle || mode.gameModeVar == gameMode.EGameMode.challenge)
                 saveBattleData();
 
         }
@@ -705,7 +705,7 @@ public partial class GameManager : Photon.MonoBehaviour
         string displayName;
         if (PhotonNetwork.offlineMode)
         {
-            if (mode.gameModeVar == gameMode.EGameMode.normal || mode.gameModeVar == gameMode.EGameMode.examen)
+            if (mode.gameModeVar == gameMode.EGameMode.campaign || mode.gameModeVar == gameMode.EGameMode.examen)
             {
                 if (currentPlayer.human)
                 {

@@ -204,7 +204,7 @@ public partial class GameManager : Photon.MonoBehaviour
 								// outside player 1's units in single, examen or skirmish mode, or
 								// if, online, the local player has finished deploying or does not
 								// own it.
-								if(!touchTarget.GetComponent<ShipProfile>().needsDeployment || (((mode.gameModeVar == gameMode.EGameMode.single || mode.gameModeVar == gameMode.EGameMode.examen || mode.gameModeVar == gameMode.EGameMode.skirmish) && !originalP1.units.Contains(touchTarget.gameObject)) || !PhotonNetwork.offlineMode && (getPlayerByPhoton().deploymentDone || !getPlayerByPhoton().units.Contains(touchTarget.gameObject)))){ //Can't deploy this one
+								if(!touchTarget.GetComponent<ShipProfile>().needsDeployment || (((mode.gameModeVar == gameMode.EGameMode.campaign || mode.gameModeVar == gameMode.EGameMode.examen || mode.gameModeVar == gameMode.EGameMode.skirmish) && !originalP1.units.Contains(touchTarget.gameObject)) || !PhotonNetwork.offlineMode && (getPlayerByPhoton().deploymentDone || !getPlayerByPhoton().units.Contains(touchTarget.gameObject)))){ //Can't deploy this one
 									deployingShip = null;
 									shipDetailled = null;
 								}else if(!deployUI.activeSelf){
@@ -236,7 +236,7 @@ public partial class GameManager : Photon.MonoBehaviour
 
 					// This repeats the press-time check, without skirmish mode. It keeps the hold
 					// menu from opening for ships the player may not deploy.
-					if(!shipDetailled.GetComponent<ShipProfile>().needsDeployment || (((mode.gameModeVar == gameMode.EGameMode.single || mode.gameModeVar == gameMode.EGameMode.examen) && !originalP1.units.Contains(shipDetailled)) || !PhotonNetwork.offlineMode && (getPlayerByPhoton().deploymentDone ||  !getPlayerByPhoton().units.Contains(shipDetailled)))){ //Can't deploy this one
+					if(!shipDetailled.GetComponent<ShipProfile>().needsDeployment || (((mode.gameModeVar == gameMode.EGameMode.campaign || mode.gameModeVar == gameMode.EGameMode.examen) && !originalP1.units.Contains(shipDetailled)) || !PhotonNetwork.offlineMode && (getPlayerByPhoton().deploymentDone ||  !getPlayerByPhoton().units.Contains(shipDetailled)))){ //Can't deploy this one
 						shipDetailled = null;
 						return;
 					}

@@ -500,7 +500,7 @@ public partial class GameManager : Photon.MonoBehaviour
 					|| SceneManager.GetActiveScene().name.StartsWith("MS")
 					|| SceneManager.GetActiveScene().name.StartsWith("NC"))
 					? gameMode.EGameMode.skirmish
-					: gameMode.EGameMode.defaut;
+					: gameMode.EGameMode.campaign;
 			if (SceneManager.GetActiveScene().name.StartsWith("CH_"))
 			{
 				mode.gameModeVar = gameMode.EGameMode.challenge;
