@@ -131,13 +131,13 @@ public partial class GameManager : Photon.MonoBehaviour
 				moveMax();
 				return;
 			}
-			// A ship with no speed, or one that is boarding, is marked as having acted. Unarmed
-			// ships stay available so they can still be chosen later. Only a human player is
+			// A ship with no speed, or one that is boarding, is marked as having acted. Defenses
+			// stay available so they can still be chosen later. Only a human player is
 			// advanced automatically to the next ship.
 			if (component2.Speed <= 0f || ship.GetComponent<CurrentState>().boarding)
 			{
 				ship.GetComponent<CurrentState>().actionTaken = true;
-				if (ship.GetComponent<ShipProfile>().ShipCategory != OrdnanceProfile.ordnanceCategory.UNARMED)
+				if (ship.GetComponent<ShipProfile>().ShipCategory != ShipProfile.shipCategory.defense)
 				{
 					ship.GetComponent<CurrentState>().setAvailable(false);
 				}

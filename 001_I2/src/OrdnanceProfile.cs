@@ -32,7 +32,7 @@ public class OrdnanceProfile : MonoBehaviour
     public void OnTriggerEnter(Collider target)
     {
         // Collision only count if it's the wave owner's turn and only corresponds to the wave that has the turn
-        if (GameManager.singleton.turnPhase != GameManager.PHASE.SHOOTING || GameManager.singleton.currentPlayer != owner || GameManager.singleton.currentUnit != gameObject.GetComponent<OrdnanceProfile>().wave || (!PhotonNetwork.offlineMode && owner.externalID != PhotonNetwork.player.ID))
+        if (GameManager.singleton.turnPhase != 2 || GameManager.singleton.currentPlayer != owner || GameManager.singleton.currentUnit != gameObject.GetComponent<OrdnanceProfile>().wave || (!PhotonNetwork.offlineMode && owner.externalID != PhotonNetwork.player.ID))
         {
             return;
         }

@@ -736,7 +736,7 @@ public class ShipProfile : MonoBehaviour
     {
         // Reacts only for the moving ship, in movement phase, on the owning client or offline, so
         // each collision resolves once.
-        if (GameManager.singleton.turnPhase == GameManager.phases.movement && GameManager.singleton.currentPlayer == this.owner && GameManager.singleton.currentUnit == base.gameObject && (PhotonNetwork.offlineMode || this.owner.externalID == PhotonNetwork.player.ID))
+        if (GameManager.singleton.turnPhase == 0 && GameManager.singleton.currentPlayer == this.owner && GameManager.singleton.currentUnit == base.gameObject && (PhotonNetwork.offlineMode || this.owner.externalID == PhotonNetwork.player.ID))
         {
             // Leaving the table ends handling at once, so an overlapping marker or ordnance in the
             // same event is ignored.
@@ -785,7 +785,7 @@ public class ShipProfile : MonoBehaviour
     /// </summary>
     public void OnTriggerStay(Collider collider)
     {
-        if (GameManager.singleton.turnPhase == GameManager.phases.movement && GameManager.singleton.currentPlayer == this.owner && GameManager.singleton.currentUnit == base.gameObject && (PhotonNetwork.offlineMode || this.owner.externalID == PhotonNetwork.player.ID))
+        if (GameManager.singleton.turnPhase == 0 && GameManager.singleton.currentPlayer == this.owner && GameManager.singleton.currentUnit == base.gameObject && (PhotonNetwork.offlineMode || this.owner.externalID == PhotonNetwork.player.ID))
         {
             if (collider.gameObject.CompareTag("blast") || (collider.gameObject.CompareTag("celestial") && collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.cloud))
             {

@@ -239,8 +239,8 @@ public class UIManager : MonoBehaviour
         // current one and 2 for a finished one. Only the current phase shows its Text.
         switch (GameManager.singleton.turnPhase)
         {
-            // At END_TURN every phase is reset to the "to come" sprite, ready for the next turn.
-            case TurnPhases.END_TURN:
+            // During deployment (666) every phase shows the "to come" sprite.
+            case 666:
                 transform.Find("Turn").Find("Phases").Find("Move").Find("Image").gameObject.GetComponent<Image>().sprite = phaseSprites[0];
                 transform.Find("Turn").Find("Phases").Find("Move").Find("Text").gameObject.SetActive(false);
                 transform.Find("Turn").Find("Phases").Find("Shoot").Find("Image").gameObject.GetComponent<Image>().sprite = phaseSprites[0];
@@ -250,7 +250,7 @@ public class UIManager : MonoBehaviour
                 transform.Find("Turn").Find("Phases").Find("Resol").Find("Image").gameObject.GetComponent<Image>().sprite = phaseSprites[0];
                 transform.Find("Turn").Find("Phases").Find("Resol").Find("Text").gameObject.SetActive(false);
                 break;
-            case TurnPhases.MOVE:
+            case 0:
                 transform.Find("Turn").Find("Phases").Find("Move").Find("Image").gameObject.GetComponent<Image>().sprite = phaseSprites[1];
                 transform.Find("Turn").Find("Phases").Find("Move").Find("Text").gameObject.SetActive(true);
                 transform.Find("Turn").Find("Phases").Find("Shoot").Find("Image").gameObject.GetComponent<Image>().sprite = phaseSprites[0];
@@ -260,7 +260,7 @@ public class UIManager : MonoBehaviour
                 transform.Find("Turn").Find("Phases").Find("Resol").Find("Image").gameObject.GetComponent<Image>().sprite = phaseSprites[0];
                 transform.Find("Turn").Find("Phases").Find("Resol").Find("Text").gameObject.SetActive(false);
                 break;
-            case TurnPhases.SHOOT:                
+            case 1:                
                 transform.Find("Turn").Find("Phases").Find("Move").Find("Image").gameObject.GetComponent<Image>().sprite = phaseSprites[2];
                 transform.Find("Turn").Find("Phases").Find("Move").Find("Text").gameObject.SetActive(false);
                 transform.Find("Turn").Find("Phases").Find("Shoot").Find("Image").gameObject.GetComponent<Image>().sprite = phaseSprites[1];
@@ -270,7 +270,7 @@ public class UIManager : MonoBehaviour
                 transform.Find("Turn").Find("Phases").Find("Resol").Find("Image").gameObject.GetComponent<Image>().sprite = phaseSprites[0];
                 transform.Find("Turn").Find("Phases").Find("Resol").Find("Text").gameObject.SetActive(false);
                 break;
-            case TurnPhases.ORDNANCE:
+            case 2:
                 transform.Find("Turn").Find("Phases").Find("Move").Find("Image").gameObject.GetComponent<Image>().sprite = phaseSprites[2];
                 transform.Find("Turn").Find("Phases").Find("Move").Find("Text").gameObject.SetActive(false);
                 transform.Find("Turn").Find("Phases").Find("Shoot").Find("Image").gameObject.GetComponent<Image>().sprite = phaseSprites[2];
