@@ -286,10 +286,10 @@ public class DialogueDisplay : MonoBehaviour
 
         transform.Find("Panel").gameObject.SetActive(true);
 
-        // Narrator and G3C3 get no portrait and show the skull instead. Either way the panel keeps
+        // noOne (the narrator) and G3C3 get no portrait and show the skull instead. Either way the panel keeps
         // a width of 0.52 of the screen: 0.3–0.82 leaves room for the portrait, and 0.24–0.76 is
         // centred.
-        portraitLeft.SetActive(dialoguePass.character != Dialogue.ICharacters.Narrator && !(dialoguePass.character == Dialogue.ICharacters.G3C3));
+        portraitLeft.SetActive(dialoguePass.character != Dialogue.ICharacters.noOne && !(dialoguePass.character == Dialogue.ICharacters.G3C3));
         if (portraitLeft.activeSelf)
         {
             transform.Find("portraitLeft").Find("Image").gameObject.GetComponent<Image>().sprite = getDialogueSprite(dialoguePass.character);

@@ -129,7 +129,7 @@ public class ObjectDetail : MonoBehaviour
         gameObject.transform.Find("Briefing").Find("Scroll View").Find("Viewport").Find("brief").gameObject.GetComponent<TextMeshProUGUI>().text = s.ToString();
 
         //On affiche le portrait du personnage donnant la mission
-        if(mission.giver == ICharacters.NONE)
+        if(mission.giver == Dialogue.ICharacters.noOne)
         {
             gameObject.transform.Find("portraitLeft").gameObject.SetActive(false);
         }
