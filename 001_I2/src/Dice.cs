@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 internal static class Dice  {
-	public static bool characTest(int faces, int numberOfDices,int neededResult,bool display,Vector3? basePos=null)
+	public static bool characTest(int faces, int numberOfDices,int neededResult,bool display=false,Vector3? basePos=null)
 	{
 		return characTest(faces, numberOfDices, neededResult, display, false, numberOfDices, basePos);
 	}
@@ -59,7 +59,7 @@ internal static class Dice  {
 			return false;
 		}
 	}
-	public static int cumulatedDices(int faces, int numberOfDices,bool display, Vector3? basePos = null)
+	public static int cumulatedDices(int faces, int numberOfDices = 1,bool display = false, Vector3? basePos = null)
 	{
 		return cumulatedDices(faces,numberOfDices,0,display,0,basePos);
 	}
@@ -122,7 +122,7 @@ internal static class Dice  {
 		}
 		return sum;
 	}
-    public static int multipleSingleTest(int faces, int numberOfDices, int neededResult, bool display, Vector3? basePos = null)
+    public static int multipleSingleTest(int faces, int numberOfDices, int neededResult, bool display = false, Vector3? basePos = null)
     {
         return multipleSingleTest(faces, numberOfDices, neededResult, false, display, 0, basePos);
     }

@@ -12,7 +12,7 @@ public partial class GameManager : Photon.MonoBehaviour{
 
 	//on appelle cette fonction quand un Héros ou quelque chose explose.
 	//même fonctionnement que pour les missiles
-	void calculateExplosion(GameObject explodingShip, int range, int power, int weaponTypeDamage ){
+	void calculateExplosion(GameObject explodingShip, int range, int power, int weaponTypeDamage = 0){
 		Debug.Log ("Explosion of type " + weaponTypeDamage + " and radius " + range);
 		// a. Find all spherecast objects
 		Collider[] hitColliders = Physics.OverlapSphere( explodingShip.transform.position, range );
