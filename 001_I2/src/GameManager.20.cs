@@ -779,6 +779,6 @@ public partial class GameManager : Photon.MonoBehaviour {
 	[PunRPC]
 	private void syncDice1(int d1){dice1 = d1;}
 	[PunRPC]
-	private void syncDice2(int d2){dice1 = d2;}
+	private void syncDice2(int d2){dice2 = d2;}
 
 }

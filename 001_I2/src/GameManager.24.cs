@@ -30,7 +30,7 @@ public partial class GameManager : Photon.MonoBehaviour{
 			int hits = 0;
 
 			if (weaponTypeDamage == 2) {
-				GameManager.shipSide incomingSide = GameManager.sideShot (h.gameObject, explodingShip);
+				GameManager.shipSide incomingSide = sideShot (h.gameObject, explodingShip);
 				// For type 2 explosions, ordnance always needs a 6 while a ship uses its front
 				// armour when the blast comes from the front and its normal armour otherwise.
 				int perforation = h.gameObject.CompareTag ("ordnance") ? 6 : ((incomingSide == GameManager.shipSide.front) ? h.gameObject.GetComponent<ShipProfile>().FrontArmor : h.gameObject.GetComponent<ShipProfile>().Armor);
