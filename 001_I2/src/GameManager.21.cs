@@ -9,42 +9,6 @@ using System.Collections.Generic;
 
 public partial class GameManager : Photon.MonoBehaviour
 {
-	[HideInInspector]
-	public DialogueDisplay dialogueUI;
-	[HideInInspector]
-	public GCPlayer currentPlayer;
-	[HideInInspector]
-	public GameObject currentUnit;
-	public GameObject selectedWeapon;
-	[HideInInspector]
-	public GameObject targettedShip;
-	[HideInInspector]
-	public gameMode mode;
-	[HideInInspector]
-	public UIManager uiManager;
-	[HideInInspector]
-	public boardingUI uiBoarding;
-	[HideInInspector]
-	public ShipUI shipUI;
-	private bool canAct;
-	[HideInInspector]
-	public GameObject braceShip;
-	[HideInInspector]
-	public Camera mainCam;
-	public bool boardingInProgress;
-	int dice1;
-	int dice2;
-	[HideInInspector]
-	public Color blueColor;
-	[HideInInspector]
-	public Color orangeColor;
-	[HideInInspector]
-	public int[] stats;
-	[HideInInspector]
-	public List<GameObject> boardings;
-	private List<GameObject> shipsToNoOne;
-	[HideInInspector]
-	public bool TentacleAttackFinished;
 
 	IEnumerator processBoarding(GameObject boardingToResolve)
 	{
@@ -233,10 +197,10 @@ public partial class GameManager : Photon.MonoBehaviour
 			if (board.ship2.GetComponent<ShipProfile>().Crippled) {
 				bonusShip1 += 2;
 			}
-			if (board.ship1.GetComponent<ShipProfile>().currentOrder != ShipProfile.order.none) {
+			if (board.ship1.GetComponent<ShipProfile>().currentOrder != GameManager.orders.none) {
 				bonusShip2++;
 			}
-			if (board.ship2.GetComponent<ShipProfile>().currentOrder != ShipProfile.order.none) {
+			if (board.ship2.GetComponent<ShipProfile>().currentOrder != GameManager.orders.none) {
 				bonusShip1++;
 			}
 			if (board.ship1.GetComponent<ShipProfile>().faction == ArmyList.faction.spaceMarines || board.ship1.GetComponent<ShipProfile>().faction == ArmyList.faction.fleshTearer) {
@@ -631,10 +595,10 @@ public partial class GameManager : Photon.MonoBehaviour
 		if (ship2.GetComponent<ShipProfile> ().Crippled) {
 			bonusShip1 += 2;
 		}
-		if (ship1.GetComponent<ShipProfile> ().currentOrder != ShipProfile.order.none) {
+		if (ship1.GetComponent<ShipProfile> ().currentOrder != GameManager.orders.none) {
 			bonusShip2++;
 		}
-		if (ship2.GetComponent<ShipProfile> ().currentOrder != ShipProfile.order.none) {
+		if (ship2.GetComponent<ShipProfile> ().currentOrder != GameManager.orders.none) {
 			bonusShip1++;
 		}
 		if (ship1.GetComponent<ShipProfile>().faction == ArmyList.faction.spaceMarines || ship1.GetComponent<ShipProfile>().faction == ArmyList.faction.fleshTearer) {

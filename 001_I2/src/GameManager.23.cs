@@ -8,42 +8,6 @@ using UnityEngine.SceneManagement;
 
 public partial class GameManager : Photon.MonoBehaviour {
 
-	[HideInInspector]
-	public float selectTimer = 0;
-
-	[HideInInspector]
-	public int examID = 0;
-	[HideInInspector]
-	public EventsManager eventsManager = null;
-
-	[HideInInspector]
-	public int turnPhase = 0;
-
-	[HideInInspector]
-	public GCPlayer currentPlayer;
-
-	[HideInInspector]
-	public GCPlayer originalP1;
-	[HideInInspector]
-	public GCPlayer originalP2;
-
-	[HideInInspector]
-	public GameObject currentUnit;
-
-	public GameObject selectedWeapon;
-
-	[HideInInspector]
-	public gameMode mode;
-
-	[HideInInspector]
-	public Camera mainCam;
-
-	[HideInInspector]
-	public StatsBattleData statsData;
-
-	[HideInInspector]
-	public List <GCPlayer> players;
-
 	private void calculateDamage(GameObject target, int damages, bool bombardment, bool pyroAcid, bool bioPlasma, bool shieldable, Vector3 incomingDamageDirection, int shieldBypass = 0) {
 		
 
@@ -229,14 +193,14 @@ public partial class GameManager : Photon.MonoBehaviour {
 			}
 		}
 		// Faction and category offsets move the roll into a separate block of critical ids.
-		// Example: a tyranid 2d6 of 7 becomes id 18. A light escorter's 7 becomes 29.
+		// Example: a tyranid 2d6 of 7 becomes id 18. A defense's 7 becomes 29.
 		if(target.GetComponent<ShipProfile>().faction == ArmyList.faction.tyranids) {
 			critRoll += 11;
 		}
 		else if(target.GetComponent<ShipProfile>().faction == ArmyList.faction.necron) {
 			critRoll += 35;
 		}
-		else if(target.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.lightEscorter) {
+		else if(target.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.defense) {
 			critRoll += 22;
 		}
 		GetComponent<PhotonView>().RPC("inflictCritical", PhotonTargets.All, target.GetPhotonView().viewID, critRoll);
@@ -344,7 +308,7 @@ public partial class GameManager : Photon.MonoBehaviour {
 				else if(target.GetComponent<ShipProfile>().faction == ArmyList.faction.necron) {
 					critRoll += 35;
 				}
-				else if(target.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.lightEscorter) {
+				else if(target.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.defense) {
 					critRoll += 22;
 				}
 				GetComponent<PhotonView>().RPC("inflictCritical", PhotonTargets.All, target.GetPhotonView().viewID, critRoll);
@@ -446,17 +410,17 @@ public partial class GameManager : Photon.MonoBehaviour {
 						GetComponent<PhotonView>().RPC("RPCShareNumberOfShipsDestroyed", PhotonTargets.Others, nbPlayer, 1);
 
 						player.score += targetProfile.pointValue;
-						if(mode.gameModeVar == gameMode.EGameMode.scenario && !originalP2.human) {
+						if(mode.gameModeVar == gameMode.EGameMode.campaign && !originalP2.human) {
 							IncrementAchievement(
 								"ACHIEVEMENT_ID_PLACEHOLDER",
 								0.0
 								);
 
 						}
-						// Escorters, light escorters and hulks don't count toward the attacking
+						// Escorters, defenses and hulks don't count toward the attacking
 						// ship's kill tally.
 						if(targetProfile.ShipCategory != ShipProfile.shipCategory.escorter && targetProfile.ShipCategory != ShipProfile.shipCategory.blazingHulk
-							&& targetProfile.ShipCategory != ShipProfile.shipCategory.lightEscorter && targetProfile.ShipCategory != ShipProfile.shipCategory.driftingHulk
+							&& targetProfile.ShipCategory != ShipProfile.shipCategory.defense && targetProfile.ShipCategory != ShipProfile.shipCategory.driftingHulk
 							&& currentUnit && currentUnit.GetComponent<ShipProfile>()) {
 							currentUnit.GetComponent<ShipProfile>().numberOfShipsKilled += 1;
 						}
@@ -498,14 +462,14 @@ public partial class GameManager : Photon.MonoBehaviour {
 					statsData.playersData[nbPlayer].numberOfShipDestroyed++;
 					GetComponent<PhotonView>().RPC("RPCShareNumberOfShipsDestroyed", PhotonTargets.Others, nbPlayer, 1);
 					player.score += targetProfile.pointValue * ((targetProfile.faction == ArmyList.faction.necron) ? 2 : 1);        //Necrons gives X2 points
-					if(mode.gameModeVar == gameMode.EGameMode.scenario && !originalP2.human) {
+					if(mode.gameModeVar == gameMode.EGameMode.campaign && !originalP2.human) {
 						IncrementAchievement(
 							"ACHIEVEMENT_ID_PLACEHOLDER",
 							0.0
 							);
 					}
 					if(targetProfile.ShipCategory != ShipProfile.shipCategory.escorter && targetProfile.ShipCategory != ShipProfile.shipCategory.blazingHulk
-						&& targetProfile.ShipCategory != ShipProfile.shipCategory.lightEscorter && targetProfile.ShipCategory != ShipProfile.shipCategory.driftingHulk
+						&& targetProfile.ShipCategory != ShipProfile.shipCategory.defense && targetProfile.ShipCategory != ShipProfile.shipCategory.driftingHulk
 						&& currentUnit && currentUnit.GetComponent<ShipProfile>()) {
 						currentUnit.GetComponent<ShipProfile>().numberOfShipsKilled += 1;
 					}
@@ -546,7 +510,7 @@ public partial class GameManager : Photon.MonoBehaviour {
 					continue;       //no points for the owner of the destroyed ship
 				}
 				player.score += target.GetComponent<ShipProfile>().pointValue;
-				if(mode.gameModeVar == gameMode.EGameMode.scenario && !originalP2.human) {
+				if(mode.gameModeVar == gameMode.EGameMode.campaign && !originalP2.human) {
 					IncrementAchievement(
 						"ACHIEVEMENT_ID_PLACEHOLDER",
 						0.0

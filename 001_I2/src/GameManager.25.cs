@@ -34,7 +34,7 @@ public partial class GameManager : Photon.MonoBehaviour
                     }
                     else
                     {
-                        if (c.gameObject.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.ship)
+                        if (c.gameObject.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.defense)
                         {
                             photonView.RPC("inflictCritical", PhotonTargets.All, c.gameObject.GetPhotonView().viewID, 29);
                         }
@@ -84,7 +84,7 @@ public partial class GameManager : Photon.MonoBehaviour
             {
                 foreach (missionObjective mO in mission.player2objectives)
                 {
-                    if (mO.objType == missionObjective.objectiveType.destroyOrdnances && mO.objectiveTargets.Contains(ship))
+                    if (mO.objType == missionObjective.objectiveType.destruction && mO.objectiveTargets.Contains(ship))
                     {
                         selectTimer = 1f;
 
@@ -391,13 +391,13 @@ public partial class GameManager : Photon.MonoBehaviour
 
     /// <summary>
     /// A hulk drifts straight ahead as its only movement. Escort hulks move a rolled distance, but
-    /// ship-category hulks always move zero.
+    /// defense hulks always move zero.
     /// </summary>
     void moveHulk(GameObject hulk)
     {
         hulk.GetComponent<CurrentState>().hasTurned = true;
         hulk.GetComponent<ShipProfile>().allAheadDistance = Dice.cumulatedDices(6, 4);
-        if (hulk.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.ship)
+        if (hulk.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.defense)
         {
             hulk.GetComponent<ShipProfile>().allAheadDistance = 0;
         }

@@ -316,7 +316,7 @@ public partial class GameManager : Photon.MonoBehaviour
         // save.
         if (save && !battleEnded)
         {
-            if (mode.gameModeVar == gameMode.EGameMode.normal || mode.gameModeVar == gameMode.EGameMode.skirmish || mode.gameModeVar == gameMode.EGameMode.hotseatbattle || mode.gameModeVar == gameMode.EGameMode.challenge)
+            if (mode.gameModeVar == gameMode.EGameMode.campaign || mode.gameModeVar == gameMode.EGameMode.skirmish || mode.gameModeVar == gameMode.EGameMode.hotseatbattle || mode.gameModeVar == gameMode.EGameMode.challenge)
                 saveBattleData();
 
         }
@@ -367,9 +367,9 @@ public partial class GameManager : Photon.MonoBehaviour
                         //skip square units too
                         go.GetComponent<CurrentState>().actionTaken = true;
 
-                        // Squadrons stay selectable. Ships with a lost orbit drift toward their
+                        // Defenses stay selectable. Ships with a lost orbit drift toward their
                         // orbit body by 1d6 on the owning client, which syncs the move.
-                        if(go.GetComponent<ShipProfile>().ShipCategory != ArmyList.shipCategory.squadron)
+                        if(go.GetComponent<ShipProfile>().ShipCategory != ShipProfile.shipCategory.defense)
                             go.GetComponent<CurrentState>().setAvailable(false);
                         else if (PhotonNetwork.offlineMode || currentPlayer.externalID == PhotonNetwork.player.ID)
                         {
@@ -705,7 +705,7 @@ public partial class GameManager : Photon.MonoBehaviour
         string displayName;
         if (PhotonNetwork.offlineMode)
         {
-            if (mode.gameModeVar == gameMode.EGameMode.normal || mode.gameModeVar == gameMode.EGameMode.examen)
+            if (mode.gameModeVar == gameMode.EGameMode.campaign || mode.gameModeVar == gameMode.EGameMode.examen)
             {
                 if (currentPlayer.human)
                 {

@@ -131,13 +131,13 @@ public partial class GameManager : Photon.MonoBehaviour
 				moveMax();
 				return;
 			}
-			// A ship with no speed, or one that is boarding, is marked as having acted. Unarmed
-			// ships stay available so they can still be chosen later. Only a human player is
+			// A ship with no speed, or one that is boarding, is marked as having acted. Defenses
+			// stay available so they can still be chosen later. Only a human player is
 			// advanced automatically to the next ship.
 			if (component2.Speed <= 0f || ship.GetComponent<CurrentState>().boarding)
 			{
 				ship.GetComponent<CurrentState>().actionTaken = true;
-				if (ship.GetComponent<ShipProfile>().ShipCategory != OrdnanceProfile.ordnanceCategory.UNARMED)
+				if (ship.GetComponent<ShipProfile>().ShipCategory != ShipProfile.shipCategory.defense)
 				{
 					ship.GetComponent<CurrentState>().setAvailable(false);
 				}
@@ -185,7 +185,7 @@ public partial class GameManager : Photon.MonoBehaviour
 				// Orders are offered only when no sepulchre critical is present, the player may
 				// still give orders, the ship has none yet, it is in its squadron, and that
 				// squadron has not been ordered.
-				if (!ship.GetComponent<ShipProfile>().criticalDamages.Contains(criticalDamage.sepulchreOrder) && currentPlayer.canGiveOrder && component2.currentOrder == orders.noOrder && !component2.outOfSquadron && (component2.squadron == null || !component2.squadron.GetComponent<Squadron>().orderGiven))
+				if (!ship.GetComponent<ShipProfile>().criticalDamages.Contains(criticalDamage.sepulchreOrder) && currentPlayer.canGiveOrder && component2.currentOrder == orders.none && !component2.outOfSquadron && (component2.squadron == null || !component2.squadron.GetComponent<Squadron>().orderGiven))
 				{
 					givingOrder = true;
 					shipUI.displayOrders();

@@ -84,7 +84,7 @@ public partial class GameManager : Photon.MonoBehaviour
 	[HideInInspector] public int examID;
 	// UI DE DEPLOIEMENT
 	private GameObject deployUI;
-	public shipSide solarDirection = shipSide.starboard;
+	public shipSide solarDirection = shipSide.right;
 	public spaceRegion solarRegion = spaceRegion.primaryBiosphere;
 	// LE COMPAS EST AFFICHE OU PAS
 	private GameObject sunDirectionCompass;
@@ -497,7 +497,7 @@ public partial class GameManager : Photon.MonoBehaviour
 					|| SceneManager.GetActiveScene().name.StartsWith("MS")
 					|| SceneManager.GetActiveScene().name.StartsWith("NC"))
 					? gameMode.EGameMode.skirmish
-					: gameMode.EGameMode.defaut;
+					: gameMode.EGameMode.campaign;
 			if (SceneManager.GetActiveScene().name.StartsWith("CH_"))
 			{
 				mode.gameModeVar = gameMode.EGameMode.challenge;

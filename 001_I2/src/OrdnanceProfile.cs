@@ -32,7 +32,7 @@ public class OrdnanceProfile : MonoBehaviour
     public void OnTriggerEnter(Collider target)
     {
         // Collision only count if it's the wave owner's turn and only corresponds to the wave that has the turn
-        if (GameManager.singleton.turnPhase != GameManager.PHASE.SHOOTING || GameManager.singleton.currentPlayer != owner || GameManager.singleton.currentUnit != gameObject.GetComponent<OrdnanceProfile>().wave || (!PhotonNetwork.offlineMode && owner.externalID != PhotonNetwork.player.ID))
+        if (GameManager.singleton.turnPhase != 2 || GameManager.singleton.currentPlayer != owner || GameManager.singleton.currentUnit != gameObject.GetComponent<OrdnanceProfile>().wave || (!PhotonNetwork.offlineMode && owner.externalID != PhotonNetwork.player.ID))
         {
             return;
         }
@@ -65,11 +65,11 @@ public class OrdnanceProfile : MonoBehaviour
         }
         if (target.gameObject.CompareTag("celestial"))
         {
-            if (target.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.blackhole ||
+            if (target.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.asteroid ||
                 target.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField)
             {
 
-                // Each black hole or minefield counts only once per wave per turn, because the
+                // Each asteroid field or minefield counts only once per wave per turn, because the
                 // list is cleared in resetOrdnances.
                 if (!wave.GetComponent<OrdnanceWave>().objectAlreadyEncountered.Contains(target.gameObject))
                 {

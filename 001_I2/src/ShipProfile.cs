@@ -736,7 +736,7 @@ public class ShipProfile : MonoBehaviour
     {
         // Reacts only for the moving ship, in movement phase, on the owning client or offline, so
         // each collision resolves once.
-        if (GameManager.singleton.turnPhase == GameManager.phases.movement && GameManager.singleton.currentPlayer == this.owner && GameManager.singleton.currentUnit == base.gameObject && (PhotonNetwork.offlineMode || this.owner.externalID == PhotonNetwork.player.ID))
+        if (GameManager.singleton.turnPhase == 0 && GameManager.singleton.currentPlayer == this.owner && GameManager.singleton.currentUnit == base.gameObject && (PhotonNetwork.offlineMode || this.owner.externalID == PhotonNetwork.player.ID))
         {
             // Leaving the table ends handling at once, so an overlapping marker or ordnance in the
             // same event is ignored.
@@ -765,7 +765,7 @@ public class ShipProfile : MonoBehaviour
                     }
                 }
             }
-            else if (base.gameObject.GetComponent<CurrentState>().movedThisTurn > 0f && collider.gameObject.CompareTag("celestial") && (collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.asteroids || collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField) && base.gameObject.GetComponent<CurrentState>().movedThisTurn > 0f && !this.encounteredAsteroids.Contains(collider.gameObject))
+            else if (base.gameObject.GetComponent<CurrentState>().movedThisTurn > 0f && collider.gameObject.CompareTag("celestial") && (collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.asteroid || collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField) && base.gameObject.GetComponent<CurrentState>().movedThisTurn > 0f && !this.encounteredAsteroids.Contains(collider.gameObject))
             {
                 this.encounteredAsteroids.Add(collider.gameObject);
                 GameManager.singleton.collisionWithAsteroid(base.gameObject, collider.gameObject);
@@ -785,7 +785,7 @@ public class ShipProfile : MonoBehaviour
     /// </summary>
     public void OnTriggerStay(Collider collider)
     {
-        if (GameManager.singleton.turnPhase == GameManager.phases.movement && GameManager.singleton.currentPlayer == this.owner && GameManager.singleton.currentUnit == base.gameObject && (PhotonNetwork.offlineMode || this.owner.externalID == PhotonNetwork.player.ID))
+        if (GameManager.singleton.turnPhase == 0 && GameManager.singleton.currentPlayer == this.owner && GameManager.singleton.currentUnit == base.gameObject && (PhotonNetwork.offlineMode || this.owner.externalID == PhotonNetwork.player.ID))
         {
             if (collider.gameObject.CompareTag("blast") || (collider.gameObject.CompareTag("celestial") && collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.cloud))
             {
@@ -803,7 +803,7 @@ public class ShipProfile : MonoBehaviour
                     }
                 }
             }
-            else if (base.gameObject.GetComponent<CurrentState>().movedThisTurn > 0f && collider.gameObject.CompareTag("celestial") && (collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.asteroids || collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField) && base.gameObject.GetComponent<CurrentState>().movedThisTurn > 0f && !this.encounteredAsteroids.Contains(collider.gameObject))
+            else if (base.gameObject.GetComponent<CurrentState>().movedThisTurn > 0f && collider.gameObject.CompareTag("celestial") && (collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.asteroid || collider.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField) && base.gameObject.GetComponent<CurrentState>().movedThisTurn > 0f && !this.encounteredAsteroids.Contains(collider.gameObject))
             {
                 this.encounteredAsteroids.Add(collider.gameObject);
                 GameManager.singleton.collisionWithAsteroid(base.gameObject, collider.gameObject);
@@ -836,7 +836,7 @@ public class ShipProfile : MonoBehaviour
         list.AddRange(Physics.OverlapSphere(base.gameObject.transform.position, 0.1f));
         foreach (Collider current in list)
         {
-            if (current.gameObject.CompareTag("celestial") && (current.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.asteroids || current.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField))
+            if (current.gameObject.CompareTag("celestial") && (current.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.asteroid || current.gameObject.GetComponent<celestian>().celestianType == celestian.EcelestianType.mineField))
             {
                 return current.gameObject;
             }
