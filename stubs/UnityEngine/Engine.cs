@@ -96,6 +96,10 @@ namespace UnityEngine
             Time.Reset();
             SceneManagement.SceneManager.Reset();
             Resources.Reset();
+            Input.ResetInputAxes();
+            PhotonNetwork.Reset();
+            I2.Loc.LocalizationManager.Reset();
+            Analytics.Analytics.Reset();
         }
 
         /// <summary>Runs one frame of the game.</summary>

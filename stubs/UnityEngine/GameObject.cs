@@ -90,6 +90,11 @@ namespace UnityEngine
             Collect(trans, includeInactive, list);
             return list.ToArray();
         }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
+        {
+            result.Clear();
+            Collect(trans, includeInactive, result);
+        }
         static void Collect<T>(Transform t, bool includeInactive, List<T> list)
         {
             GameObject g = t.gameObject;

@@ -186,7 +186,7 @@ namespace UnityEngine
             {
                 object n = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                    f.SetValue(n, CloneValue(f.GetValue(v), map, depth + 1));
+                    if (!f.IsNotSerialized) f.SetValue(n, CloneValue(f.GetValue(v), map, depth + 1));
                 return n;
             }
             return v;
