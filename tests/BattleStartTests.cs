@@ -51,4 +51,47 @@ public class BattleStartTests : GameTest
         Assert.False(BattleScene.ZoneP1);
         Assert.Contains(gm.currentUnit, p1.units);
     }
+
+    [Theory]
+    [InlineData(false, 0)]
+    [InlineData(true, 1)]
+    [InlineData(true, 2)]
+    public void DeploymentPutsEachFleetInItsZoneFacingTheTable(bool cruiser, int battleships)
+    {
+        var p1 = Enumerable.Repeat(BattleScene.Card("IM_Retribution"), battleships).ToList();
+        if (cruiser) p1.Add(BattleScene.Card("IM_Lunar"));
+        p1.Add(BattleScene.Card("IM_Sword", 3));
+        BattleScene.Load(gameMode.EGameMode.skirmish, p1, new[] { BattleScene.Card("CH_Murder"), BattleScene.Card("CH_Idolator", 2) });
+
+        foreach (var (player, zone) in new[] { (BattleScene.P1, BattleScene.ZoneP1), (BattleScene.P2, BattleScene.ZoneP2) })
+        {
+            Assert.Equal(player.playerNumberOfShips, player.units.Count);
+            Assert.False(player.deploymentDone);
+            foreach (GameObject ship in player.units)
+            {
+                Assert.True(InZone(ship, ZoneRect(zone)), ship.name + " at " + ship.transform.position);
+                Assert.True(Vector3.Angle(ship.transform.forward, -ship.transform.position) < 1f, ship.name + " faces " + ship.transform.forward);
+            }
+        }
+    }
+
+    [Fact]
+    public void GameCreatorLoadsTheArmyDepShipsWhereItSays()
+    {
+        var creator = new GameObject("GameCreator");
+        creator.SetActive(false);
+        creator.AddComponent<GameCreator>().armyDepP1.Add("IM_patrol");
+        creator.SetActive(true);
+
+        GameObject[] ships = GameObject.FindGameObjectsWithTag("ship");
+        Assert.Equal(new[] { "Lord Daros", "Sword 1", "Sword 2" }, ships.Select(s => s.GetComponent<ShipProfile>().shipName));
+        Assert.Equal(new Vector3(-20, 0, -40), ships[0].transform.position);
+        Assert.Equal(30f, ships[0].transform.eulerAngles.y, 3);
+        Assert.Equal(new Vector3(16, 0, -45), ships[2].transform.position);
+        Assert.All(ships, s => Assert.True(s.GetComponent<ShipProfile>().preExistForPlayer1 && !s.GetComponent<ShipProfile>().needsDeployment));
+        Assert.Null(ships[0].GetComponent<ShipProfile>().squadron);
+        GameObject squadron = ships[1].GetComponent<ShipProfile>().squadron;
+        Assert.Same(squadron, ships[2].GetComponent<ShipProfile>().squadron);
+        Assert.Equal(new[] { ships[1], ships[2] }, squadron.GetComponent<Squadron>().ships);
+    }
 }
