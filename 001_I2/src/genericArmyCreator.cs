@@ -1246,12 +1246,11 @@ public class genericArmyCreator : MonoBehaviour
     /// </summary>
     IEnumerator IEaddCardToArmy()
     {
-        canAct = false;
         // A local copy, because shipCard can change when the list is rebuilt.
         GameObject card = shipCard;
-        // On this early exit canAct stays false.
         if (card.GetComponent<ShipCard>().pointValue > maxArmy - currentArmy)
             yield break;
+        canAct = false;
 
         selectedCards.Add(card);
 
@@ -1631,7 +1630,7 @@ public class genericArmyCreator : MonoBehaviour
                         if (escortCards.Count <= 0)
                         { searchForLittleTin = false; }
 
-                        while (searchForLittleTin)
+                        while (searchForLittleTin && escortCards.Count > 0)
                         {
                             int littleTinIndex = skirmishCreator.P2Fleet == 2 ? getShipOfType(escortCards, speciality) : UnityEngine.Random.Range(0, escortCards.Count);
                             if (escortCards[littleTinIndex].GetComponent<ShipCard>().pointValue <= pointsAvailable)
@@ -1836,7 +1835,7 @@ public class genericArmyCreator : MonoBehaviour
         { searchForLittle = false; }
 
         // Each escort is taken if it fits and dropped either way, so the loop always ends.
-        while (searchForLittle)
+        while (searchForLittle && escortCards.Count > 0)
         {
             if (escortCards[0].GetComponent<ShipCard>().pointValue <= pointsAvailable)
             {
@@ -1913,7 +1912,7 @@ public class genericArmyCreator : MonoBehaviour
             // loads.
             player1 = false;
             selectedCards.Clear();
-            currentArmy = GameObject.Find("GameSettings").GetComponent<SkirmishCreation>().P2Fleet;
+            currentArmy = GameObject.Find("GameSettings").GetComponent<SkirmishCreation>().ArmyPoints;
             createAIArmy();
             setArmy(armyP2, AI_selectedCards);
             armyP1.Turns = GameObject.Find("GameSettings").GetComponent<SkirmishCreation>().Turns;
