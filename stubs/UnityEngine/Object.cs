@@ -161,7 +161,8 @@ namespace UnityEngine
         {
             if (src is Behaviour sb) ((Behaviour)dst).enabledRaw = sb.enabledRaw;
             foreach (FieldInfo f in SerializedFields(src.GetType()))
-                f.SetValue(dst, CloneValue(f.GetValue(src), map, 0));
+                if (!transformOnly || f.DeclaringType == typeof(RectTransform))
+                    f.SetValue(dst, CloneValue(f.GetValue(src), map, 0));
         }
 
         static object CloneValue(object v, Dictionary<object, object> map, int depth)
