@@ -88,7 +88,11 @@ namespace UnityEngine
         /// <summary>Empties the world: every object, coroutine and pending call, the clock and the scene name.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in objects) go.destroyed = true;
+            foreach (GameObject go in objects)
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             objects.Clear();
             coroutines.Clear();
             toDestroy.Clear();
