@@ -69,11 +69,12 @@ public class MapManager : MonoBehaviour
     public List<string> favoriteBonusCardsID = new List<string>();
 
     /// <summary>
-    /// Campaign 1 (Cryptus and Vitria), 2 (Flesh Tearers) or 3 (Necrons); it names the save file.
+    /// 0 Cryptus, 1 Vitria (both campaign 1, saved in one file), 2 Flesh Tearers or 3 Necrons, as
+    /// planetCharges reads it; it names the save file.
     /// </summary>
     public int CurrentMap
     {
-        get { return nextLevelName.campaign; }
+        get { return nextLevelName.campaign == 1 && !Vitria ? 0 : nextLevelName.campaign; }
     }
 
     private MapPlayer tyranid;
