@@ -1,0 +1,205 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>Job 8: the campaign map (Cryptus unless told), through MapManager as the game joins it.</summary>
+public class CampaignMapTests : GameTest
+{
+    public CampaignMapTests()
+    {
+        nextLevelName.campaign = 1;
+        nextLevelName.levelName = "menu";
+    }
+
+    static ArmyList P1 { get { return GameObject.Find("ArmyListP1").GetComponent<ArmyList>(); } }
+    static ArmyList P2 { get { return GameObject.Find("ArmyListP2").GetComponent<ArmyList>(); } }
+    static ContainedMapData Saved { get { return mapData.MapData.savedMapData; } }
+
+    static Vector2 At(GameObject fleet) { return fleet.GetComponent<MapObject>().mapPosition; }
+
+    /// <summary>The player picks the first card shown and launches; the level loads at the end of the frame.</summary>
+    static void PickOneShipAndLaunch(CampaignMap scene)
+    {
+        scene.builder.addCardToArmy();
+        Assert.True(Engine.RunUntil(() => scene.builder.currentArmy > 0, 60));
+        scene.builder.setArmyAndLaunchBattle();
+        Engine.Frame();
+    }
+
+    [Fact]
+    public void AMapTurnMovesTheFleetSavesTheMapAndLaunchesAMissionWithTheChosenFleet()
+    {
+        var scene = CampaignMap.Build();
+        Engine.Frame();
+        GameObject fleet = scene.player.fleets[0];
+
+        scene.Click(3, 3);
+        Assert.Equal(new Vector2(0, 0), At(fleet));
+        scene.Click(0, 1);
+        Assert.Equal(new Vector2(0, 1), At(fleet));
+        Assert.Equal(scene.Cell(0, 1).transform.position, fleet.transform.position);
+
+        scene.detail.displayDetail(GameObject.Find("MS_01"));
+        scene.detail.launchAssault();
+        Assert.True(scene.builder.gameObject.activeSelf);
+        PickOneShipAndLaunch(scene);
+        Assert.Equal("loading", SceneManager.GetActiveScene().name);
+        Assert.Equal("MS_01", nextLevelName.levelName);
+        Assert.Equal(new[] { "Lunar" }, P1.shipPrefabs);
+        Assert.Equal(new[] { "Lunar 1" }, P1.shipNames);
+        Assert.Equal(180, P1.pointValue);
+        Assert.Empty(P2.shipPrefabs);
+
+        Object.Destroy(mapData.MapData.gameObject);
+        Engine.Frame();
+        Assert.True(new GameObject("mapData").AddComponent<mapData>().Load(1));
+        scene = CampaignMap.Build();
+        Engine.Frame();
+        Assert.Equal(new Vector2(0, 1), At(scene.player.fleets.Single()));
+        Assert.Equal(scene.Cell(0, 1).transform.position, scene.player.fleets[0].transform.position);
+        Assert.Equal(1, Saved.turnNumber);
+        Assert.NotNull(GameObject.Find("MS_01"));
+    }
+
+    [Theory]
+    [InlineData(0, 0, 4)]
+    [InlineData(2, 1, 9)]
+    [InlineData(4, 3, 4)]
+    public void ReachableCellsAreTheFleetsCellAndTheCellsAroundIt(int x, int y, int count)
+    {
+        var scene = CampaignMap.Build(x: x, y: y);
+        Engine.Frame();
+
+        Assert.Equal(count, scene.map.availableCases.Count);
+        Assert.All(scene.map.availableCases, c =>
+        {
+            Vector2 v = c.GetComponent<caseInput>().caseVector;
+            Assert.True(Mathf.Abs(v.x - x) <= 1 && Mathf.Abs(v.y - y) <= 1);
+        });
+    }
+
+    [Fact]
+    public void TheTurnEndsOnceEveryFleetHasMoved()
+    {
+        var scene = CampaignMap.Build(playerFleets: 2);
+        Engine.Frame();
+        GameObject first = scene.player.fleets[0], second = scene.player.fleets[1];
+        Assert.Same(first, scene.map.currentUnit);
+        Assert.Null(GameObject.Find("MS_02"));
+
+        scene.Click(1, 0);
+        Assert.Same(second, scene.map.currentUnit);
+        Assert.Equal(0, Saved.turnNumber);
+        scene.Click(0, 1);
+
+        Assert.Equal(1, Saved.turnNumber);
+        Assert.Same(first, scene.map.currentUnit);
+        Assert.NotNull(GameObject.Find("MS_02"));
+        Assert.Contains(Saved.missions, m => m.prefabName == "MS_02");
+    }
+
+    [Fact]
+    public void ABattleLeftToTheMapIsFoughtWhenTheBuilderCloses()
+    {
+        var scene = CampaignMap.Build();
+        Engine.Frame();
+
+        scene.Click(1, 1);
+        Assert.True(scene.map.processingEndOfTurn);
+        Assert.Equal("battle", scene.map.levelToLoad);
+        Assert.Equal(new Vector2(1, 1), P1.caseBattle);
+        Assert.Equal(200, scene.builder.maxArmy);
+        Assert.Equal(200, scene.builder.AI_maxArmy);
+        Assert.False(scene.mainUI.activeSelf);
+
+        scene.builder.closeArmyBuilder();
+        Engine.Frame();
+        Assert.False(scene.map.processingEndOfTurn);
+        Assert.Equal(1, Saved.turnNumber);
+        Assert.True(scene.mainUI.activeSelf);
+    }
+
+    [Fact]
+    public void ABattleIsFoughtWithTheChosenFleetAndItsLossesReachTheMap()
+    {
+        var scene = CampaignMap.Build();
+        Engine.Frame();
+        scene.Click(1, 1);
+        PickOneShipAndLaunch(scene);
+
+        Assert.Equal("battle", nextLevelName.levelName);
+        Assert.Equal(new[] { "Lunar" }, P1.shipPrefabs);
+        int tyranidPoints = P2.shipPrefabs.Sum(s => CampaignMap.TyranidPoints[s]);
+        Assert.InRange(tyranidPoints, 1, 200);
+
+        // GameManager.endBattle: the player lost no fleet, the tyranids one.
+        P1.backFromCampaignMission = true;
+        P1.currentCampaignMissionID = "battle";
+        P1.mapFleetsToDestroy[0] = 0;
+        P1.mapFleetsToDestroy[1] = 1;
+        scene = CampaignMap.Build();
+        Engine.Frame();
+
+        Assert.Empty(scene.tyranid.fleets);
+        Assert.Equal(new Vector2(1, 1), At(scene.player.fleets.Single()));
+        Assert.False(scene.map.processingEndOfTurn);
+        Assert.Equal(1, Saved.turnNumber);
+        Assert.False(P1.backFromCampaignMission);
+    }
+
+    [Theory]
+    [InlineData(true, false)]
+    [InlineData(false, true)]
+    [InlineData(false, false)]
+    public void AFinishedMissionHandsBackItsObjectivesWhenTheMapOpens(bool first, bool second)
+    {
+        var scene = CampaignMap.Build();
+        Engine.Frame();
+        scene.detail.displayDetail(GameObject.Find("MP_01"));
+        scene.detail.launchAssault();
+        Engine.Frame();
+        Assert.Equal("MP_01", nextLevelName.levelName);
+
+        // GameManager.endBattle in the mission's level.
+        P1.backFromCampaignMission = true;
+        P1.currentCampaignMissionID = "MP_01";
+        P1.currentMissionFirstObjectiveDone = first;
+        P1.currentMissionSecondObjectiveDone = second;
+        scene = CampaignMap.Build();
+        Engine.Frame();
+
+        bool done = first || second;
+        Assert.Equal(done, scene.map.mapMissionDone.Any(m => m.name == "MP_01"));
+        Assert.Equal(!done, GameObject.Find("MP_01") != null);
+        Assert.Equal(done, GameObject.Find("MP_02") != null);
+        Assert.Equal(done ? 1 : 0, scene.map.lastMainMissionDone);
+        Assert.Equal(first, scene.player.shipCards.Any(c => c.GetComponent<ShipCard>().cardID == "Dauntless"));
+        Assert.Equal(second, scene.player.boostCards.Any(c => c.GetComponent<BoostCard>().cardID == "crew_1"));
+        Assert.Equal(done, Saved.missions.Single(m => m.prefabName == "MP_01").missionDone);
+        Assert.Equal(first ? 1 : 0, Saved.shipCardsImp.Count(c => c.prefabName == "DauntlessCard"));
+        Assert.Equal(second ? 1 : 0, Saved.boostCards.Count(c => c.prefabName == "crew_1"));
+    }
+
+    [Theory]
+    [InlineData(false, 3, 4, 3, 1)]
+    [InlineData(true, 1, 2, 1, 2)]
+    public void PlanetChargesAreTheMapsOwnBringReinforcementsAndAreSaved(bool vitria, int orbit, int x, int y, int fleets)
+    {
+        var scene = CampaignMap.Build(vitria);
+        planetCharges charges = scene.Charges();
+        Engine.Frame();
+
+        for (int i = 0; i < 5; i++) charges.addOneDot(orbit, true);
+        Engine.RunUntil(() => scene.player.fleets.Count == 1 + fleets, 60);
+        Assert.Equal(1, charges.charges[orbit]);
+        Assert.Equal(1 + fleets, scene.player.fleets.Count);
+        Assert.All(scene.player.fleets.Skip(1), f => Assert.Equal(new Vector2(x, y), At(f)));
+        Assert.Same(scene.player.fleets[0], scene.map.currentUnit);
+
+        scene.Click(0, 1);
+        Assert.Equal(1, Saved.turnNumber);
+        Assert.Equal(1, (vitria ? Saved.planetChargesVitra : Saved.planetChargesCryptus)[orbit]);
+        Assert.Equal(fleets, Saved.playerFleets.Count(f => f.mapPosition[0] == x && f.mapPosition[1] == y));
+    }
+}
