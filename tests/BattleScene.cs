@@ -119,16 +119,47 @@ public static class BattleScene
     public static bool ToTurnOne(int maxFrames = 60)
     {
         GameManager gm = GameManager.singleton;
-        gm.validateButton();
-        gm.askDepYes();
         if (gm.mode.gameModeVar == gameMode.EGameMode.hotseatbattle)
         {
+            // each player in turn puts his ships in his zone by touch, then validates
+            DeployInZone(P1, ZoneP1);
             gm.validateButton();
             gm.askDepYes();
+            DeployInZone(P2, ZoneP2);
         }
+        gm.validateButton();
+        gm.askDepYes();
         bool asked = Engine.RunUntil(() => gm.currentPlayer != null || gm.uiManager.transform.Find("FirstPlayerUI").gameObject.activeSelf, maxFrames);
         if (asked && gm.currentPlayer == null) gm.goFirst();
         return gm.currentPlayer != null && gm.turn == 1;
+    }
+
+    /// <summary>The player puts his ships side by side (8 apart) across the middle of his zone, by touch.</summary>
+    public static void DeployInZone(GCPlayer player, GameObject zone)
+    {
+        for (int i = 0; i < player.units.Count; i++)
+            DeployByTouch(player.units[i], new Vector3((i - player.units.Count / 2) * 8, 0, zone.transform.position.z));
+    }
+
+    /// <summary>A player deploying a ship by touch: a hold on the ship's model (which picks it), then a tap where it goes.</summary>
+    public static void DeployByTouch(GameObject ship, Vector3 at)
+    {
+        Press(ship.transform.Find("modele3D").position, 0.8f);
+        Press(at, 0);
+    }
+
+    /// <summary>
+    /// A press on the screen point that shows this place of the table, held this long (0: a quick tap, released the
+    /// next frame).
+    /// </summary>
+    public static void Press(Vector3 world, float seconds)
+    {
+        Input.SetMousePosition(Camera.main.WorldToScreenPoint(world));
+        Input.SetMouseButton(0, true);
+        Engine.Frame();
+        for (float held = 0; held < seconds; held += Time.deltaTime) Engine.Frame();
+        Input.SetMouseButton(0, false);
+        Engine.Frame();
     }
 
     /// <summary>The level's objects: the table, the deployment zones, the UI, and last the GameManager.</summary>
@@ -178,6 +209,8 @@ public static class BattleScene
         Obj("MainUI/deploymentState", typeof(TextMeshProUGUI));
         Obj("MainUI/deploymentAsk");
         Obj("MainUI/selectedShip", typeof(TextMeshProUGUI));
+        Obj("MainUI/deploySelection", typeof(Image));
+        Obj("MainUI/deploySelectionSquadron", typeof(Image));
         Obj("MainUI/squadronMode", typeof(Text));
         Obj("MainUI/FirstPlayerUI/Text", typeof(Text));
         Obj("MainUI/Waiting/Text", typeof(Text));
@@ -204,6 +237,9 @@ public static class BattleScene
         Obj("ShipUI/Image/Sub_shot/LightningPanel/value", typeof(TextMeshProUGUI));
         Obj("ShipUI/Image/Sub_Synaptic/InstinctiveBehaviour/Text", typeof(Text));
         Add<openClose>("ShipUI/Image", c => c.cucurve = Curve());
+        Obj("ShipUI/Sub_Turn/Button");
+        Obj("ShipUI/Sub_Turn").SetActive(false); // the helm wheel, shown when a ship turns
+        Obj("ShipUI/Sub_Turn/Helm", typeof(helmUI));
         Add<subTurnMovement>("ShipUI/Sub_Turn", c => c.cucurve = Curve());
         foreach (string p in new[] { "LowBar/Disengage", "LowBar/HoldFire", "LowBar/FireShip" }) Obj("ShipUI/" + p);
         Add<lowBarMovement>("ShipUI/LowBar", c => c.cucurve = Curve());

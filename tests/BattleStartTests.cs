@@ -94,4 +94,42 @@ public class BattleStartTests : GameTest
         Assert.Same(squadron, ships[2].GetComponent<ShipProfile>().squadron);
         Assert.Equal(new[] { ships[1], ships[2] }, squadron.GetComponent<Squadron>().ships);
     }
+
+    [Fact]
+    public void HotSeatDeploymentWaitsUntilEachPlayerHasPlacedHisShipsInHisZone()
+    {
+        GameManager gm = BattleScene.Load(gameMode.EGameMode.hotseatbattle,
+            new[] { BattleScene.Card("IM_Lunar"), BattleScene.Card("IM_Sword", 2) }, new[] { BattleScene.Card("CH_Murder") });
+        GCPlayer p1 = BattleScene.P1, p2 = BattleScene.P2;
+        Rect zone1 = ZoneRect(BattleScene.ZoneP1), zone2 = ZoneRect(BattleScene.ZoneP2);
+        Assert.True(p1.human && p2.human);
+        Assert.Contains(p1.units, s => !InZone(s, zone1)); // pushed away from the table's centre, to be placed by the player
+        Assert.All(p2.units, s => Assert.False(s.activeSelf));
+
+        gm.validateButton();
+        gm.askDepYes();
+        Assert.False(p1.deploymentDone);
+        Assert.Equal(I2.Loc.ScriptLocalization.UI.deploymentNotCorrect, GameObject.Find("MessageCanvas/Message").GetComponent<UnityEngine.UI.Text>().text);
+
+        Vector3 before = p1.units[0].transform.position;
+        BattleScene.DeployByTouch(p1.units[0], Vector3.zero);
+        Assert.Equal(before, p1.units[0].transform.position);
+        BattleScene.DeployInZone(p1, BattleScene.ZoneP1);
+        Assert.All(p1.units, s => Assert.True(InZone(s, zone1), s.name + " at " + s.transform.position));
+        gm.validateButton();
+        gm.askDepYes();
+        Assert.True(p1.deploymentDone);
+        Assert.All(p1.units, s => Assert.False(s.activeSelf));
+        Assert.True(p2.units[0].activeSelf);
+
+        BattleScene.DeployInZone(p2, BattleScene.ZoneP2);
+        Assert.True(InZone(p2.units[0], zone2));
+        gm.validateButton();
+        gm.askDepYes();
+        Assert.All(p1.units.Concat(p2.units), s => Assert.True(s.activeSelf));
+        Assert.True(Engine.RunUntil(() => gm.uiManager.transform.Find("FirstPlayerUI").gameObject.activeSelf, 10));
+        gm.goFirst();
+        Assert.Same(p1, gm.currentPlayer);
+        Assert.Equal(1, gm.turn);
+    }
 }
