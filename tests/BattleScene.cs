@@ -214,7 +214,12 @@ public static class BattleScene
         Obj("MainUI/squadronMode", typeof(Text));
         Obj("MainUI/FirstPlayerUI/Text", typeof(Text));
         Obj("MainUI/Waiting/Text", typeof(Text));
-        foreach (string p in new[] { "deploymentAsk", "FirstPlayerUI", "Waiting" }) Obj("MainUI/" + p).SetActive(false); // shown when asked
+        // the brace question, when a ship is shot at
+        foreach (string p in new[] { "BraceUI/Brace", "BraceUI/NoBrace", "BraceUI/loading_back/loading", "BraceUI/loading_back (1)/loading_bis" })
+            Obj("MainUI/" + p, typeof(Image));
+        Obj("MainUI/BraceUI/back_text/Text", typeof(Text));
+        Obj("MainUI/BraceUI", typeof(braceLoader));
+        foreach (string p in new[] { "deploymentAsk", "FirstPlayerUI", "Waiting", "BraceUI" }) Obj("MainUI/" + p).SetActive(false); // shown when asked
         Obj("MainUI", typeof(UIManager)).GetComponent<UIManager>().phaseSprites = new[] { new Sprite(), new Sprite(), new Sprite() };
         // the ship panel: its sections under Image, the weapon buttons, the low bar
         foreach (string p in new[] { "Image", "Sub_Mvt/Slider/Background", "Sub_Mvt/Slider/Background (1)", "Sub_validate/Validate",
@@ -284,8 +289,13 @@ public static class BattleScene
         GameObject gm = new GameObject("GameManager");
         gm.AddComponent<PhotonView>().viewID = 1; // a scene view: the RPCs createArmies and deployment send
         gm.AddComponent<coroutineHolder>();
+        // the icon that floats up from a ship given an order (a prefab, kept out of the scene)
+        GameObject icon = Obj("damageIcon");
+        Obj("damageIcon/Image", typeof(Image));
+        icon.SetActive(false);
         Add<GameManager>("GameManager", m =>
         {
+            m.damagePrefab = icon;
             m.phasesNames = new List<string> { "movement", "shooting", "ordnance", "boarding", "teleport", "repair", "blastMarkers" };
             m.nextSprites = new[] { new Sprite(), new Sprite(), new Sprite() };
         });
