@@ -10,7 +10,9 @@ using UnityEngine.UI;
 /// Plays the engine's part for a battle level: the fleets the fleet builder leaves behind (ArmyListP1/P2 and
 /// GameMode, kept with DontDestroyOnLoad), the loading screen, and the objects GameManager and the classes it
 /// starts look up. Ships come from the data files under 001_I2/Resources (IM_Lunar, IM_Sword, IM_Retribution,
-/// CH_Murder, CH_Idolator).
+/// CH_Murder, CH_Idolator). Use: Load(mode, p1 cards, p2 cards) gives a battle waiting for the deployment's
+/// validation (both fleets made, owned and placed), ToTurnOne() plays the validation and the first player's
+/// choice; Manager, P1, P2, ZoneP1/2 reach the parts; DeployByTouch and Press play a player's touches.
 /// </summary>
 public static class BattleScene
 {
