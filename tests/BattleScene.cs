@@ -276,6 +276,7 @@ public static class BattleScene
         foreach (string n in new[] { "turnLines", "sunDirection", "deploy", "MVT_mandatory", "MVT_optional", "MVT_capsule", "MVT_rotation_line",
             "MVT_helm", "MVT_rotation_line_bis", "MVT_helm_bis", "NovaTemplate", "linesToTarget" })
             Obj(n);
+        Obj("turnLines", typeof(GCLineRenderer)); // the arc a turning ship or wave may turn to
         // weapon ranges: an arc of four range lines (15 to 60) a side, the necron ring, and the straight arc limits
         foreach (var (arc, angle) in new[] { ("prowArc", 0f), ("starboardArc", -90f), ("portsideArc", 90f), ("backArc", 180f) })
         {
