@@ -13,7 +13,8 @@ using UnityEngine.EventSystems;
 public static class BattleTurn
 {
     /// <summary>
-    /// Places: (x, z, heading in degrees) for player one's ships, then player two's, in their fleets' order.
+    /// Places: (x, z, heading in degrees) for player one's ships, then player two's, in their fleets' order (any
+    /// place past the last ship is left unused).
     /// </summary>
     public static GameManager Start(IEnumerable<(string prefab, int count)> p1, IEnumerable<(string prefab, int count)> p2, params (float x, float z, float heading)[] places)
     {
@@ -29,7 +30,7 @@ public static class BattleTurn
             throw new InvalidOperationException("the first player was not asked");
         List<GameObject> ships = new List<GameObject>(BattleScene.P1.units);
         ships.AddRange(BattleScene.P2.units);
-        for (int i = 0; i < places.Length; i++)
+        for (int i = 0; i < places.Length && i < ships.Count; i++)
         {
             ships[i].transform.position = new Vector3(places[i].x, 0, places[i].z);
             ships[i].transform.eulerAngles = new Vector3(0, places[i].heading, 0);
@@ -61,11 +62,15 @@ public static class BattleTurn
         return sprites;
     }
 
-    /// <summary>The throttle held forward (it moves the ship a step a frame) until the ship has moved this far or stops.</summary>
+    /// <summary>
+    /// The throttle pushed forward (a turn made with the helm ends, then the ship moves a step a frame) until the ship
+    /// has moved this far or stops.
+    /// </summary>
     public static void Forward(float distance)
     {
         GameManager gm = GameManager.singleton;
         CurrentState state = gm.currentUnit.GetComponent<CurrentState>();
+        gm.endTurning();
         for (int i = 0; i < 600 && state.movedThisTurn < distance; i++)
         {
             gm.moveShipForward();
