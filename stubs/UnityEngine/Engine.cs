@@ -47,9 +47,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0.9f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -69,12 +66,9 @@ namespace UnityEngine
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(Object obj, float at)> toDestroy = new List<(Object, float)>();
-        static readonly List<Invocation> invokes = new List<Invocation>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         internal static Action physicsStep;
         internal static Action endOfFrame;
-
-        class Invocation { public MonoBehaviour owner; public string method; public float at; public float repeat; }
 
         /// <summary>Every live object of the scene (and of the kept ones), in creation order.</summary>
         public static IEnumerable<GameObject> AllObjects { get { return objects.Where(o => !o.destroyed).ToList(); } }
@@ -96,7 +90,6 @@ namespace UnityEngine
             objects.Clear();
             coroutines.Clear();
             toDestroy.Clear();
-            invokes.Clear();
             Time.Reset();
             SceneManagement.SceneManager.Reset();
             Resources.Reset();
@@ -119,7 +112,6 @@ namespace UnityEngine
             }
             physicsStep?.Invoke();
             foreach (Behaviour b in LiveBehaviours().ToList()) if (b.live && b.started && !b.destroyed) Call(b, "Update");
-            RunInvokes();
             RunCoroutines(false);
             foreach (Behaviour b in LiveBehaviours().ToList()) if (b.live && b.started && !b.destroyed) Call(b, "LateUpdate");
             RunCoroutines(true);
@@ -188,7 +180,6 @@ namespace UnityEngine
                 foreach (Component c in go.components.ToList()) DestroyComponent(c);
                 go.destroyed = true;
                 go.transform.SetParentRaw(null);
-                invokes.RemoveAll(i => i.owner.gameObject == go);
             }
             else if (obj is Component c)
             {
@@ -334,28 +325,6 @@ namespace UnityEngine
             }
             co.done = true;
             coroutines.Remove(co);
-        }
-
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-        {
-            invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + time, repeat = repeat });
-        }
-        internal static void CancelInvokes(MonoBehaviour owner, string method)
-        {
-            invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Any(i => i.owner == owner && i.method == method);
-        }
-        static void RunInvokes()
-        {
-            foreach (Invocation i in invokes.Where(i => i.at <= Time.time + 1e-5f).ToList())
-            {
-                if (i.owner.destroyed) { invokes.Remove(i); continue; }
-                if (i.repeat > 0) i.at += i.repeat; else invokes.Remove(i);
-                if (i.owner.isActiveAndEnabled) Call(i.owner, i.method);
-            }
         }
     }
 }

@@ -33,7 +33,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool activeSelf { get { return activeSelfRaw; } }
         public bool activeInHierarchy
         {
@@ -45,7 +44,6 @@ namespace UnityEngine
                 return true;
             }
         }
-        public SceneManagement.Scene scene { get { return SceneManager_Active(); } }
         static SceneManagement.Scene SceneManager_Active() { return SceneManagement.SceneManager.GetActiveScene(); }
 
         public void SetActive(bool value)
@@ -112,16 +110,11 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (value == null) Engine.SendMessageTo(this, methodName);
             else Engine.SendMessageTo(this, methodName, value);
         }
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
         {
             SendMessage(methodName, value, options);
@@ -147,7 +140,6 @@ namespace UnityEngine
             }
             return Engine.AllObjects.FirstOrDefault(go => go.name == name && go.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {

@@ -11,9 +11,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get { return -1; } }
-        public bool isLoaded { get { return name != null; } }
-        public bool IsValid() { return name != null; }
     }
 
     public static class SceneManager
@@ -46,7 +43,6 @@ namespace UnityEngine.SceneManagement
             foreach (GameObject go in Engine.AllObjects.Where(g => g.transform.parent == null && !g.keptOnLoad))
                 Engine.DestroyNow(go);
             active = new Scene { name = name };
-            Time.levelLoadTime = Time.time;
             if (op != null) op.isDone = true;
             sceneLoaded?.Invoke(active, LoadSceneMode.Single);
         }
