@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Main menu. Holds the button sprites and the panels the menu entries use.
@@ -18,5 +19,22 @@ public class fakeMenu : MonoBehaviour
     void Awake()
     {
         singleton = this;
+    }
+
+    /// <summary>
+    /// Resumes the battle saved for the mode on GameMode and the campaign being played: its level
+    /// opens through the loading screen and GameManager rebuilds it from the save. Does nothing
+    /// when no battle is saved.
+    /// </summary>
+    public void resumeBattle()
+    {
+        if (BattleSave.BattleData == null)
+            new GameObject("BattleData").AddComponent<BattleSave>();
+        if (BattleSave.BattleData.Load(GameObject.Find("GameMode").GetComponent<gameMode>().gameModeVar, nextLevelName.campaign))
+        {
+            nextLevelName.battleLoaded = true;
+            nextLevelName.levelName = BattleSave.BattleData.savedBattleData.sceneName;
+            SceneManager.LoadScene("loading");
+        }
     }
 }
