@@ -758,7 +758,7 @@ public partial class GameManager : Photon.MonoBehaviour {
 			Analytics.CustomEvent("end_reached", new Dictionary<string, object>());
 			UnlockAchievement("ACHIEVEMENT_ID_CAMPAIGN_END");
 			//clear battle data
-			BattleSave.BattleData.Clear(mode.gameModeVar, 0);
+			BattleSave.BattleData.Clear(mode.gameModeVar, 1);
 			nextLevelName.levelName = "Victory";
 			nextLevelName.campaign = 1;
 			SceneManager.LoadScene("loading");
