@@ -10,7 +10,9 @@ using UnityEngine.UI;
 /// Plays the engine's part for a battle level: the fleets the fleet builder leaves behind (ArmyListP1/P2 and
 /// GameMode, kept with DontDestroyOnLoad), the loading screen, and the objects GameManager and the classes it
 /// starts look up. Ships come from the data files under 001_I2/Resources (IM_Lunar, IM_Sword, IM_Retribution,
-/// CH_Murder, CH_Idolator).
+/// CH_Murder, CH_Idolator). Use: Load(mode, p1 cards, p2 cards) gives a battle waiting for the deployment's
+/// validation (both fleets made, owned and placed), ToTurnOne() plays the validation and the first player's
+/// choice; Manager, P1, P2, ZoneP1/2 reach the parts; DeployByTouch and Press play a player's touches.
 /// </summary>
 public static class BattleScene
 {
@@ -214,7 +216,12 @@ public static class BattleScene
         Obj("MainUI/squadronMode", typeof(Text));
         Obj("MainUI/FirstPlayerUI/Text", typeof(Text));
         Obj("MainUI/Waiting/Text", typeof(Text));
-        foreach (string p in new[] { "deploymentAsk", "FirstPlayerUI", "Waiting" }) Obj("MainUI/" + p).SetActive(false); // shown when asked
+        // the brace question, when a ship is shot at
+        foreach (string p in new[] { "BraceUI/Brace", "BraceUI/NoBrace", "BraceUI/loading_back/loading", "BraceUI/loading_back (1)/loading_bis" })
+            Obj("MainUI/" + p, typeof(Image));
+        Obj("MainUI/BraceUI/back_text/Text", typeof(Text));
+        Obj("MainUI/BraceUI", typeof(braceLoader));
+        foreach (string p in new[] { "deploymentAsk", "FirstPlayerUI", "Waiting", "BraceUI" }) Obj("MainUI/" + p).SetActive(false); // shown when asked
         Obj("MainUI", typeof(UIManager)).GetComponent<UIManager>().phaseSprites = new[] { new Sprite(), new Sprite(), new Sprite() };
         // the ship panel: its sections under Image, the weapon buttons, the low bar
         foreach (string p in new[] { "Image", "Sub_Mvt/Slider/Background", "Sub_Mvt/Slider/Background (1)", "Sub_validate/Validate",
@@ -284,8 +291,13 @@ public static class BattleScene
         GameObject gm = new GameObject("GameManager");
         gm.AddComponent<PhotonView>().viewID = 1; // a scene view: the RPCs createArmies and deployment send
         gm.AddComponent<coroutineHolder>();
+        // the icon that floats up from a ship given an order (a prefab, kept out of the scene)
+        GameObject icon = Obj("damageIcon");
+        Obj("damageIcon/Image", typeof(Image));
+        icon.SetActive(false);
         Add<GameManager>("GameManager", m =>
         {
+            m.damagePrefab = icon;
             m.phasesNames = new List<string> { "movement", "shooting", "ordnance", "boarding", "teleport", "repair", "blastMarkers" };
             m.nextSprites = new[] { new Sprite(), new Sprite(), new Sprite() };
         });
