@@ -76,9 +76,7 @@ public static class BattleScene
     {
         if (scene.name == "loading")
         {
-            new GameObject("Text", typeof(Text));
-            new GameObject("Wyrm");
-            new GameObject("Loading", typeof(LoadingScript));
+            LoadingScreen.Open();
         }
         else if (scene.name == nextLevelName.levelName)
         {

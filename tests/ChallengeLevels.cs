@@ -66,9 +66,7 @@ public static class ChallengeLevels
     {
         if (scene.name == "loading")
         {
-            new GameObject("Text", typeof(Text));
-            new GameObject("Wyrm");
-            new GameObject("Loading", typeof(LoadingScript));
+            LoadingScreen.Open();
         }
         else if (scene.name.StartsWith("CH_") || scene.name.StartsWith("examen_"))
         {
