@@ -52,7 +52,7 @@ public class EscortMovementTests : GameTest
         Vector3 target = BattleScene.P1.units[0].transform.position;
         List<ShipProfile> escorts = BattleScene.P2.units.Select(s => s.GetComponent<ShipProfile>()).Where(s => s.ShipCategory == ShipProfile.shipCategory.escorter).ToList();
         Vector3[] from = escorts.Select(s => s.transform.position).ToArray();
-        float[] heading = escorts.Select(s => s.transform.eulerAngles.y).ToArray();
+        Vector3[] heading = escorts.Select(s => s.transform.forward).ToArray();
         float[] speed = new float[escorts.Count]; // an order (all ahead) may add to the speed while the phase lasts
 
         Assert.True(Engine.RunUntil(() =>
@@ -65,7 +65,7 @@ public class EscortMovementTests : GameTest
         {
             Transform ship = escorts[i].transform;
             Assert.True(Vector3.Distance(from[i], ship.position) <= speed[i] + 0.01f, ship.name + " moved " + Vector3.Distance(from[i], ship.position));
-            Assert.True(Mathf.Abs(Mathf.DeltaAngle(heading[i], ship.eulerAngles.y)) <= escorts[i].MaxRotation, ship.name + " turned to " + ship.eulerAngles.y);
+            Assert.True(Vector3.Angle(heading[i], ship.forward) <= escorts[i].MaxRotation + 0.01f, ship.name + " turned " + Vector3.Angle(heading[i], ship.forward));
             Assert.True(Vector3.Distance(ship.position, target) < Vector3.Distance(from[i], target), ship.name + " did not close on its target");
         }
     }
