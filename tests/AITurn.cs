@@ -12,7 +12,6 @@ public static class AITurn
     public static GameManager Start(IEnumerable<(string prefab, int count)> p1, IEnumerable<(string prefab, int count)> p2, params (float x, float z, float heading)[] places)
     {
         GameManager gm = BattleScene.Load(gameMode.EGameMode.skirmish, p1, p2);
-        Camera.main.gameObject.AddComponent<cameraShake>(); // the level's camera shakes when a ship is hit
         gm.validateButton();
         gm.askDepYes();
         if (!Engine.RunUntil(() => gm.uiManager.transform.Find("FirstPlayerUI").gameObject.activeSelf, 60))

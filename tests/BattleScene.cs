@@ -165,7 +165,7 @@ public static class BattleScene
     /// <summary>The level's objects: the table, the deployment zones, the UI, and last the GameManager.</summary>
     public static void Build(gameMission.whoPlayFirst first = gameMission.whoPlayFirst.playerOneDecide, int turns = 6)
     {
-        GameObject cam = Obj("Main Camera", typeof(Camera), typeof(GCLineRenderer), typeof(coroutineHolder));
+        GameObject cam = Obj("Main Camera", typeof(Camera), typeof(GCLineRenderer), typeof(coroutineHolder), typeof(cameraShake));
         cam.tag = "MainCamera";
         cam.transform.eulerAngles = new Vector3(60, 0, 0);
         Obj("previewCam", typeof(Camera));
