@@ -8,9 +8,6 @@ namespace UnityEngine.Analytics
     {
         static readonly List<KeyValuePair<string, Dictionary<string, object>>> events = new List<KeyValuePair<string, Dictionary<string, object>>>();
 
-        /// <summary>The custom events sent so far: name and data.</summary>
-        public static IReadOnlyList<KeyValuePair<string, Dictionary<string, object>>> sentEvents { get { return events; } }
-
         public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             Dictionary<string, object> data = eventData == null ? new Dictionary<string, object>() : new Dictionary<string, object>(eventData);

@@ -54,8 +54,6 @@ public class PhotonStream
     }
 
     public bool isWriting { get { return write; } }
-    public bool isReading { get { return !write; } }
-    public int Count { get { return data.Count; } }
 
     public void SendNext(object obj)
     {
@@ -77,7 +75,6 @@ public class PhotonStream
         return data[readIndex++];
     }
 
-    public object[] ToArray() { return data.ToArray(); }
 }
 
 public class PhotonView : MonoBehaviour

@@ -24,9 +24,6 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        // -1 is the mouse's left button, a touch has its finger id.
-        public int pointerId { get; set; } = -1;
-
         public Vector2 position { get; set; }
 
         public InputButton button { get; set; }
