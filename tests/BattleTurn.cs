@@ -42,7 +42,7 @@ public static class BattleTurn
 
     /// <summary>
     /// What the shooting reads besides the level BattleScene makes: the ship panel's sprites and each weapon button's
-    /// pivot, the damage icons' sprites, and the camera's shake when a ship is hit.
+    /// pivot, the damage icons' sprites.
     /// </summary>
     static void ShipPanel()
     {
@@ -51,7 +51,6 @@ public static class BattleTurn
         panel.diceSprite = Sprites(6);
         panel.criticalTextures = Sprites(28);
         GameManager.singleton.damageSprites = Sprites(4);
-        Camera.main.gameObject.AddComponent<cameraShake>();
         for (int i = 1; i <= 4; i++) BattleScene.Obj("ShipUI/Image/Sub_shot/weapon_" + i + "/pivot");
     }
 
