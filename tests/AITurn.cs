@@ -14,15 +14,7 @@ public static class AITurn
         GameManager gm = BattleScene.Load(gameMode.EGameMode.skirmish, p1, p2);
         gm.validateButton();
         gm.askDepYes();
-        if (!Engine.RunUntil(() => gm.uiManager.transform.Find("FirstPlayerUI").gameObject.activeSelf, 60))
-            throw new InvalidOperationException("the first player was not asked");
-        List<GameObject> ships = new List<GameObject>(BattleScene.P1.units);
-        ships.AddRange(BattleScene.P2.units);
-        for (int i = 0; i < places.Length; i++)
-        {
-            ships[i].transform.position = new Vector3(places[i].x, 0, places[i].z);
-            ships[i].transform.eulerAngles = new Vector3(0, places[i].heading, 0);
-        }
+        BattleScene.PlaceWhenFirstPlayerAsked(places);
         gm.goSecond();
         return gm;
     }

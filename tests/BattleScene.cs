@@ -134,6 +134,25 @@ public static class BattleScene
         return gm.currentPlayer != null && gm.turn == 1;
     }
 
+    /// <summary>
+    /// Runs until the first player is asked who plays first, then puts the ships (player one's, then player two's, in
+    /// their fleets' order) at these places (x, z, heading in degrees) as if deployed there; places past the last ship
+    /// are left unused.
+    /// </summary>
+    public static void PlaceWhenFirstPlayerAsked(params (float x, float z, float heading)[] places)
+    {
+        GameManager gm = GameManager.singleton;
+        if (!Engine.RunUntil(() => gm.uiManager.transform.Find("FirstPlayerUI").gameObject.activeSelf, 60))
+            throw new InvalidOperationException("the first player was not asked");
+        List<GameObject> ships = new List<GameObject>(P1.units);
+        ships.AddRange(P2.units);
+        for (int i = 0; i < places.Length && i < ships.Count; i++)
+        {
+            ships[i].transform.position = new Vector3(places[i].x, 0, places[i].z);
+            ships[i].transform.eulerAngles = new Vector3(0, places[i].heading, 0);
+        }
+    }
+
     /// <summary>The player puts his ships side by side (8 apart) across the middle of his zone, by touch.</summary>
     public static void DeployInZone(GCPlayer player, GameObject zone)
     {

@@ -26,15 +26,7 @@ public static class BattleTurn
         BattleScene.DeployInZone(BattleScene.P2, BattleScene.ZoneP2);
         gm.validateButton();
         gm.askDepYes();
-        if (!Engine.RunUntil(() => gm.uiManager.transform.Find("FirstPlayerUI").gameObject.activeSelf, 60))
-            throw new InvalidOperationException("the first player was not asked");
-        List<GameObject> ships = new List<GameObject>(BattleScene.P1.units);
-        ships.AddRange(BattleScene.P2.units);
-        for (int i = 0; i < places.Length && i < ships.Count; i++)
-        {
-            ships[i].transform.position = new Vector3(places[i].x, 0, places[i].z);
-            ships[i].transform.eulerAngles = new Vector3(0, places[i].heading, 0);
-        }
+        BattleScene.PlaceWhenFirstPlayerAsked(places);
         gm.goFirst();
         Engine.Frame();
         return gm;
