@@ -42,7 +42,6 @@ public static class BattleEndScreen
     /// <summary>Adds the end-of-battle objects to the level BattleScene made (all hidden until shown).</summary>
     public static void Add()
     {
-        Camera.main.gameObject.AddComponent<cameraShake>();
         // the in-battle menu: its mission panel (the two objective texts first), then the questions it opens
         BattleScene.Obj("MainUI/Menu/Mission/objective1", typeof(TextMeshProUGUI));
         BattleScene.Obj("MainUI/Menu/Mission/objective2", typeof(TextMeshProUGUI));

@@ -92,6 +92,26 @@ public class BattleEndTests : GameTest, IDisposable
         Assert.Same(winner == 1 ? BattleScene.P1 : winner == 2 ? BattleScene.P2 : null, gm.checkInstantVictory());
     }
 
+    [Fact]
+    public void AWipedOutFleetLosesThoughTheOtherSideHasReinforcementsQueued()
+    {
+        BattleScene.Fleets(gameMode.EGameMode.campaign, new[] { BattleScene.Card("IM_Sword", 2) }, new[] { BattleScene.Card("CH_Idolator", 2) });
+        SceneManager.LoadScene("destruction");
+        Engine.Frame();
+        BattleScene.Build();
+        // a ship of player one's that the level holds back, to come in later
+        ShipProfile reinforcement = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("IM_Sword")).GetComponent<ShipProfile>();
+        reinforcement.reinforcement = true;
+        reinforcement.preExistForPlayer1 = true;
+        Assert.True(BattleScene.RunUntilDeployment());
+        Assert.True(BattleScene.ToTurnOne());
+        GameManager gm = BattleScene.Manager;
+
+        BattleEndScreen.Destroy(gm, BattleScene.P2.units.ToArray());
+
+        Assert.Same(BattleScene.P1, gm.checkInstantVictory());
+    }
+
     [Theory]
     [InlineData(gameMode.EGameMode.hotseatbattle, gameMission.whoPlayFirst.alwaysPlayerOne, "victory", "Player Two")]
     [InlineData(gameMode.EGameMode.hotseatbattle, gameMission.whoPlayFirst.alwaysPlayerTwo, "victory", "Player One")]

@@ -335,7 +335,7 @@ public partial class GameManager : Photon.MonoBehaviour {
 		{
 			if(mode.gameModeVar == gameMode.EGameMode.campaign || mode.gameModeVar == gameMode.EGameMode.challenge)
 			{
-				if(!hasReinforcementWaiting(originalP2))
+				if(!hasReinforcementWaiting(false))
 				{
 					tableRase = true;
 					
@@ -350,7 +350,7 @@ public partial class GameManager : Photon.MonoBehaviour {
 			// include.
 			if(mode.gameModeVar == gameMode.EGameMode.campaign || mode.gameModeVar == gameMode.EGameMode.examen || mode.gameModeVar == gameMode.EGameMode.challenge)
 			{
-				if(!hasReinforcementWaiting(originalP1))
+				if(!hasReinforcementWaiting(true))
 				{
 					// In campaign, player 1 can still win while wiped out if a disengage,
 					// destruction or movementAnyCapital objective is already met. That win is not
