@@ -75,6 +75,11 @@ public class BattleSaveTests : GameTest, IDisposable
         Assert.IsType<AI_Chaos>(resumed.AI_Behaviour);
         Assert.Equal(orders, resumed.statsData.playersData[0].numberOfOrders);
         Assert.True(orders > 0);
+
+        // left again for the menu, the battle is no longer the one a new battle would load
+        resumed.returnTitle();
+        Assert.True(Engine.RunUntil(InMenu, 60));
+        Assert.False(nextLevelName.battleLoaded);
     }
 
     [Fact]

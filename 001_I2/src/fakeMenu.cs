@@ -19,6 +19,8 @@ public class fakeMenu : MonoBehaviour
     void Awake()
     {
         singleton = this;
+        // A battle left for the menu is no longer the loaded one: a new battle starts fresh unless resumed.
+        nextLevelName.battleLoaded = false;
     }
 
     /// <summary>
