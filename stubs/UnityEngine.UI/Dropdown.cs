@@ -10,10 +10,6 @@ namespace UnityEngine.UI
         [System.Serializable]
         public class OptionData
         {
-            [SerializeField] private string m_Text;
-
-            [SerializeField] private Sprite m_Image;
-
             public OptionData()
             {
             }
@@ -34,17 +30,9 @@ namespace UnityEngine.UI
                 this.image = image;
             }
 
-            public string text
-            {
-                get { return m_Text; }
-                set { m_Text = value; }
-            }
+            public string text { get; set; }
 
-            public Sprite image
-            {
-                get { return m_Image; }
-                set { m_Image = value; }
-            }
+            public Sprite image { get; set; }
         }
 
         [System.Serializable]

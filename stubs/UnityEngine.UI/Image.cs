@@ -11,23 +11,11 @@ namespace UnityEngine.UI
             Filled
         }
 
-        [SerializeField] private Sprite m_Sprite;
-
-        [SerializeField] private Type m_Type = Type.Simple;
-
         [SerializeField] private float m_FillAmount = 1.0f;
 
-        public Sprite sprite
-        {
-            get { return m_Sprite; }
-            set { m_Sprite = value; }
-        }
+        public Sprite sprite { get; set; }
 
-        public Type type
-        {
-            get { return m_Type; }
-            set { m_Type = value; }
-        }
+        public Type type { get; set; } = Type.Simple;
 
         // Kept between 0 and 1.
         public float fillAmount

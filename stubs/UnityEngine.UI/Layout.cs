@@ -6,24 +6,12 @@ namespace UnityEngine.UI
 {
     public abstract class LayoutGroup : UIBehaviour
     {
-        [SerializeField] private RectOffset m_Padding = new RectOffset();
-
-        public RectOffset padding
-        {
-            get { return m_Padding; }
-            set { m_Padding = value; }
-        }
+        public RectOffset padding { get; set; } = new RectOffset();
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
-        [SerializeField] private float m_Spacing = 0;
-
-        public float spacing
-        {
-            get { return m_Spacing; }
-            set { m_Spacing = value; }
-        }
+        public float spacing { get; set; } = 0;
     }
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup

@@ -44,10 +44,6 @@ namespace UnityEngine.UI
 
         [SerializeField] private Graphic m_TargetGraphic;
 
-        [SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
-
-        [SerializeField] private SpriteState m_SpriteState;
-
         public bool interactable
         {
             get { return m_Interactable; }
@@ -79,16 +75,8 @@ namespace UnityEngine.UI
             set { m_TargetGraphic = value; }
         }
 
-        public ColorBlock colors
-        {
-            get { return m_Colors; }
-            set { m_Colors = value; }
-        }
+        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
 
-        public SpriteState spriteState
-        {
-            get { return m_SpriteState; }
-            set { m_SpriteState = value; }
-        }
+        public SpriteState spriteState { get; set; }
     }
 }

@@ -5,42 +5,18 @@ namespace UnityEngine.UI
     {
         [SerializeField] private string m_Text = string.Empty;
 
-        [SerializeField] private int m_FontSize = 14;
-
-        [SerializeField] private bool m_BestFit;
-
-        [SerializeField] private int m_MinSize = 10;
-
-        [SerializeField] private int m_MaxSize = 40;
-
         public virtual string text
         {
             get { return m_Text; }
             set { m_Text = value ?? string.Empty; }
         }
 
-        public int fontSize
-        {
-            get { return m_FontSize; }
-            set { m_FontSize = value; }
-        }
+        public int fontSize { get; set; } = 14;
 
-        public bool resizeTextForBestFit
-        {
-            get { return m_BestFit; }
-            set { m_BestFit = value; }
-        }
+        public bool resizeTextForBestFit { get; set; }
 
-        public int resizeTextMinSize
-        {
-            get { return m_MinSize; }
-            set { m_MinSize = value; }
-        }
+        public int resizeTextMinSize { get; set; } = 10;
 
-        public int resizeTextMaxSize
-        {
-            get { return m_MaxSize; }
-            set { m_MaxSize = value; }
-        }
+        public int resizeTextMaxSize { get; set; } = 40;
     }
 }

@@ -4,13 +4,7 @@ namespace UnityEngine
 {
     public class Canvas : Behaviour
     {
-        [SerializeField] private bool m_OverrideSorting;
-
-        public bool overrideSorting
-        {
-            get { return m_OverrideSorting; }
-            set { m_OverrideSorting = value; }
-        }
+        public bool overrideSorting { get; set; }
     }
 
     public interface ICanvasRaycastFilter

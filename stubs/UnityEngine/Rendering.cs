@@ -48,13 +48,7 @@ namespace UnityEngine
     {
         [SerializeField] private Material[] m_Materials = new Material[0];
 
-        [SerializeField] private bool m_Enabled = true;
-
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set { m_Enabled = value; }
-        }
+        public bool enabled { get; set; } = true;
 
         // The renderer's own materials; changing one changes only this renderer.
         public Material[] materials
@@ -179,13 +173,7 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        [SerializeField] private float m_Intensity = 1f;
-
-        public float intensity
-        {
-            get { return m_Intensity; }
-            set { m_Intensity = value; }
-        }
+        public float intensity { get; set; } = 1f;
     }
 
     // Gizmos are drawn in the editor's scene view only; the stand-in has none, so only the color is kept.
