@@ -12,36 +12,10 @@ namespace UnityEngine
 {
     public class YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-    }
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
     }
 
     public class AsyncOperation : YieldInstruction
@@ -68,7 +42,6 @@ namespace UnityEngine
         static readonly List<(Object obj, float at)> toDestroy = new List<(Object, float)>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         internal static Action physicsStep;
-        internal static Action endOfFrame;
 
         /// <summary>Every live object of the scene (and of the kept ones), in creation order.</summary>
         public static IEnumerable<GameObject> AllObjects { get { return objects.Where(o => !o.destroyed).ToList(); } }
@@ -115,7 +88,6 @@ namespace UnityEngine
             RunCoroutines(false);
             foreach (Behaviour b in LiveBehaviours().ToList()) if (b.live && b.started && !b.destroyed) Call(b, "LateUpdate");
             RunCoroutines(true);
-            endOfFrame?.Invoke();
             float now = Time.time;
             foreach (var d in toDestroy.Where(d => d.at <= now).ToList())
             {
@@ -272,7 +244,6 @@ namespace UnityEngine
                 case WaitForSeconds _: return Time.time >= co.resumeAt - 1e-5f;
                 case Coroutine other: return other.done;
                 case AsyncOperation op: return op.isDone;
-                case CustomYieldInstruction cy: return !cy.keepWaiting;
                 default: return true;
             }
         }
@@ -308,7 +279,7 @@ namespace UnityEngine
                 object y = top.Current;
                 switch (y)
                 {
-                    case IEnumerator nested when !(y is CustomYieldInstruction):
+                    case IEnumerator nested:
                         co.stack.Push(nested);
                         continue;
                     case WaitForSeconds w:

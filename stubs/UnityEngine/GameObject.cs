@@ -5,8 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
@@ -99,27 +97,6 @@ namespace UnityEngine
             if (g.destroyed || !includeInactive && !g.activeSelfRaw) return;
             list.AddRange(g.components.Where(c => !c.destroyed && c is T).Cast<T>());
             foreach (Transform child in t.children.ToList()) Collect(child, includeInactive, list);
-        }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = trans; t != null; t = t.parent)
-            {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            if (value == null) Engine.SendMessageTo(this, methodName);
-            else Engine.SendMessageTo(this, methodName, value);
-        }
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-        {
-            SendMessage(methodName, value, options);
-            foreach (Transform child in trans.children.ToList())
-                if (child.gameObject.activeSelfRaw) child.gameObject.BroadcastMessage(methodName, value, options);
         }
 
         /// <summary>Finds an active object by name, or by a path of names ("Canvas/Panel/Button").</summary>
