@@ -197,7 +197,7 @@ public class Challenge : MonoBehaviour
     /// Only a serializer failure (InvalidOperationException) maps to null. I/O errors still
     /// propagate.
     /// </summary>
-    private static T ReadData<T>(string path) where T : class
+    internal static T ReadData<T>(string path) where T : class
     {
         XmlReaderSettings settings = new XmlReaderSettings();
         settings.DtdProcessing = DtdProcessing.Prohibit;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Xml;
 using System.Xml.Serialization;
 
 /// <summary>
@@ -61,25 +60,8 @@ public class saveArmyDescription : MonoBehaviour
         string fileName = "/bfglarmies.dat";
         if (File.Exists(Application.persistentDataPath + fileName))
         {
-            XmlReaderSettings settings = new XmlReaderSettings();
-            settings.DtdProcessing = DtdProcessing.Prohibit;
-            settings.XmlResolver = null;
-
-            FileStream file = File.Open(Application.persistentDataPath + fileName, FileMode.Open);
-            ArmiesSaved data = null;
-            try
-            {
-                XmlSerializer serializer = new XmlSerializer(typeof(ArmiesSaved));
-                data = serializer.Deserialize(XmlReader.Create(file, settings)) as ArmiesSaved;
-            }
-            catch (InvalidOperationException)
-            {
-                data = null;
-            }
-            finally
-            {
-                file.Close();
-            }
+            // read as Challenge reads its files (no DTD, no resolver)
+            ArmiesSaved data = Challenge.ReadData<ArmiesSaved>(Application.persistentDataPath + fileName);
 
             if (data == null)
             {
