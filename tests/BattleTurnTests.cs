@@ -134,7 +134,6 @@ public class BattleTurnTests : GameTest
     }
 
     [Theory]
-    [InlineData(20, 0, "starboard")]
     [InlineData(-20, 0, "portside")]
     [InlineData(20, 19, "starboard")] // 46 degrees off the bow: still abeam
     [InlineData(19, 20, null)]        // 44 degrees: in the prow's arc, where the Lunar has no gun

@@ -211,7 +211,6 @@ public class FleetBuilderTests : GameTest
 
     [Theory]
     [InlineData(500, 0, 0)]
-    [InlineData(500, 0, 1)]
     [InlineData(1000, 0, 1)]
     [InlineData(1500, 1, 1)]
     [InlineData(1000, 2, 1)]

@@ -4,7 +4,7 @@
 // OnJoinedRoom, OnPhotonPlayerConnected, OnReceivedRoomListUpdate...) are called by name on every live
 // object when the matching thing happens. Instantiate = Resources.Load + Object.Instantiate + a
 // PhotonView with a new view id. Another player arriving in the room (nobody else runs in this process)
-// is AddRemotePlayer; one leaving is RemoveRemotePlayer.
+// is AddRemotePlayer.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -353,17 +353,6 @@ public static class PhotonNetwork
         return newPlayer;
     }
 
-    /// <summary>Another player leaves the current room: OnPhotonPlayerDisconnected is called with them.</summary>
-    public static void RemoveRemotePlayer(PhotonPlayer otherPlayer)
-    {
-        if (currentRoom == null || otherPlayer == null || otherPlayer.isLocal || !currentRoom.players.Contains(otherPlayer))
-            return;
-        bool masterChanged = currentRoom.RemovePlayer(otherPlayer);
-        Raise("OnPhotonPlayerDisconnected", otherPlayer);
-        if (masterChanged)
-            Raise("OnMasterClientSwitched", currentRoom.players.First(p => p.ID == currentRoom.masterClientId));
-    }
-
     static bool EnterOfflineRoom(string roomName, RoomOptions roomOptions, bool created)
     {
         if (currentRoom != null)
@@ -412,10 +401,7 @@ public static class PhotonNetwork
         if (views.Length == 0)
             views = new[] { go.AddComponent<PhotonView>() };
         foreach (PhotonView view in views)
-        {
             view.viewID = ++lastViewId;
-            view.instantiationData = data;
-        }
         PhotonMessageInfo info = new PhotonMessageInfo(localPlayer, views[0]);
         Engine.SendMessageTo(go, "OnPhotonInstantiate", info);
         return go;

@@ -31,13 +31,11 @@ public struct PhotonMessageInfo
 {
     public readonly PhotonPlayer sender;
     public readonly PhotonView photonView;
-    public readonly double timestamp;
 
     public PhotonMessageInfo(PhotonPlayer player, PhotonView view)
     {
         sender = player;
         photonView = view;
-        timestamp = Time.time;
     }
 }
 
@@ -80,7 +78,6 @@ public class PhotonStream
 public class PhotonView : MonoBehaviour
 {
     public int viewID;
-    public object[] instantiationData;
 
     // PUN sends observed objects 10 times a second
     const float serializeInterval = 0.1f;

@@ -1,5 +1,5 @@
 // Stands in for UnityEngine.Events: UnityAction, UnityAction<T0>, UnityEvent and UnityEvent<T0>
-// (the runtime listeners: AddListener, RemoveListener, RemoveAllListeners, Invoke).
+// (the runtime listeners: AddListener, Invoke).
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -27,16 +27,6 @@ namespace UnityEngine.Events
             Calls.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            Calls.RemoveAll(l => l == call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            Calls.Clear();
-        }
-
         // Calls the listeners as they were when the call began: one added meanwhile waits for the next Invoke.
         public void Invoke()
         {
@@ -61,16 +51,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             Calls.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            Calls.RemoveAll(l => l == call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            Calls.Clear();
         }
 
         public void Invoke(T0 arg0)

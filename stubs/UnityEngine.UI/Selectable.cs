@@ -9,10 +9,7 @@ namespace UnityEngine.UI
     {
         public Color normalColor;
         public Color highlightedColor;
-        public Color pressedColor;
         public Color disabledColor;
-        public float colorMultiplier;
-        public float fadeDuration;
 
         public static ColorBlock defaultColorBlock
         {
@@ -21,10 +18,7 @@ namespace UnityEngine.UI
                 ColorBlock block = new ColorBlock();
                 block.normalColor = new Color32(255, 255, 255, 255);
                 block.highlightedColor = new Color32(245, 245, 245, 255);
-                block.pressedColor = new Color32(200, 200, 200, 255);
                 block.disabledColor = new Color32(200, 200, 200, 128);
-                block.colorMultiplier = 1.0f;
-                block.fadeDuration = 0.1f;
                 return block;
             }
         }

@@ -69,7 +69,6 @@ namespace UnityEngine
             Input.ResetInputAxes();
             PhotonNetwork.Reset();
             I2.Loc.LocalizationManager.Reset();
-            Analytics.Analytics.Reset();
         }
 
         /// <summary>Runs one frame of the game.</summary>

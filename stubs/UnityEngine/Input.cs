@@ -1,6 +1,6 @@
 // Stands in for UnityEngine.Input, Touch, TouchPhase and KeyCode. There is no device: nothing is touched
-// or pressed until a test or the host sets it with Input.SetTouches, SetMousePosition, SetMouseButton,
-// SetKey or SetAxis. A press or release counts as "Down"/"Up" during the next frame only.
+// or pressed until a test or the host sets it with Input.SetTouches, SetMousePosition or SetMouseButton;
+// no axis moves. A press or release counts as "Down"/"Up" during the next frame only.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -50,8 +50,6 @@ namespace UnityEngine
 
         private static readonly Dictionary<string, ButtonState> buttons = new Dictionary<string, ButtonState>();
 
-        private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-
         public static Touch[] touches
         {
             get { return (Touch[])currentTouches.Clone(); }
@@ -92,11 +90,10 @@ namespace UnityEngine
             return Down(KeyName(key));
         }
 
-        // 0 for an axis nobody set ("Horizontal", "Vertical", "Mouse ScrollWheel"...).
+        // No axis moves ("Horizontal", "Vertical", "Mouse ScrollWheel"...).
         public static float GetAxis(string axisName)
         {
-            float value;
-            return axes.TryGetValue(axisName, out value) ? value : 0f;
+            return 0f;
         }
 
         // What the device would report. Each touch keeps the phase it is given.
@@ -115,28 +112,12 @@ namespace UnityEngine
             Set("mouse " + button, held);
         }
 
-        public static void SetKey(string name, bool held)
-        {
-            Set(name.ToLowerInvariant(), held);
-        }
-
-        public static void SetKey(KeyCode key, bool held)
-        {
-            Set(KeyName(key), held);
-        }
-
-        public static void SetAxis(string axisName, float value)
-        {
-            axes[axisName] = value;
-        }
-
         // Nothing touched, pressed or moved.
         public static void ResetInputAxes()
         {
             currentTouches = new Touch[0];
             currentMousePosition = Vector3.zero;
             buttons.Clear();
-            axes.Clear();
         }
 
         private static string KeyName(KeyCode key)

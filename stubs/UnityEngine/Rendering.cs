@@ -36,12 +36,6 @@ namespace UnityEngine
         {
             floats[name] = value;
         }
-
-        public float GetFloat(string name)
-        {
-            float value;
-            return floats.TryGetValue(name, out value) ? value : 0f;
-        }
     }
 
     public class Renderer : Component
@@ -107,21 +101,6 @@ namespace UnityEngine
 
         public Texture2D()
         {
-        }
-
-        public Texture2D(int width, int height)
-        {
-            m_Width = width;
-            m_Height = height;
-            pixels = new Color[width * height];
-        }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (pixels == null)
-                throw new UnityException("Texture '" + name + "' is not readable.");
-            if (x >= 0 && x < m_Width && y >= 0 && y < m_Height)
-                pixels[y * m_Width + x] = color;
         }
 
         // Coordinates outside the texture are clamped to its edge.

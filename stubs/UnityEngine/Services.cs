@@ -12,7 +12,6 @@ namespace UnityEngine
         public const float step = 1f / 30f;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static int frameCount { get; private set; }
         public static float deltaTime { get { return step; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
