@@ -272,8 +272,11 @@ public static class BattleScene
         Obj("DialogueUI/portraitLeft");
         Obj("DialogueUI/surbriText/Text", typeof(TextMeshProUGUI));
         Obj("DialogueUI", typeof(DialogueDisplay));
-        for (int i = 0; i < 5; i++) Obj("BoardingUI/" + i);
-        Obj("BoardingUI", typeof(boardingUI));
+        // the boarding panels, left and right (each with its faction icon second), the phase's banner and their totals
+        foreach (string side in new[] { "0", "1" }) { Obj("BoardingUI/" + side + "/Text"); Obj("BoardingUI/" + side + "/Icon", typeof(Image)); }
+        Obj("BoardingUI/2");
+        foreach (string total in new[] { "value1", "value2" }) Obj("BoardingUI/" + total, typeof(Text));
+        Obj("BoardingUI", typeof(boardingUI)).GetComponent<boardingUI>().boardingSprites = Enumerable.Range(0, 7).Select(i => new Sprite()).ToArray();
         // the dice thrown on the table: a pool under diceUI, made from a die prefab (kept out of the scene, as a prefab is)
         GameObject die = Obj("die");
         Obj("die/Dice", typeof(MeshRenderer));

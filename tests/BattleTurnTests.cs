@@ -184,12 +184,31 @@ public class BattleTurnTests : GameTest
     }
 
     [Fact]
+    public void TheBlastMarkersOfHitsOnTheShieldsTakeThemDownForTheNextShot()
+    {
+        GameManager gm = LunarReadyToShoot();
+        GameObject murder = BattleScene.P2.units[0];
+        ShipProfile profile = murder.GetComponent<ShipProfile>();
+
+        // each of its two shields stops a hit and leaves a blast marker on the base, on the side of the shot
+        Hits(gm, murder, 2);
+        Assert.Equal(8, profile.currentHP);
+        Assert.Equal(2, GameObject.FindGameObjectsWithTag("blast").Length);
+        Assert.Equal(2, gm.countBlastMarkersInContact(murder));
+
+        // the next two hits meet the markers in contact and no shield
+        Random.InitState(1);
+        Hits(gm, murder, 2);
+        Assert.Equal(6, profile.currentHP);
+    }
+
+    [Fact]
     public void AHitThroughTheShieldsMayBeACriticalThatTakesEffect()
     {
         GameManager gm = LunarReadyToShoot();
         ShipProfile murder = BattleScene.P2.units[0].GetComponent<ShipProfile>();
 
-        Random.InitState(25); // dice under which the hit's critical die is a 6, and the chart gives 6: engine room damaged
+        Random.InitState(26); // dice under which the hit's critical die is a 6, and the chart gives 6: engine room damaged
         Hits(gm, murder.gameObject, 3);
 
         Assert.Equal(new[] { GameManager.criticalDamage.engineRoomDamaged }, murder.criticalDamages);
@@ -200,7 +219,7 @@ public class BattleTurnTests : GameTest
     [Theory]
     [InlineData("CH_Idolator", 2, 1, 45, null)]           // an escort is removed at once
     [InlineData("CH_Murder", 10, 3, 170, "driftingHulk")] // a cruiser rolls on the catastrophic chart: under these dice 6 or less, a drifting hulk
-    [InlineData("CH_Murder", 10, 1, 170, null)]           // under these, 9 to 11: it blows up
+    [InlineData("CH_Murder", 10, 5, 170, null)]           // under these, 9 or more: it blows up
     public void AShipWithNoHullLeftIsDestroyedAndScoresItsPointsToTheOtherPlayer(string prefab, int hits, int seed, int points, string hulk)
     {
         GameManager gm = LunarReadyToShoot(Card("CH_Murder"), Card("CH_Idolator", 2));
@@ -214,6 +233,42 @@ public class BattleTurnTests : GameTest
         Assert.Equal(1, gm.statsData.playersData[0].numberOfShipDestroyed);
         Assert.Equal(hulk, ship ? ship.GetComponent<ShipProfile>().ShipCategory.ToString() : null);
         Assert.Equal(hulk != null, BattleScene.P2.units.Contains(ship));
+    }
+
+    [Fact]
+    public void AShipThatEndsItsMoveInContactWithAnEnemyBoardsItAndTheBoardingIsFoughtToItsResult()
+    {
+        // the Retribution's 10 hull against the Murder's 8 and its 2 turrets: enough to board
+        GameManager gm = BattleTurn.Start(new[] { Card("IM_Retribution") }, new[] { Card("CH_Murder") }, (0, -30, 0), (0, -16, 180));
+        GameObject retribution = BattleScene.P1.units[0], murder = BattleScene.P2.units[0];
+        gm.noOrders();
+        Assert.True(Engine.RunUntil(() => gm.CanAct, 60));
+        gm.moveMandatory(); // its half speed brings its base against the Murder's
+        Assert.True(Engine.RunUntil(() => gm.CanAct, 120));
+        Assert.Equal(new[] { murder }, gm.closeTargets);
+
+        // the player touches the Murder's marker and presses the boarding button that takes the panel's first slot
+        gm.touchCloseTarget(murder);
+        weaponUI button = BattleTurn.Weapon("Sub_shot/weapon_1");
+        Frames(30);
+        Assert.Null(button.linkedWeapon);
+        BattleTurn.Press(button);
+        Assert.True(Engine.RunUntil(() => gm.boardings.Count == 1, 60));
+        boarding board = gm.boardings[0].GetComponent<boarding>();
+        Assert.Same(retribution, board.ship1);
+        Assert.Same(murder, board.ship2);
+        Assert.True(murder.GetComponent<CurrentState>().boarding);
+
+        Assert.True(Engine.RunUntil(() => gm.turnPhase == 3 && gm.boardingInProgress, 300));
+        Assert.True(Engine.RunUntil(() => !gm.boardingInProgress, 900));
+        // under these dice the boarders' total beats the defenders' (with its turrets): the Murder loses the difference
+        int attack = int.Parse(gm.uiBoarding.transform.Find("value1").GetComponent<UnityEngine.UI.Text>().text);
+        int defence = int.Parse(gm.uiBoarding.transform.Find("value2").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(attack > defence);
+        Assert.Equal(8 - (attack - defence), murder.GetComponent<ShipProfile>().currentHP);
+        Assert.Empty(gm.boardings);
+        Assert.False(murder.GetComponent<CurrentState>().boarding);
+        Assert.False(retribution.GetComponent<CurrentState>().boarding);
     }
 
     [Theory]

@@ -55,6 +55,23 @@ public static class FleetBuilderFixture
         return set;
     }
 
+    /// <summary>A faction's cards of its ships' own data (the prefabs the battle uses), a ship a card.</summary>
+    public static MapPlayer ShipCards(int fleet, params string[] prefabs)
+    {
+        var set = new GameObject(Sets[fleet]).AddComponent<MapPlayer>();
+        foreach (string prefab in prefabs)
+        {
+            var card = new GameObject(prefab).AddComponent<ShipCard>();
+            card.transform.SetParent(set.transform, false);
+            card.cardID = prefab;
+            card.pointValue = Resources.Load<ShipProfile>(prefab).pointValue;
+            card.prefabLinks.Add(Resources.Load<GameObject>(prefab));
+            card.shipNames.Add(prefab);
+            set.shipCards.Add(card.gameObject);
+        }
+        return set;
+    }
+
     /// <summary>
     /// A ship card whose prefab links point at the Resources path of its ship (a placeholder: the
     /// real ship prefabs belong to the battle), with the profile fields the builder reads.
@@ -88,7 +105,13 @@ public static class FleetBuilderFixture
         foreach (string n in new[] { "Points", "Name" }) Add<Text>(root, "BaseCard/" + n);
         foreach (string n in new[] { "Class", "numberSquad", "HP", "Leadership", "Speed", "Turn", "Shield", "Armor", "Turret", "ToTurn", "weap3number" })
             Add<TextMeshProUGUI>(root, "BaseCard/" + n);
-        for (int i = 1; i <= 4; i++) Node(root, "BaseCard/Weapon" + i);
+        for (int i = 1; i <= 4; i++)
+        {
+            string weapon = "BaseCard/Weapon" + i + "/";
+            foreach (string n in new[] { "Force/Text", "Type", "Range" }) Add<TextMeshProUGUI>(root, weapon + n);
+            foreach (string n in new[] { "Icon", "Arc", "Slot" }) Add<Image>(root, weapon + n);
+            foreach (string n in new[] { "NoArc", "OrdTypes" }) Node(root, weapon + n);
+        }
 
         foreach (string f in new[] { "filter_frigates", "filter_light_cruiser", "filter_cruiser", "filter_heavy_cruiser", "filter_battleship" })
         {
@@ -142,6 +165,9 @@ public static class FleetBuilderFixture
         builder.ncLocked = Node(root, "fleetChoice/Necron/locked").gameObject;
         builder.chLocked = Node(root, "fleetChoice/Chaos/locked").gameObject;
         builder.armySprite = Enumerable.Range(1, 6).Select(i => Resources.Load<Sprite>("UI/army" + i)).ToArray();
+        builder.spritesWeap = Enumerable.Range(0, 16).Select(i => new Sprite()).ToArray();
+        builder.spritesArcOfFire = Enumerable.Range(0, 4).Select(i => new Sprite()).ToArray();
+        builder.spritesSlot = Enumerable.Range(0, 3).Select(i => new Sprite()).ToArray();
         return builder;
     }
 

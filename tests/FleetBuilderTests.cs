@@ -84,6 +84,24 @@ public class FleetBuilderTests : GameTest
         Assert.Equal(2, builder.selectedCards.Count);
     }
 
+    [Fact]
+    public void TheCardShownIsTheShipsModelStatsAndWeapons()
+    {
+        Menu(gameMode.EGameMode.skirmish, 1000, 1);
+        ShipCards(1, "SM_Strike");
+        foreach (int fleet in new[] { 0, 2, 3, 4, 5 }) Cards(fleet);
+        genericArmyCreator builder = Builder();
+        Engine.Frame();
+
+        builder.filterCruiser();
+        Assert.Equal("SM_Strike", builder.shipCard.GetComponent<ShipCard>().cardID);
+        Assert.NotNull(GameObject.Find("SM_Strike(Clone)")); // its model, turning before the preview camera
+        Assert.Equal("6", builder.transform.Find("BaseCard/HP").GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal("helpText/bombardment", builder.transform.Find("BaseCard/Weapon1/Type").GetComponent<TextMeshProUGUI>().text);
+        AddShownCard(builder);
+        Assert.Equal(new[] { "SM_Strike" }, Ids(builder.selectedCards));
+    }
+
     // --- points limit and category caps ---
 
     [Fact]
