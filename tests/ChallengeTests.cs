@@ -103,6 +103,25 @@ public class ChallengeTests : GameTest, IDisposable
         Assert.Equal(3, BattleScene.P1.units[1].GetComponent<ShipProfile>().squadron.GetComponent<Squadron>().ships.Count);
     }
 
+    [Fact]
+    public void AShotAtTheSecondShipOfTheEnemyDeploymentTakesThatShipsHullAndNoOthers()
+    {
+        StartRun();
+        Assert.True(BattleScene.ToTurnOne());
+        GameManager gm = BattleScene.Manager;
+        GameObject lunar = BattleScene.P1.units[0], murder = BattleScene.P2.units[0], idolator = BattleScene.P2.units[1], other = BattleScene.P2.units[2];
+
+        // the Lunar's battery scores two hits on the first Idolator: its shield stops one, the other takes its only hull point
+        gm.selectWeapon(lunar.GetComponent<ShipProfile>().starboardWeapons[0], null);
+        gm.photonView.RPC("shootWithDamageRPC", PhotonTargets.All, lunar.GetPhotonView().viewID, idolator.GetPhotonView().viewID, 2);
+        Engine.Frame();
+
+        Assert.False(idolator);
+        Assert.Equal(new[] { murder, other }, BattleScene.P2.units);
+        Assert.Equal(8, murder.GetComponent<ShipProfile>().currentHP);
+        Assert.Equal(1, other.GetComponent<ShipProfile>().currentHP);
+    }
+
     [Theory]
     [InlineData(false, 1, '0', '2', "battleUI/challengeFail")]
     [InlineData(false, 3, '1', '1', "battleUI/challengeFail")] // a mission once won stays won

@@ -16,7 +16,7 @@ public class ArmyDepGen : MonoBehaviour
     /// If InEditor is true, instantiate = Resources.Load + Object.Instantiate
     /// Else instantiate = PhotonNetwork.Instantiate
     /// </remarks>
-    public static bool InEditor = true;
+    public static bool InEditor = false;
     public string Name;
 
     public ArmyDepGen()
