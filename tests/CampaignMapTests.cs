@@ -28,7 +28,7 @@ public class CampaignMapTests : GameTest
     }
 
     [Fact]
-    public void AMapTurnMovesTheFleetSavesTheMapAndLaunchesAMissionWithTheChosenFleet()
+    public void AMapTurnMovesTheFleetAndLaunchesAMissionWithTheChosenFleet()
     {
         var scene = CampaignMap.Build();
         Engine.Frame();
@@ -50,16 +50,34 @@ public class CampaignMapTests : GameTest
         Assert.Equal(new[] { "Lunar 1" }, P1.shipNames);
         Assert.Equal(180, P1.pointValue);
         Assert.Empty(P2.shipPrefabs);
+    }
 
-        Object.Destroy(mapData.MapData.gameObject);
+    [Fact]
+    public void AfterARestartTheMapOpensAtItsTurnWithItsFleetsAndCards()
+    {
+        var scene = CampaignMap.Build(playerFleets: 2);
         Engine.Frame();
-        Assert.True(new GameObject("mapData").AddComponent<mapData>().Load(1));
-        scene = CampaignMap.Build();
+        scene.Click(1, 0);
+        scene.Click(0, 1);
+        scene.detail.displayDetail(GameObject.Find("MP_01"));
+        scene.detail.launchAssault();
         Engine.Frame();
-        Assert.Equal(new Vector2(0, 1), At(scene.player.fleets.Single()));
-        Assert.Equal(scene.Cell(0, 1).transform.position, scene.player.fleets[0].transform.position);
+        P1.backFromCampaignMission = true; // GameManager.endBattle in the mission's level: both objectives done
+        P1.currentCampaignMissionID = "MP_01";
+        P1.currentMissionFirstObjectiveDone = P1.currentMissionSecondObjectiveDone = true;
+        CampaignMap.Build(playerFleets: 2);
+        Engine.Frame();
+
+        Engine.Reset(); // the program started again
+        scene = CampaignMap.Build(playerFleets: 2);
+        Engine.Frame();
+
         Assert.Equal(1, Saved.turnNumber);
-        Assert.NotNull(GameObject.Find("MS_01"));
+        Assert.Equal(new[] { new Vector2(1, 0), new Vector2(0, 1) }, scene.player.fleets.Select(At));
+        Assert.Equal(scene.Cell(0, 1).transform.position, scene.player.fleets[1].transform.position);
+        Assert.Contains(scene.map.mapMissionDone, m => m.name == "MP_01");
+        Assert.Equal(new[] { "Lunar", "Dauntless" }, scene.player.shipCards.Select(c => c.GetComponent<ShipCard>().cardID));
+        Assert.Equal("crew_1", scene.player.boostCards.Single().GetComponent<BoostCard>().cardID);
     }
 
     [Theory]

@@ -112,11 +112,12 @@ public class MapManager : MonoBehaviour
         tyranid = GameObject.Find("Tyranid").GetComponent<MapPlayer>();
 
         // Like the army builders do for GameMode, the map makes its own data holder when none
-        // came from an earlier scene.
+        // came from an earlier scene, and reads into it its campaign's file.
         if (mapData.MapData == null)
         {
             GameObject data = new GameObject("mapData");
             data.AddComponent<mapData>();
+            mapData.MapData.Load(CurrentMap);
         }
 
         if (mapData.MapData.savedMapData.loaded)
