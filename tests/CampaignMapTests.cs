@@ -27,6 +27,22 @@ public class CampaignMapTests : GameTest
         Engine.Frame();
     }
 
+    /// <summary>The player plays MP_01 from the map; the map opens again with the objectives GameManager.endBattle handed back.</summary>
+    static CampaignMap PlayMP01(CampaignMap scene, bool first, bool second, int playerFleets = 1)
+    {
+        scene.detail.displayDetail(GameObject.Find("MP_01"));
+        scene.detail.launchAssault();
+        Engine.Frame();
+        Assert.Equal("MP_01", nextLevelName.levelName);
+        P1.backFromCampaignMission = true;
+        P1.currentCampaignMissionID = "MP_01";
+        P1.currentMissionFirstObjectiveDone = first;
+        P1.currentMissionSecondObjectiveDone = second;
+        scene = CampaignMap.Build(playerFleets: playerFleets);
+        Engine.Frame();
+        return scene;
+    }
+
     [Fact]
     public void AMapTurnMovesTheFleetAndLaunchesAMissionWithTheChosenFleet()
     {
@@ -59,14 +75,7 @@ public class CampaignMapTests : GameTest
         Engine.Frame();
         scene.Click(1, 0);
         scene.Click(0, 1);
-        scene.detail.displayDetail(GameObject.Find("MP_01"));
-        scene.detail.launchAssault();
-        Engine.Frame();
-        P1.backFromCampaignMission = true; // GameManager.endBattle in the mission's level: both objectives done
-        P1.currentCampaignMissionID = "MP_01";
-        P1.currentMissionFirstObjectiveDone = P1.currentMissionSecondObjectiveDone = true;
-        CampaignMap.Build(playerFleets: 2);
-        Engine.Frame();
+        PlayMP01(scene, true, true, 2);
 
         Engine.Reset(); // the program started again
         scene = CampaignMap.Build(playerFleets: 2);
@@ -78,6 +87,27 @@ public class CampaignMapTests : GameTest
         Assert.Contains(scene.map.mapMissionDone, m => m.name == "MP_01");
         Assert.Equal(new[] { "Lunar", "Dauntless" }, scene.player.shipCards.Select(c => c.GetComponent<ShipCard>().cardID));
         Assert.Equal("crew_1", scene.player.boostCards.Single().GetComponent<BoostCard>().cardID);
+    }
+
+    [Fact]
+    public void ACardWonOnTheOtherMapIsKeptAndComesBackOnIt()
+    {
+        var scene = CampaignMap.Build();
+        Engine.Frame();
+        PlayMP01(scene, true, false);
+
+        SceneManager.LoadScene("Vitria");
+        Engine.Frame();
+        scene = CampaignMap.Build(vitria: true);
+        scene.map.missionPrefabs.RemoveAt(0); // Vitria's missions: not MP_01, whose reward is the Dauntless
+        Engine.Frame();
+        Assert.DoesNotContain(scene.player.shipCards, c => c.GetComponent<ShipCard>().cardID == "Dauntless");
+
+        SceneManager.LoadScene("Cryptus");
+        Engine.Frame();
+        scene = CampaignMap.Build();
+        Engine.Frame();
+        Assert.Contains(scene.player.shipCards, c => c.GetComponent<ShipCard>().cardID == "Dauntless");
     }
 
     [Theory]
@@ -174,18 +204,7 @@ public class CampaignMapTests : GameTest
     {
         var scene = CampaignMap.Build();
         Engine.Frame();
-        scene.detail.displayDetail(GameObject.Find("MP_01"));
-        scene.detail.launchAssault();
-        Engine.Frame();
-        Assert.Equal("MP_01", nextLevelName.levelName);
-
-        // GameManager.endBattle in the mission's level.
-        P1.backFromCampaignMission = true;
-        P1.currentCampaignMissionID = "MP_01";
-        P1.currentMissionFirstObjectiveDone = first;
-        P1.currentMissionSecondObjectiveDone = second;
-        scene = CampaignMap.Build();
-        Engine.Frame();
+        scene = PlayMP01(scene, first, second);
 
         bool done = first || second;
         Assert.Equal(done, scene.map.mapMissionDone.Any(m => m.name == "MP_01"));

@@ -89,6 +89,8 @@ public class MapManager : MonoBehaviour
 
     private List<GameObject> fleetsActionTaken = new List<GameObject>();
 
+    private List<ContainedMapData.shipCardData> shipCardsOfOtherMaps = new List<ContainedMapData.shipCardData>();
+
     void Awake()
     {
         singleton = this;
@@ -486,8 +488,9 @@ public class MapManager : MonoBehaviour
             data.boostCards.Add(cardSaved);
         }
 
-        data.shipCardsImp.Clear();
-        data.shipCardsBlood.Clear();
+        // Ship cards this map has no prefab for (won on the other map) are kept as they were saved.
+        data.shipCardsImp.RemoveAll(c => !shipCardsOfOtherMaps.Contains(c));
+        data.shipCardsBlood.RemoveAll(c => !shipCardsOfOtherMaps.Contains(c));
         foreach (GameObject card in player.shipCards)
         {
             ContainedMapData.shipCardData cardSaved = new ContainedMapData.shipCardData();
@@ -553,7 +556,8 @@ public class MapManager : MonoBehaviour
 
     /// <summary>
     /// Cards, favorites, progress, this map's missions and the planet charges (kept per planet
-    /// system) come back whatever the map. Fleets come back only on the map they were saved on
+    /// system) come back whatever the map; a ship card this map has no prefab for stays saved, to
+    /// come back on the map that has it. Fleets come back only on the map they were saved on
     /// (Vitria or not); coming from the other map, this one keeps the fleets of its scene.
     /// </summary>
     private void loadMap(ContainedMapData data)
@@ -587,6 +591,7 @@ public class MapManager : MonoBehaviour
             GameObject prefab = knownCards.Find(c => prefabName(c) == cardSaved.prefabName);
             if (prefab == null)
             {
+                shipCardsOfOtherMaps.Add(cardSaved);
                 continue;
             }
             GameObject card = Instantiate(prefab);
