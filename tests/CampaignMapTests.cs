@@ -221,22 +221,26 @@ public class CampaignMapTests : GameTest
     [Theory]
     [InlineData(false, 3, 4, 3, 1)]
     [InlineData(true, 1, 2, 1, 2)]
-    public void PlanetChargesAreTheMapsOwnBringReinforcementsAndAreSaved(bool vitria, int orbit, int x, int y, int fleets)
+    public void AnOrbitHeldForFourMapTurnsBringsReinforcementsThere(bool vitria, int orbit, int x, int y, int fleets)
     {
-        var scene = CampaignMap.Build(vitria);
+        var scene = CampaignMap.Build(vitria, x: x, y: y);
         planetCharges charges = scene.Charges();
         Engine.Frame();
 
-        for (int i = 0; i < 5; i++) charges.addOneDot(orbit, true);
+        for (int turn = 0; turn < 4; turn++)
+        {
+            Assert.Equal(turn, charges.charges[orbit]);
+            scene.Click(x, y); // the fleet stays on the orbit's cell; the map turn ends
+        }
         Engine.RunUntil(() => scene.player.fleets.Count == 1 + fleets, 60);
-        Assert.Equal(1, charges.charges[orbit]);
+        Assert.Equal(0, charges.charges[orbit]);
         Assert.Equal(1 + fleets, scene.player.fleets.Count);
-        Assert.All(scene.player.fleets.Skip(1), f => Assert.Equal(new Vector2(x, y), At(f)));
+        Assert.All(scene.player.fleets, f => Assert.Equal(new Vector2(x, y), At(f)));
         Assert.Same(scene.player.fleets[0], scene.map.currentUnit);
 
-        scene.Click(0, 1);
-        Assert.Equal(1, Saved.turnNumber);
+        scene.Click(x, y);
+        Assert.Equal(5, Saved.turnNumber);
         Assert.Equal(1, (vitria ? Saved.planetChargesVitra : Saved.planetChargesCryptus)[orbit]);
-        Assert.Equal(fleets, Saved.playerFleets.Count(f => f.mapPosition[0] == x && f.mapPosition[1] == y));
+        Assert.Equal(1 + fleets, Saved.playerFleets.Count(f => f.mapPosition[0] == x && f.mapPosition[1] == y));
     }
 }

@@ -272,6 +272,22 @@ public class MapManager : MonoBehaviour
 
         turnNumber++;
         fleetsActionTaken.Clear();
+        // A dot for each side with a fleet on an orbit's cell; four bring that side's reinforcement.
+        if (planetCharges.singleton != null)
+        {
+            foreach (int orbit in new List<int>(planetCharges.singleton.charges.Keys))
+            {
+                Vector2 pos = Vitria ? planetCharges.singleton.planetPositionInVitriaOrbit[orbit] : planetCharges.singleton.planetPositionInCryptusOrbit[orbit];
+                if (fleetsAt(player, pos).Count > 0)
+                {
+                    planetCharges.singleton.addOneDot(orbit, true);
+                }
+                if (fleetsAt(tyranid, pos).Count > 0)
+                {
+                    planetCharges.singleton.addOneDot(orbit, false);
+                }
+            }
+        }
         popMissions();
         processingEndOfTurn = false;
         playerIsCurrent = true;

@@ -13,14 +13,14 @@ public class planetCharges : MonoBehaviour {
 	public Dictionary<int,int> chargesVitria = new Dictionary<int,int>(){ { 0, 0 }, {1, 0}};
 	public Dictionary<int,int> chargesFlesh = new Dictionary<int,int>();
 
-	Dictionary<int,Vector2> planetPositionInCryptusOrbit = new Dictionary<int, Vector2> () {
+	public Dictionary<int,Vector2> planetPositionInCryptusOrbit = new Dictionary<int, Vector2> () {
 		{ 0, new Vector2(0f,1f) },
 		{ 1, new Vector2(1f,3f) },
 		{ 2, new Vector2(2f,0f) },
 		{ 3, new Vector2(4f,3f) }
 	};
 
-	Dictionary<int,Vector2> planetPositionInVitriaOrbit = new Dictionary<int, Vector2> () {
+	public Dictionary<int,Vector2> planetPositionInVitriaOrbit = new Dictionary<int, Vector2> () {
 		{ 0, new Vector2(0f,2f) },
 		{ 1, new Vector2(2f,1f) }
 	};
