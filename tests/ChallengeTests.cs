@@ -103,6 +103,22 @@ public class ChallengeTests : GameTest, IDisposable
         Assert.Equal(3, BattleScene.P1.units[1].GetComponent<ShipProfile>().squadron.GetComponent<Squadron>().ships.Count);
     }
 
+    [Fact]
+    public void ARunResumedFromTheMenuAfterARestartOpensItsCurrentBattleWithItsFleet()
+    {
+        string first = StartRun();
+
+        Engine.Reset(); // the program started again, in the menu
+        nextLevelName.levelName = "menu";
+        ChallengeLevels.Builder(1000, battles);
+        new GameObject("Menu", typeof(fakeMenu));
+        fakeMenu.singleton.resumeChallenge();
+
+        Assert.True(ChallengeLevels.RunUntilLevel(first));
+        Assert.Equal(first, Challenge.singleton.CurrentChallenge);
+        Assert.Equal(new[] { "IM_Lunar", "IM_Sword", "IM_Sword", "IM_Sword" }, Prefabs(BattleScene.P1));
+    }
+
     [Theory]
     [InlineData(false, 1, '0', '2', "battleUI/challengeFail")]
     [InlineData(false, 3, '1', '1', "battleUI/challengeFail")] // a mission once won stays won

@@ -39,4 +39,18 @@ public class fakeMenu : MonoBehaviour
             SceneManager.LoadScene("loading");
         }
     }
+
+    /// <summary>
+    /// Resumes the challenge run saved after its last battle: the run is read back and its current
+    /// battle opens through the loading screen, where the game takes the fleet from the challenge's
+    /// fleet file. Does nothing when no run is saved.
+    /// </summary>
+    public void resumeChallenge()
+    {
+        if (Challenge.singleton.Load())
+        {
+            nextLevelName.levelName = Challenge.singleton.CurrentChallenge;
+            SceneManager.LoadScene("loading");
+        }
+    }
 }
