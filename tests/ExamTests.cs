@@ -16,11 +16,36 @@ public class ExamTests : GameTest, IDisposable
         Dispose();
     }
 
-    /// <summary>The exam's level opened through the loading screen, as the menu's exam entries do; runs until its fleets are there.</summary>
+    /// <summary>The menu's exam list: its panel at the screen's centre, the description panel, and an entry an exam, 200 px apart.</summary>
+    static tutorialInfos[] ExamList(params string[] exams)
+    {
+        fakeMenu menu = new GameObject("Menu", typeof(fakeMenu)).GetComponent<fakeMenu>();
+        menu.TutoPanel = new GameObject("TutoPanel");
+        menu.TutoPanel.transform.position = new Vector3(960, 540, 0);
+        menu.DescPanel = new GameObject("DescPanel");
+        new GameObject("Text", typeof(Text)).transform.SetParent(menu.DescPanel.transform, false);
+        Transform content = new GameObject("Content").transform;
+        content.SetParent(menu.TutoPanel.transform, false);
+        return exams.Select((exam, i) =>
+        {
+            tutorialInfos entry = new GameObject(exam, typeof(tutorialInfos)).GetComponent<tutorialInfos>();
+            entry.transform.SetParent(content, false);
+            entry.transform.localPosition = new Vector3(0, -200 * i, 0);
+            entry.SceneName = entry.DescriptionKey = exam;
+            return entry;
+        }).ToArray();
+    }
+
+    /// <summary>The player clicks the exam's entry in the menu's list.</summary>
     static GameManager OpenExam(string scene)
     {
-        nextLevelName.levelName = scene;
-        SceneManager.LoadScene("loading");
+        ExamList(scene)[0].LaunchScene();
+        return ExamOpened(scene);
+    }
+
+    /// <summary>Runs until the exam's level has its fleets.</summary>
+    static GameManager ExamOpened(string scene)
+    {
         Assert.True(ChallengeLevels.RunUntilLevel(scene));
         Assert.True(Engine.RunUntil(() => GameManager.singleton.currentPlayer != null, 30));
         return GameManager.singleton;
@@ -39,21 +64,8 @@ public class ExamTests : GameTest, IDisposable
     [Fact]
     public void TheExamListShowsTheDescriptionOfTheEntryAtItsCentre()
     {
-        fakeMenu menu = new GameObject("Menu", typeof(fakeMenu)).GetComponent<fakeMenu>();
-        menu.TutoPanel = new GameObject("TutoPanel");
-        menu.TutoPanel.transform.position = new Vector3(960, 540, 0);
-        menu.DescPanel = new GameObject("DescPanel");
-        Text desc = new GameObject("Text", typeof(Text)).GetComponent<Text>();
-        desc.transform.SetParent(menu.DescPanel.transform, false);
-        Transform content = new GameObject("Content").transform;
-        content.SetParent(menu.TutoPanel.transform, false);
-        for (int i = 0; i < 2; i++)
-        {
-            tutorialInfos entry = new GameObject("exam" + i, typeof(tutorialInfos)).GetComponent<tutorialInfos>();
-            entry.transform.SetParent(content, false);
-            entry.transform.localPosition = new Vector3(0, -200 * i, 0);
-            entry.DescriptionKey = "examen_0" + i;
-        }
+        Transform content = ExamList("examen_00", "examen_01")[0].transform.parent;
+        Text desc = fakeMenu.singleton.DescPanel.GetComponentInChildren<Text>();
         Engine.Frame();
         Assert.Equal("Exam 1: movement", desc.text);
 
@@ -68,7 +80,7 @@ public class ExamTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void AnExamPassedRaisesLastExamAndLoadsTheNextWhoseBattleGivesTheReRoll()
+    public void AnExamOpenedFromItsEntryAndPassedRaisesLastExamAndLoadsTheNextWhoseBattleGivesTheReRoll()
     {
         GameManager gm = OpenExam("examen_03");
         Assert.Equal(gameMode.EGameMode.examen, gm.mode.gameModeVar);
@@ -80,7 +92,7 @@ public class ExamTests : GameTest, IDisposable
 
         Assert.Equal(4, PlayerPrefs.GetInt("Last Exam", 0));
         Assert.Equal("examen_04", nextLevelName.levelName);
-        gm = OpenExam("examen_04");
+        gm = ExamOpened("examen_04");
         Assert.Equal(4, gm.examID);
         Assert.Equal(1, BattleScene.P1.orderReroll);
     }

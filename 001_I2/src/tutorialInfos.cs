@@ -32,4 +32,11 @@ public class tutorialInfos : MonoBehaviour {
             }
         }
     }
+
+    // Opens this entry's exam through the loading screen.
+    public void LaunchScene()
+    {
+        nextLevelName.levelName = SceneName;
+        SceneManager.LoadScene("loading");
+    }
 }
