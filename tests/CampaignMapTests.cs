@@ -27,8 +27,24 @@ public class CampaignMapTests : GameTest
         Engine.Frame();
     }
 
+    /// <summary>The player plays MP_01 from the map; the map opens again with the objectives GameManager.endBattle handed back.</summary>
+    static CampaignMap PlayMP01(CampaignMap scene, bool first, bool second, int playerFleets = 1)
+    {
+        scene.detail.displayDetail(GameObject.Find("MP_01"));
+        scene.detail.launchAssault();
+        Engine.Frame();
+        Assert.Equal("MP_01", nextLevelName.levelName);
+        P1.backFromCampaignMission = true;
+        P1.currentCampaignMissionID = "MP_01";
+        P1.currentMissionFirstObjectiveDone = first;
+        P1.currentMissionSecondObjectiveDone = second;
+        scene = CampaignMap.Build(playerFleets: playerFleets);
+        Engine.Frame();
+        return scene;
+    }
+
     [Fact]
-    public void AMapTurnMovesTheFleetSavesTheMapAndLaunchesAMissionWithTheChosenFleet()
+    public void AMapTurnMovesTheFleetAndLaunchesAMissionWithTheChosenFleet()
     {
         var scene = CampaignMap.Build();
         Engine.Frame();
@@ -50,16 +66,48 @@ public class CampaignMapTests : GameTest
         Assert.Equal(new[] { "Lunar 1" }, P1.shipNames);
         Assert.Equal(180, P1.pointValue);
         Assert.Empty(P2.shipPrefabs);
+    }
 
-        Object.Destroy(mapData.MapData.gameObject);
+    [Fact]
+    public void AfterARestartTheMapOpensAtItsTurnWithItsFleetsAndCards()
+    {
+        var scene = CampaignMap.Build(playerFleets: 2);
         Engine.Frame();
-        Assert.True(new GameObject("mapData").AddComponent<mapData>().Load(1));
+        scene.Click(1, 0);
+        scene.Click(0, 1);
+        PlayMP01(scene, true, true, 2);
+
+        Engine.Reset(); // the program started again
+        scene = CampaignMap.Build(playerFleets: 2);
+        Engine.Frame();
+
+        Assert.Equal(1, Saved.turnNumber);
+        Assert.Equal(new[] { new Vector2(1, 0), new Vector2(0, 1) }, scene.player.fleets.Select(At));
+        Assert.Equal(scene.Cell(0, 1).transform.position, scene.player.fleets[1].transform.position);
+        Assert.Contains(scene.map.mapMissionDone, m => m.name == "MP_01");
+        Assert.Equal(new[] { "Lunar", "Dauntless" }, scene.player.shipCards.Select(c => c.GetComponent<ShipCard>().cardID));
+        Assert.Equal("crew_1", scene.player.boostCards.Single().GetComponent<BoostCard>().cardID);
+    }
+
+    [Fact]
+    public void ACardWonOnTheOtherMapIsKeptAndComesBackOnIt()
+    {
+        var scene = CampaignMap.Build();
+        Engine.Frame();
+        PlayMP01(scene, true, false);
+
+        SceneManager.LoadScene("Vitria");
+        Engine.Frame();
+        scene = CampaignMap.Build(vitria: true);
+        scene.map.missionPrefabs.RemoveAt(0); // Vitria's missions: not MP_01, whose reward is the Dauntless
+        Engine.Frame();
+        Assert.DoesNotContain(scene.player.shipCards, c => c.GetComponent<ShipCard>().cardID == "Dauntless");
+
+        SceneManager.LoadScene("Cryptus");
+        Engine.Frame();
         scene = CampaignMap.Build();
         Engine.Frame();
-        Assert.Equal(new Vector2(0, 1), At(scene.player.fleets.Single()));
-        Assert.Equal(scene.Cell(0, 1).transform.position, scene.player.fleets[0].transform.position);
-        Assert.Equal(1, Saved.turnNumber);
-        Assert.NotNull(GameObject.Find("MS_01"));
+        Assert.Contains(scene.player.shipCards, c => c.GetComponent<ShipCard>().cardID == "Dauntless");
     }
 
     [Theory]
@@ -156,18 +204,7 @@ public class CampaignMapTests : GameTest
     {
         var scene = CampaignMap.Build();
         Engine.Frame();
-        scene.detail.displayDetail(GameObject.Find("MP_01"));
-        scene.detail.launchAssault();
-        Engine.Frame();
-        Assert.Equal("MP_01", nextLevelName.levelName);
-
-        // GameManager.endBattle in the mission's level.
-        P1.backFromCampaignMission = true;
-        P1.currentCampaignMissionID = "MP_01";
-        P1.currentMissionFirstObjectiveDone = first;
-        P1.currentMissionSecondObjectiveDone = second;
-        scene = CampaignMap.Build();
-        Engine.Frame();
+        scene = PlayMP01(scene, first, second);
 
         bool done = first || second;
         Assert.Equal(done, scene.map.mapMissionDone.Any(m => m.name == "MP_01"));
@@ -184,22 +221,26 @@ public class CampaignMapTests : GameTest
     [Theory]
     [InlineData(false, 3, 4, 3, 1)]
     [InlineData(true, 1, 2, 1, 2)]
-    public void PlanetChargesAreTheMapsOwnBringReinforcementsAndAreSaved(bool vitria, int orbit, int x, int y, int fleets)
+    public void AnOrbitHeldForFourMapTurnsBringsReinforcementsThere(bool vitria, int orbit, int x, int y, int fleets)
     {
-        var scene = CampaignMap.Build(vitria);
+        var scene = CampaignMap.Build(vitria, x: x, y: y);
         planetCharges charges = scene.Charges();
         Engine.Frame();
 
-        for (int i = 0; i < 5; i++) charges.addOneDot(orbit, true);
+        for (int turn = 0; turn < 4; turn++)
+        {
+            Assert.Equal(turn, charges.charges[orbit]);
+            scene.Click(x, y); // the fleet stays on the orbit's cell; the map turn ends
+        }
         Engine.RunUntil(() => scene.player.fleets.Count == 1 + fleets, 60);
-        Assert.Equal(1, charges.charges[orbit]);
+        Assert.Equal(0, charges.charges[orbit]);
         Assert.Equal(1 + fleets, scene.player.fleets.Count);
-        Assert.All(scene.player.fleets.Skip(1), f => Assert.Equal(new Vector2(x, y), At(f)));
+        Assert.All(scene.player.fleets, f => Assert.Equal(new Vector2(x, y), At(f)));
         Assert.Same(scene.player.fleets[0], scene.map.currentUnit);
 
-        scene.Click(0, 1);
-        Assert.Equal(1, Saved.turnNumber);
+        scene.Click(x, y);
+        Assert.Equal(5, Saved.turnNumber);
         Assert.Equal(1, (vitria ? Saved.planetChargesVitra : Saved.planetChargesCryptus)[orbit]);
-        Assert.Equal(fleets, Saved.playerFleets.Count(f => f.mapPosition[0] == x && f.mapPosition[1] == y));
+        Assert.Equal(1 + fleets, Saved.playerFleets.Count(f => f.mapPosition[0] == x && f.mapPosition[1] == y));
     }
 }

@@ -89,6 +89,8 @@ public class MapManager : MonoBehaviour
 
     private List<GameObject> fleetsActionTaken = new List<GameObject>();
 
+    private List<ContainedMapData.shipCardData> shipCardsOfOtherMaps = new List<ContainedMapData.shipCardData>();
+
     void Awake()
     {
         singleton = this;
@@ -112,11 +114,12 @@ public class MapManager : MonoBehaviour
         tyranid = GameObject.Find("Tyranid").GetComponent<MapPlayer>();
 
         // Like the army builders do for GameMode, the map makes its own data holder when none
-        // came from an earlier scene.
+        // came from an earlier scene, and reads into it its campaign's file.
         if (mapData.MapData == null)
         {
             GameObject data = new GameObject("mapData");
             data.AddComponent<mapData>();
+            mapData.MapData.Load(CurrentMap);
         }
 
         if (mapData.MapData.savedMapData.loaded)
@@ -269,6 +272,22 @@ public class MapManager : MonoBehaviour
 
         turnNumber++;
         fleetsActionTaken.Clear();
+        // A dot for each side with a fleet on an orbit's cell; four bring that side's reinforcement.
+        if (planetCharges.singleton != null)
+        {
+            foreach (int orbit in new List<int>(planetCharges.singleton.charges.Keys))
+            {
+                Vector2 pos = Vitria ? planetCharges.singleton.planetPositionInVitriaOrbit[orbit] : planetCharges.singleton.planetPositionInCryptusOrbit[orbit];
+                if (fleetsAt(player, pos).Count > 0)
+                {
+                    planetCharges.singleton.addOneDot(orbit, true);
+                }
+                if (fleetsAt(tyranid, pos).Count > 0)
+                {
+                    planetCharges.singleton.addOneDot(orbit, false);
+                }
+            }
+        }
         popMissions();
         processingEndOfTurn = false;
         playerIsCurrent = true;
@@ -485,8 +504,9 @@ public class MapManager : MonoBehaviour
             data.boostCards.Add(cardSaved);
         }
 
-        data.shipCardsImp.Clear();
-        data.shipCardsBlood.Clear();
+        // Ship cards this map has no prefab for (won on the other map) are kept as they were saved.
+        data.shipCardsImp.RemoveAll(c => !shipCardsOfOtherMaps.Contains(c));
+        data.shipCardsBlood.RemoveAll(c => !shipCardsOfOtherMaps.Contains(c));
         foreach (GameObject card in player.shipCards)
         {
             ContainedMapData.shipCardData cardSaved = new ContainedMapData.shipCardData();
@@ -552,7 +572,8 @@ public class MapManager : MonoBehaviour
 
     /// <summary>
     /// Cards, favorites, progress, this map's missions and the planet charges (kept per planet
-    /// system) come back whatever the map. Fleets come back only on the map they were saved on
+    /// system) come back whatever the map; a ship card this map has no prefab for stays saved, to
+    /// come back on the map that has it. Fleets come back only on the map they were saved on
     /// (Vitria or not); coming from the other map, this one keeps the fleets of its scene.
     /// </summary>
     private void loadMap(ContainedMapData data)
@@ -586,6 +607,7 @@ public class MapManager : MonoBehaviour
             GameObject prefab = knownCards.Find(c => prefabName(c) == cardSaved.prefabName);
             if (prefab == null)
             {
+                shipCardsOfOtherMaps.Add(cardSaved);
                 continue;
             }
             GameObject card = Instantiate(prefab);
