@@ -9,14 +9,6 @@ namespace TMPro
     {
         [SerializeField] protected string m_text = string.Empty;
 
-        [SerializeField] protected float m_fontSize = 36;
-
-        [SerializeField] protected float m_fontSizeMin = 18;
-
-        [SerializeField] protected float m_fontSizeMax = 72;
-
-        [SerializeField] protected bool m_enableAutoSizing;
-
         public virtual string text
         {
             get { return m_text; }
@@ -28,29 +20,13 @@ namespace TMPro
             this.text = text;
         }
 
-        public float fontSize
-        {
-            get { return m_fontSize; }
-            set { m_fontSize = value; }
-        }
+        public float fontSize { get; set; } = 36;
 
-        public float fontSizeMin
-        {
-            get { return m_fontSizeMin; }
-            set { m_fontSizeMin = value; }
-        }
+        public float fontSizeMin { get; set; } = 18;
 
-        public float fontSizeMax
-        {
-            get { return m_fontSizeMax; }
-            set { m_fontSizeMax = value; }
-        }
+        public float fontSizeMax { get; set; } = 72;
 
-        public bool enableAutoSizing
-        {
-            get { return m_enableAutoSizing; }
-            set { m_enableAutoSizing = value; }
-        }
+        public bool enableAutoSizing { get; set; }
     }
 
     public class TextMeshProUGUI : TMP_Text

@@ -17,14 +17,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        [SerializeField] private float m_FieldOfView = 60f;
-
-        [SerializeField] private bool m_Orthographic;
-
-        [SerializeField] private float m_OrthographicSize = 5f;
-
-        [SerializeField] private float m_NearClipPlane = 0.3f;
-
         // The first enabled camera tagged "MainCamera" on an active object.
         public static Camera main
         {
@@ -40,30 +32,14 @@ namespace UnityEngine
         }
 
         // Vertical angle of view in degrees.
-        public float fieldOfView
-        {
-            get { return m_FieldOfView; }
-            set { m_FieldOfView = value; }
-        }
+        public float fieldOfView { get; set; } = 60f;
 
-        public bool orthographic
-        {
-            get { return m_Orthographic; }
-            set { m_Orthographic = value; }
-        }
+        public bool orthographic { get; set; }
 
         // Half the view's height in world units.
-        public float orthographicSize
-        {
-            get { return m_OrthographicSize; }
-            set { m_OrthographicSize = value; }
-        }
+        public float orthographicSize { get; set; } = 5f;
 
-        public float nearClipPlane
-        {
-            get { return m_NearClipPlane; }
-            set { m_NearClipPlane = value; }
-        }
+        public float nearClipPlane { get; set; } = 0.3f;
 
         public float aspect
         {
@@ -73,7 +49,7 @@ namespace UnityEngine
         // Half the view's width and height at the given depth.
         private Vector2 HalfExtents(float depth)
         {
-            float halfHeight = m_Orthographic ? m_OrthographicSize : Mathf.Tan(m_FieldOfView * 0.5f * Mathf.Deg2Rad) * depth;
+            float halfHeight = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * depth;
             return new Vector2(halfHeight * aspect, halfHeight);
         }
 
@@ -110,8 +86,8 @@ namespace UnityEngine
 
         internal void ScreenRay(Vector3 position, out Vector3 origin, out Vector3 direction)
         {
-            origin = ScreenToWorldPoint(new Vector3(position.x, position.y, m_NearClipPlane));
-            direction = m_Orthographic ? transform.forward : (origin - transform.position).normalized;
+            origin = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+            direction = orthographic ? transform.forward : (origin - transform.position).normalized;
         }
     }
 }
