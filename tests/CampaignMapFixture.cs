@@ -70,6 +70,7 @@ sealed class CampaignMap
         s.map.mainUI = s.mainUI;
         s.map.previewCam = new GameObject("previewCam");
         s.map.armyCardsUI = s.builder;
+        s.map.objectDetailUI = s.detail;
         s.map.playerFleetPrefab = s.Prefab("playerFleet", typeof(MapObject));
         s.map.tyranidFleetPrefab = s.Prefab("tyranidFleet", typeof(MapObject));
         s.map.missionPrefabs.Add(s.Mission("MP_01", true, 3, 0, 0));

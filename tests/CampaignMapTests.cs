@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Job 8: the campaign map (Cryptus unless told), through MapManager as the game joins it.</summary>
@@ -30,7 +31,7 @@ public class CampaignMapTests : GameTest
     /// <summary>The player plays MP_01 from the map; the map opens again with the objectives GameManager.endBattle handed back.</summary>
     static CampaignMap PlayMP01(CampaignMap scene, bool first, bool second, int playerFleets = 1)
     {
-        scene.detail.displayDetail(GameObject.Find("MP_01"));
+        GameObject.Find("MP_01").GetComponent<Mission>().OnPointerDown(null);
         scene.detail.launchAssault();
         Engine.Frame();
         Assert.Equal("MP_01", nextLevelName.levelName);
@@ -56,7 +57,14 @@ public class CampaignMapTests : GameTest
         Assert.Equal(new Vector2(0, 1), At(fleet));
         Assert.Equal(scene.Cell(0, 1).transform.position, fleet.transform.position);
 
-        scene.detail.displayDetail(GameObject.Find("MS_01"));
+        Mission ms01 = GameObject.Find("MS_01").GetComponent<Mission>();
+        scene.map.CanAct = false; // a dialogue is shown
+        ms01.OnPointerDown(null);
+        Assert.False(scene.detail.gameObject.activeSelf);
+        scene.map.CanAct = true;
+        ms01.OnPointerDown(null);
+        Assert.True(scene.detail.gameObject.activeSelf);
+        Assert.Equal("missionName/MS_01", scene.detail.transform.Find("Briefing/name").GetComponent<Text>().text);
         scene.detail.launchAssault();
         Assert.True(scene.builder.gameObject.activeSelf);
         PickOneShipAndLaunch(scene);

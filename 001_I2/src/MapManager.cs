@@ -36,6 +36,8 @@ public class MapManager : MonoBehaviour
 
     public armyCardsCreator armyCardsUI;            //Constructeur de flotte ouvert par armyCreator
 
+    public ObjectDetail objectDetailUI;             //Panneau d'une mission touchée sur la map
+
     public Sprite[] spriteMission;                  //0 : mission principale, 1 : mission secondaire
 
     public bool Vitria;                             //Cette map est Vitria (sinon Cryptus ou une autre campagne)

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.EventSystems;
 using static Dialogue;
 
 /// <summary>
@@ -7,7 +8,7 @@ using static Dialogue;
 /// Permet de placer des objets sur la map (une planete ou une mission).
 /// </summary>
 
-public class Mission : MapObject
+public class Mission : MapObject, IPointerDownHandler
 {    
 
     public string missionID;                //ID identifiant une mission. 
@@ -51,4 +52,11 @@ public class Mission : MapObject
 
     //Ajout pour enrichissement rapport de mission
     public string cassandraDialog = string.Empty;           //Dialog de fin de mission
+
+    //Un tap sur la mission ouvre son panneau de détail
+    public void OnPointerDown(PointerEventData data)
+    {
+        if (MapManager.singleton.CanAct)
+            MapManager.singleton.objectDetailUI.displayDetail(gameObject);
+    }
 }
