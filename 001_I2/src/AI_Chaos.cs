@@ -1311,7 +1311,7 @@ public class AI_Chaos : I_ArtificialIntelligence {
                 } else {
                     toGo = prof.Speed;
                 }
-            } else if (CurrentOrder == ScriptLocalization.UI.instinctReload || CurrentOrder == "No Order") {
+            } else if (CurrentOrder == ScriptLocalization.UI.instinctReload || CurrentOrder == "No Order" || CurrentOrder == "Collision") {
                 var toGoBis = prof.Speed;
                 if (prof.MandatorySpeed < prof.ToTurn) {
                     toGo = prof.ToTurn;
@@ -1478,7 +1478,7 @@ public class AI_Chaos : I_ArtificialIntelligence {
             var prof = ship.GetComponent<ShipProfile>();
             // Lock on advances to just inside weapon range, clamped between mandatory and full
             // speed: at 70 units with range 30, speed 20 and mandatory 10, it moves 20.
-            var distFromObjective = dist2 - target.GetComponent<ShipWeapon>().range;
+            var distFromObjective = dist2 - (target ? target.GetComponent<ShipWeapon>().range : 0f);
             if (distFromObjective <= prof.MandatorySpeed) {
                 distFromObjective = prof.MandatorySpeed;
             }

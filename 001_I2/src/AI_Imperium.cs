@@ -1537,7 +1537,7 @@ public class AI_Imperium : I_ArtificialIntelligence
                     weaponTargetDist = profile.Speed;
                 }
             }
-            else if (CurrentOrder == ScriptLocalization.UI.instinctReload || CurrentOrder == "No Order")
+            else if (CurrentOrder == ScriptLocalization.UI.instinctReload || CurrentOrder == "No Order" || CurrentOrder == "Collision")
             {
                 //full speed +/ mandatorySpeed
                 //full angle on all forward weapons
@@ -1747,8 +1747,8 @@ public class AI_Imperium : I_ArtificialIntelligence
             ShipProfile profile = ship.GetComponent<ShipProfile>();
             // Distance left to close before the chosen weapon reaches, clamped to [MandatorySpeed,
             // Speed]. Example: remaining 50, range 30, MandatorySpeed 5, Speed 15 gives 20,
-            // clamped to 15. Throws if no weapon was found; the catch below then skips the move.
-            float advanceInWeaponRange = remainingDistance - weapon.GetComponent<ShipWeapon>().range;
+            // clamped to 15. With no weapon found, the range counts as 0.
+            float advanceInWeaponRange = remainingDistance - (weapon ? weapon.GetComponent<ShipWeapon>().range : 0f);
             if (advanceInWeaponRange <= profile.MandatorySpeed)
             {
                 advanceInWeaponRange = profile.MandatorySpeed;

@@ -1374,7 +1374,7 @@ public class AI_SpaceMarines : I_ArtificialIntelligence
                     speed = profile.Speed;
                 }
             }
-            else if (CurrentOrder == ScriptLocalization.UI.instinctReload || CurrentOrder == "No Order")
+            else if (CurrentOrder == ScriptLocalization.UI.instinctReload || CurrentOrder == "No Order" || CurrentOrder == "Collision")
             {
                 //Speed =  MandatorySpeed + Reload
                 float reloadSpeed = profile.Speed;
@@ -1568,7 +1568,7 @@ public class AI_SpaceMarines : I_ArtificialIntelligence
             // Lock-on moves just far enough to bring the target into weapon range, clamped between
             // MandatorySpeed and Speed. For example, distance 50 and range 30 give 20, which is
             // then capped at Speed.
-            float optimalSpeed = distBRWeapon - weapon.GetComponent<ShipWeapon>().range;
+            float optimalSpeed = distBRWeapon - (weapon ? weapon.GetComponent<ShipWeapon>().range : 0f);
             if (optimalSpeed <= profile.MandatorySpeed)
             {
                 optimalSpeed = profile.MandatorySpeed;
@@ -1592,7 +1592,7 @@ public class AI_SpaceMarines : I_ArtificialIntelligence
                 speed = optimalSpeed;
 
             }
-            else if (CurrentOrder == ScriptLocalization.UI.instinctReload || CurrentOrder == "No Order")
+            else if (CurrentOrder == ScriptLocalization.UI.instinctReload || CurrentOrder == "No Order" || CurrentOrder == "Collision")
             {
                 //Speed =  MandatorySpeed + Reload
                 float reloadSpeed = profile.Speed;
