@@ -1074,7 +1074,7 @@ public class AI_Necron : I_ArtificialIntelligence
                     _speed = _nProfile.Speed;
                 }
             }
-            else if (CurrentOrder == ScriptLocalization.UI.instinctReload || CurrentOrder == "No Order")
+            else if (CurrentOrder == ScriptLocalization.UI.instinctReload || CurrentOrder == "No Order" || CurrentOrder == "Collision")
             {
                 float _modifSpeed = _nProfile.Speed;
                 if (_nProfile.MandatorySpeed < _nProfile.ToTurn)
@@ -1194,7 +1194,7 @@ public class AI_Necron : I_ArtificialIntelligence
                 {
 
 
-                    if (HasWeaponsInList(_unit.GetComponent<ShipProfile>().starboardWeapons) || HasWeaponsInList(_unit.GetComponent<ShipProfile>().portsideWeapons))
+                    if (_wpnBestChoice && (HasWeaponsInList(_unit.GetComponent<ShipProfile>().starboardWeapons) || HasWeaponsInList(_unit.GetComponent<ShipProfile>().portsideWeapons)))
                     {
                         Vector3 _objectiveSidePosition;
                         if (_isTMPObj && getClosestEnemyShip(_unit))
@@ -1269,7 +1269,7 @@ public class AI_Necron : I_ArtificialIntelligence
             // Speed needed to bring the target just inside weapon range, clamped to
             // [MandatorySpeed, Speed]. Example: 50 away with range 30 gives 20; with
             // MandatorySpeed 10 and Speed 15 it is clamped to 15.
-            float _modifSpeed = _distanceWpn - _wpnBestChoice.GetComponent<ShipWeapon>().range;
+            float _modifSpeed = _distanceWpn - (_wpnBestChoice ? _wpnBestChoice.GetComponent<ShipWeapon>().range : 0f);
             if (_modifSpeed <= _nProfile.MandatorySpeed)
             {
                 _modifSpeed = _nProfile.MandatorySpeed;
