@@ -497,11 +497,11 @@ public class AI_Chaos : I_ArtificialIntelligence {
                         }
 
                         // Capital ships draw a bigger strike than smaller ones; the two numbers
-                        // passed are the wave sizes handed to sendOrdnanceWave. closestShip is
-                        // assumed non-null here because dist is in range.
-                        if (closestShip.GetComponent<ShipProfile>().ShipCategory ==
+                        // passed are the wave sizes handed to sendOrdnanceWave. No second launch
+                        // happens when only ordnance was in range.
+                        if (closestShip && (closestShip.GetComponent<ShipProfile>().ShipCategory ==
                             ShipProfile.shipCategory.battleship ||
-                            closestShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.cruiser) {
+                            closestShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.cruiser)) {
                             if (sendOrdnanceWave(ship, 2, 4)) {
                                 if (GameManager.singleton.currentPlayer.ordnanceWaves.Count > 0) {
                                     GameManager.singleton
@@ -516,7 +516,7 @@ public class AI_Chaos : I_ArtificialIntelligence {
 
                                 yield return new WaitForSeconds(1f);
                             }
-                        } else {
+                        } else if (closestShip) {
                             if (sendOrdnanceWave(ship, 1, 2)) {
                                 if (GameManager.singleton.currentPlayer.ordnanceWaves.Count > 0) {
                                     GameManager.singleton
@@ -962,7 +962,7 @@ public class AI_Chaos : I_ArtificialIntelligence {
                             tmp.chief))) {
                         objective = getObjectiveGameObject(missionObjective.objectiveType.destruction, tmp.chief).transform
                             .position;
-                    } else if (isMovementObjective()) {
+                    } else if (isMovementObjective() && getMovementObjectiveGameObject(y) && getClosestZone(getMovementObjectiveGameObject(y).objectiveZones)) {
                         objective = getClosestZone(getMovementObjectiveGameObject(y).objectiveZones).transform
                             .position;
                     } else if (GroupedEnemyShips.Count > 0 && GroupedEnemyShips[0] != null &&

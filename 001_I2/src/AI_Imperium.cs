@@ -598,9 +598,9 @@ public class AI_Imperium : I_ArtificialIntelligence
                             }
                         }
                         // Bigger waves (the 2 and 4 arguments) go against battleships and
-                        // cruisers, and smaller ones (1 and 2) against other ships. This throws if
-                        // there is no enemy ship, ending the ordnance step.
-                        if (closestShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.battleship || closestShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.cruiser)
+                        // cruisers, and smaller ones (1 and 2) against other ships. No second
+                        // launch happens when only ordnance was in range.
+                        if (closestShip && (closestShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.battleship || closestShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.cruiser))
                         {
                             if (sendOrdnanceWave(ship, 2, 4))
                             {
@@ -612,7 +612,7 @@ public class AI_Imperium : I_ArtificialIntelligence
                                 yield return new WaitForSeconds(1);
                             }
                         }
-                        else
+                        else if (closestShip)
                         {
                             if (sendOrdnanceWave(ship, 1, 2))
                             {
@@ -1120,7 +1120,7 @@ public class AI_Imperium : I_ArtificialIntelligence
                     {
                         rssh = getObjectiveGameObject(missionObjective.objectiveType.destruction, smallArmy.chief).transform.position;
                     }
-                    else if (isMovementObjective())
+                    else if (isMovementObjective() && getMovementObjectiveGameObject(ship) && getClosestZone(getMovementObjectiveGameObject(ship).objectiveZones))
                     {
                         rssh = getClosestZone(getMovementObjectiveGameObject(ship).objectiveZones).transform.position;
                     }

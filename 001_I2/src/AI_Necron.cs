@@ -639,7 +639,7 @@ public class AI_Necron : I_ArtificialIntelligence
                     {
                         _objTarget = getObjectiveGameObject(missionObjective.objectiveType.destruction, _army.chief).transform.position;
                     }
-                    else if (isMovementObjective())
+                    else if (isMovementObjective() && getMovementObjectiveGameObject(ship) && getClosestZone(getMovementObjectiveGameObject(ship).objectiveZones))
                     {
                         _objTarget = getClosestZone(getMovementObjectiveGameObject(ship).objectiveZones).transform.position;
                     }

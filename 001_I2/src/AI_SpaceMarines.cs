@@ -516,10 +516,10 @@ public class AI_SpaceMarines : I_ArtificialIntelligence
                             }
                         }
                         // Big targets such as battleships and cruisers get a second launch of 2
-                        // craft; smaller ones get 1. closestShip is dereferenced here even when
-                        // only ordnance was in range.
-                        if (closestShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.battleship ||
-                            closestShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.cruiser)
+                        // craft; smaller ones get 1. No second launch happens when only ordnance
+                        // was in range.
+                        if (closestShip && (closestShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.battleship ||
+                            closestShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.cruiser))
                         {
                             // send assault boats using 2
                             if (sendOrdnanceWave(ship, 2, 0))
@@ -532,7 +532,7 @@ public class AI_SpaceMarines : I_ArtificialIntelligence
                                 yield return new WaitForSeconds(1);
                             }
                         }
-                        else
+                        else if (closestShip)
                         {
                             //send assault boats using only 1
                             if (sendOrdnanceWave(ship, 1, 0))
@@ -1010,7 +1010,7 @@ public class AI_SpaceMarines : I_ArtificialIntelligence
                     {
                         obj = getObjectiveGameObject(missionObjective.objectiveType.destruction, lowestArmy.chief).transform.position;
                     }
-                    else if (isMovementObjective())
+                    else if (isMovementObjective() && getMovementObjectiveGameObject(availableShip) && getClosestZone(getMovementObjectiveGameObject(availableShip).objectiveZones))
                     {
                         obj = getClosestZone(getMovementObjectiveGameObject(availableShip).objectiveZones).transform.position;
                     }
