@@ -109,15 +109,15 @@ public class AI_Tyranid : I_ArtificialIntelligence {
 	}
 
 	/// <summary>
-	/// Movement step for a ship that passed its morale check. A ship outside a squadron still takes
-	/// the instinctive order. Only the first ship of a squadron takes the custom order.
+	/// Movement step for a ship that passed its morale check. A ship outside a squadron takes the
+	/// custom order. Inside a squadron, only the first ship takes the custom order.
 	/// </summary>
 	private IEnumerator StepCustomOrder(GameObject ship) {
 		GameManager.singleton.currentUnit = ship;
 		instinct = false;
 
 		if (ship && ship.GetComponent<ShipProfile>().squadron == null) {
-			CurrentOrder = GameManager.singleton.getInstinctiveBehavior (GameManager.singleton.currentUnit);
+			CurrentOrder = getCustomOrder(GameManager.singleton.currentUnit);
 			if (ship.GetComponent<ShipProfile>().currentOrder != GameManager.orders.braceForImpact) {
 				ApplyOrder();
 			}
@@ -425,11 +425,10 @@ public class AI_Tyranid : I_ArtificialIntelligence {
 								yield return new WaitForSeconds (1.0f);
 							}
 
-							// closestShip is not null here, because dist below the range limit
-							// needs either ship or ordnance distance to be finite. If only
-							// ordnance is in range, closestShip can still be null.
-							if (closestShip.GetComponent<ShipProfile> ().ShipCategory == ShipProfile.shipCategory.battleship 
-								|| closestShip.GetComponent<ShipProfile> ().ShipCategory == ShipProfile.shipCategory.cruiser) {
+							// closestShip can be null here when only ordnance is in range, so
+							// assault boats are launched only when an enemy ship was found.
+							if (closestShip && (closestShip.GetComponent<ShipProfile> ().ShipCategory == ShipProfile.shipCategory.battleship 
+								|| closestShip.GetComponent<ShipProfile> ().ShipCategory == ShipProfile.shipCategory.cruiser)) {
 								// Large targets draw up to 8 assault boats. Smaller ships draw up
 								// to 2.
 								if (sendOrdnanceWave (ship, 0, 8)) {
@@ -440,7 +439,7 @@ public class AI_Tyranid : I_ArtificialIntelligence {
 
 									yield return new WaitForSeconds (1.0f);
 								}
-							} else if (sendOrdnanceWave (ship, 0, 2)) {
+							} else if (closestShip && sendOrdnanceWave (ship, 0, 2)) {
 								if (GameManager.singleton.currentPlayer.ordnanceWaves.Count > 0) {
 									GameManager.singleton.currentPlayer.ordnanceWaves [GameManager.singleton.currentPlayer.ordnanceWaves.Count - 1].GetComponent<OrdnanceWave> ().target = closestShip;
 									GameManager.singleton.currentPlayer.ordnanceWaves [GameManager.singleton.currentPlayer.ordnanceWaves.Count - 1].GetComponent<OrdnanceWave> ().creator = ship;
@@ -451,7 +450,7 @@ public class AI_Tyranid : I_ArtificialIntelligence {
 
 							// A second assault launch is attempted every time, using any capacity
 							// left after the first.
-							if (sendOrdnanceWave (ship, 0, 8)) {
+							if (closestShip && sendOrdnanceWave (ship, 0, 8)) {
 								if (GameManager.singleton.currentPlayer.ordnanceWaves.Count > 0) {
 									GameManager.singleton.currentPlayer.ordnanceWaves [GameManager.singleton.currentPlayer.ordnanceWaves.Count - 1].GetComponent<OrdnanceWave> ().target = closestShip;
 									GameManager.singleton.currentPlayer.ordnanceWaves [GameManager.singleton.currentPlayer.ordnanceWaves.Count - 1].GetComponent<OrdnanceWave> ().creator = ship;
