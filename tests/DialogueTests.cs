@@ -138,6 +138,17 @@ public class DialogueTests : GameTest
     }
 
     [Fact]
+    public void ALineFollowedByAPointerPassWithNothingToPointAtIsShownAndTheClickGoesOn()
+    {
+        Skirmish();
+        Box.displayDialogue(Dialogue("dial", Lines(ICharacters.noOne, "intro_1"), Pass(IDialoguePassType.pointage, timer: 5f), Lines(ICharacters.Vanhammer, "intro_2")));
+        Assert.True(Engine.RunUntil(() => Line == "The enemy is in sight.", 60));
+        Frames(5);
+        Click();
+        Assert.True(Engine.RunUntil(() => Line == "Give your orders.", 60));
+    }
+
+    [Fact]
     public void ASelectionEventShowsWhenItsShipIsSelected()
     {
         GameManager gm = Skirmish();

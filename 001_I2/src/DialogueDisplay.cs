@@ -446,7 +446,7 @@ public class DialogueDisplay : MonoBehaviour
 
         if(dialoguePassTemp.target == null)
         {
-            switchToNextPass();
+            if (!dialAndPoint) { switchToNextPass(); }
             return;
         }
 
@@ -892,7 +892,10 @@ public class DialogueDisplay : MonoBehaviour
         if (GameManager.singleton != null)
         {
             GameManager.singleton.CanAct = true;
-            GameManager.singleton.AI_Behaviour.IAIPaused = false;
+            if (GameManager.singleton.AI_Behaviour)
+            {
+                GameManager.singleton.AI_Behaviour.IAIPaused = false;
+            }
             if (redisplayValidation)
             {
                 GameManager.singleton.shipUI.gameObject.transform.Find("Image").Find("Sub_validate").gameObject.SetActive(true);
