@@ -426,7 +426,7 @@ public partial class GameManager : Photon.MonoBehaviour
 		{
 			List<GameObject> squadron = new List<GameObject>();
 
-			if (sh.GetComponent<ShipProfile>().notInSquadron == false)
+			if (sh.GetComponent<ShipProfile>() != null && sh.GetComponent<ShipProfile>().notInSquadron == false)
 			{
 				// Squadron mates are looked up only among the remaining non-hulk candidates, that
 				// is, ships already within range and arc. The mates of a hulk target are taken
