@@ -513,6 +513,7 @@ public partial class GameManager : Photon.MonoBehaviour {
                 {
                     Vector3 basePos = shipPosition + (new Vector3(mainCam.transform.position.x, 0, mainCam.transform.position.z) - shipPosition).normalized * 6;
 
+                    numberOfFighters = waveProfile.getFighters().Count;
                     List<GameObject> ordnances = waveProfile.getBombers();
                     if (ordnances.Count > 0)
                     {
