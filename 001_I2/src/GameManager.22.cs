@@ -606,13 +606,14 @@ public partial class GameManager : Photon.MonoBehaviour
 
                 for (int i = 0; i < ship.GetComponent<ShipProfile>().squadron.GetComponent<Squadron>().ships.Count; i++)
                 {
-                    GameObject nearestEnnemy = synapticChecks.getNearestEnnemy(ship);
+                    GameObject member = ship.GetComponent<ShipProfile>().squadron.GetComponent<Squadron>().ships[i];
+                    GameObject nearestEnnemy = synapticChecks.getNearestEnnemy(member);
                     // An approaching celestial hazard always marks willEncounterDanger.
                     // Human-owned ships then burn retros; other ships reload if needed.
-                    if (synapticChecks.willEncounterCelestial(ship))
+                    if (synapticChecks.willEncounterCelestial(member))
                     {
-                        ship.GetComponent<ShipProfile>().willEncounterDanger = true;
-                        if (ship.GetComponent<ShipProfile>().owner.human)
+                        member.GetComponent<ShipProfile>().willEncounterDanger = true;
+                        if (member.GetComponent<ShipProfile>().owner.human)
                         {
                             if (calculated > 1)
                             {
@@ -621,7 +622,7 @@ public partial class GameManager : Photon.MonoBehaviour
                         }
                         else
                         {
-                            if (synapticChecks.ordnanceNeedsReload(ship))
+                            if (synapticChecks.ordnanceNeedsReload(member))
                             {
                                 if (calculated > 6)
                                 {
@@ -630,35 +631,35 @@ public partial class GameManager : Photon.MonoBehaviour
                             }
                         }
                     }
-                    else if (nearestEnnemy != null && !ship.GetComponent<ShipProfile>().hasBioPlasma && synapticChecks.isNearestEnnemyFrontAndFifteenRange(ship, nearestEnnemy))
+                    else if (nearestEnnemy != null && !member.GetComponent<ShipProfile>().hasBioPlasma && synapticChecks.isNearestEnnemyFrontAndFifteenRange(member, nearestEnnemy))
                     {
                         if (calculated > 2)
                         {
                             calculated = 2;
                         }
                     }
-                    else if (nearestEnnemy != null && synapticChecks.isNearestEnnemyFrontAndMoreThanNinety(ship, nearestEnnemy))
+                    else if (nearestEnnemy != null && synapticChecks.isNearestEnnemyFrontAndMoreThanNinety(member, nearestEnnemy))
                     {
                         if (calculated > 3)
                         {
                             calculated = 3;
                         }
                     }
-                    else if (nearestEnnemy != null && ship.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.escorter && synapticChecks.isNearestEnnemyRearArc(ship, nearestEnnemy))
+                    else if (nearestEnnemy != null && member.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.escorter && synapticChecks.isNearestEnnemyRearArc(member, nearestEnnemy))
                     {
                         if (calculated > 4)
                         {
                             calculated = 4;
                         }
                     }
-                    else if (synapticChecks.ennemyPresentInFrontAndInRange(ship))
+                    else if (synapticChecks.ennemyPresentInFrontAndInRange(member))
                     {
                         if (calculated > 5)
                         {
                             calculated = 5;
                         }
                     }
-                    else if (synapticChecks.ordnanceNeedsReload(ship))
+                    else if (synapticChecks.ordnanceNeedsReload(member))
                     {
                         if (calculated > 6)
                         {
