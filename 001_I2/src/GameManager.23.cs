@@ -406,8 +406,10 @@ public partial class GameManager : Photon.MonoBehaviour {
 						// Only two player slots are tracked. Anyone other than the first original
 						// player is counted as the second.
 						int nbPlayer = player == originalP1 ? 0 : 1;
-						statsData.playersData[nbPlayer].numberOfShipDestroyed++;
-						GetComponent<PhotonView>().RPC("RPCShareNumberOfShipsDestroyed", PhotonTargets.Others, nbPlayer, 1);
+						if(PhotonNetwork.offlineMode || PhotonNetwork.player.ID == currentPlayer.externalID) {
+							statsData.playersData[nbPlayer].numberOfShipDestroyed++;
+							GetComponent<PhotonView>().RPC("RPCShareNumberOfShipsDestroyed", PhotonTargets.Others, nbPlayer, 1);
+						}
 
 						player.score += targetProfile.pointValue;
 						if(mode.gameModeVar == gameMode.EGameMode.campaign && !originalP2.human) {
@@ -459,8 +461,10 @@ public partial class GameManager : Photon.MonoBehaviour {
 						continue;       //no points for the owner of the destroyed ship
 					}
 					int nbPlayer = player == originalP1 ? 0 : 1;
-					statsData.playersData[nbPlayer].numberOfShipDestroyed++;
-					GetComponent<PhotonView>().RPC("RPCShareNumberOfShipsDestroyed", PhotonTargets.Others, nbPlayer, 1);
+					if(PhotonNetwork.offlineMode || PhotonNetwork.player.ID == currentPlayer.externalID) {
+						statsData.playersData[nbPlayer].numberOfShipDestroyed++;
+						GetComponent<PhotonView>().RPC("RPCShareNumberOfShipsDestroyed", PhotonTargets.Others, nbPlayer, 1);
+					}
 					player.score += targetProfile.pointValue * ((targetProfile.faction == ArmyList.faction.necron) ? 2 : 1);        //Necrons gives X2 points
 					if(mode.gameModeVar == gameMode.EGameMode.campaign && !originalP2.human) {
 						IncrementAchievement(
