@@ -25,7 +25,7 @@ public partial class GameManager : Photon.MonoBehaviour
             {
                 // Each ship in the blast takes its own rolled number of criticals, and the
                 // critical kind depends on faction and ship category.
-                int hits = Dice.cumulatedDices(3, 1);
+                int hits = (PhotonNetwork.offlineMode || PhotonNetwork.player.ID == currentPlayer.externalID) ? Dice.cumulatedDices(3, 1) : 0;
                 for (int i = 0; i < hits; i++)
                 {
                     if (c.gameObject.GetComponent<ShipProfile>().faction == ArmyList.faction.tyranids)
@@ -813,6 +813,10 @@ public partial class GameManager : Photon.MonoBehaviour
                                 // appears 2 units inside that edge, on the ship's side, at table
                                 // height.
                                 RaycastHit tempHit = tempHits.Find((RaycastHit hitounet) => { return hitounet.collider.gameObject == mineField; });
+                                if (tempHit.collider == null)
+                                {
+                                    tempHit.point = mineField.GetComponent<BoxCollider>().ClosestPoint(ship.transform.position);
+                                }
 
                                 Vector3 torpPos = new Vector3(tempHit.point.x, 0f, tempHit.point.z) + basevec.normalized * -2f;
                                 GameObject torpWave = PhotonNetwork.Instantiate("orbitalMine", torpPos, Quaternion.identity, 0);

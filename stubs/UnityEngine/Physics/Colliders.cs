@@ -15,6 +15,13 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>The point of the collider nearest to position (position itself when inside).</summary>
+        public Vector3 ClosestPoint(Vector3 position)
+        {
+            PhysicsShape shape = WorldShape();
+            return shape == null ? position : shape.ClosestPoint(position);
+        }
+
         static internal float Abs(float v)
         {
             return v < 0f ? -v : v;
