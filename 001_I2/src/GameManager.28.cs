@@ -363,7 +363,7 @@ public partial class GameManager : Photon.MonoBehaviour
 				uiManager.gameObject.transform.Find("Menu").Find("Mission").GetChild(0).gameObject.GetComponent<TextMeshProUGUI>().text 
 				+= "\n" +originalP1.prettyName+ ": " + p1count.ToString();
 				uiManager.gameObject.transform.Find("Menu").Find("Mission").GetChild(1).gameObject.GetComponent<TextMeshProUGUI>().text 
-				+= "\n" + originalP2.prettyName+ ": " + p2count.ToString();
+				= originalP2.prettyName+ ": " + p2count.ToString();
 			}
 		}
 	}
