@@ -102,12 +102,13 @@ public static class BattleScene
     /// their zones and the deployment waits for the players' validation.
     /// </summary>
     public static GameManager Load(gameMode.EGameMode mode, IEnumerable<(string prefab, int count)> p1, IEnumerable<(string prefab, int count)> p2,
-        gameMission.whoPlayFirst first = gameMission.whoPlayFirst.playerOneDecide, int turns = 6)
+        gameMission.whoPlayFirst first = gameMission.whoPlayFirst.playerOneDecide, int turns = 6, bool twoZonesP1 = false)
     {
         Fleets(mode, p1, p2, turns);
         SceneManager.LoadScene("destruction");
         Engine.Frame();
         Build(first, turns);
+        if (twoZonesP1) GameObject.Find("mission").GetComponent<gameMission>().player1DeploymentZones.Add(Zone("depP1b", -15));
         if (!RunUntilDeployment()) throw new InvalidOperationException("the armies were not created");
         return GameManager.singleton;
     }

@@ -76,6 +76,17 @@ public class BattleStartTests : GameTest
     }
 
     [Fact]
+    public void MoreBattleshipsThanZonesAreSpreadOverTheZones()
+    {
+        BattleScene.Load(gameMode.EGameMode.skirmish, new[] { BattleScene.Card("IM_Retribution", 3) }, new[] { BattleScene.Card("CH_Murder") }, twoZonesP1: true);
+
+        Rect[] zones = { ZoneRect(BattleScene.ZoneP1), ZoneRect(GameObject.Find("depP1b")) };
+        Assert.Equal(3, BattleScene.P1.units.Count);
+        Assert.All(BattleScene.P1.units, s => Assert.True(zones.Any(z => InZone(s, z)), s.name + " at " + s.transform.position));
+        Assert.All(zones, z => Assert.Contains(BattleScene.P1.units, s => InZone(s, z)));
+    }
+
+    [Fact]
     public void GameCreatorLoadsTheArmyDepShipsWhereItSays()
     {
         var creator = new GameObject("GameCreator");

@@ -267,12 +267,13 @@ public partial class GameManager : Photon.MonoBehaviour
                     deployAIShips(ref battleshipList, ref cruiserList, ref escortList, zone);
                 }
             }
-            else if (zonesToUse.Count == 1)
+            else
             {
                 GameObject zone = zonesToUse[0];
 
                 for (int i = battleshipList.Count; i > 0; i--)
                 {
+                    zone = zonesToUse[i % zonesToUse.Count];
                     deployAIShips(ref battleshipList, ref cruiserList, ref escortList, zone);
                 }
             }
