@@ -31,7 +31,7 @@ public class ShipComparer : IComparer<GameObject>
 		{
 			return 0;
 		}
-		return o1.GetComponent<ShipProfile>().baseSize < o2.GetComponent<ShipProfile>().baseSize ? +1 : -1;
+		return o1.GetComponent<ShipProfile>().baseSize == o2.GetComponent<ShipProfile>().baseSize ? 0 : (o1.GetComponent<ShipProfile>().baseSize < o2.GetComponent<ShipProfile>().baseSize ? +1 : -1);
 	}
 }
 
@@ -532,12 +532,12 @@ public partial class GameManager : Photon.MonoBehaviour
 			}
 		}
 		// Saved objectives are stored as one flat list, player 1 first and then player 2. The
-		// index only moves forward on success, so a failed objective shifts every later one onto
-		// the wrong data.
+		// index moves forward for every objective, so a failed objective does not shift later
+		// ones onto the wrong data.
 		int missionVarPass=0;
 		foreach(missionObjective mos in mission.GetComponent<gameMission>().player1objectives){
 			try{
-				ContainedBattleData.MissionObjData data=containerData.missionObjs[missionVarPass];
+				ContainedBattleData.MissionObjData data=containerData.missionObjs[missionVarPass++];
 				mos.player=players[data.playerID];
 				mos.succeeded=data.successful;
 				mos.targetCount=data.targetCount;
@@ -555,7 +555,6 @@ public partial class GameManager : Photon.MonoBehaviour
 						}
 					}
 				}
-				missionVarPass++;
 			}
 			catch{
 			
@@ -563,7 +562,7 @@ public partial class GameManager : Photon.MonoBehaviour
 		}
 		foreach(missionObjective mos in mission.GetComponent<gameMission>().player2objectives){
 			try{
-				ContainedBattleData.MissionObjData data=containerData.missionObjs[missionVarPass];
+				ContainedBattleData.MissionObjData data=containerData.missionObjs[missionVarPass++];
 				mos.player=players[data.playerID];
 				mos.succeeded=data.successful;
 				mos.targetCount=data.targetCount;
@@ -579,7 +578,6 @@ public partial class GameManager : Photon.MonoBehaviour
 						}
 					}
 				}
-				missionVarPass++;
 			}
 			catch{
 			
@@ -609,7 +607,7 @@ public partial class GameManager : Photon.MonoBehaviour
 		foreach (renforts rf in FindObjectsOfType <renforts>())
 		{
 			try{
-				ContainedBattleData.ReinforcementData rd=containerData.reinforcements[toPass];
+				ContainedBattleData.ReinforcementData rd=containerData.reinforcements[toPass++];
 				rf.shipsRenforts.Clear();
 				foreach(int i in rd.shipsRenforts){
 					//un objectif peut etre un ordnance, il est peut etre dans le dictionnaire onbjectif d'ordnance
@@ -620,7 +618,6 @@ public partial class GameManager : Photon.MonoBehaviour
 						rf.shipsRenforts.Add(shipRelationship[i]);
 					}
 				}
-				toPass++;
 			}
 			catch{
 			
