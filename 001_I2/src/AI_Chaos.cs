@@ -1129,7 +1129,7 @@ public class AI_Chaos : I_ArtificialIntelligence {
         try {
             AI = GameManager.singleton.originalP2;
             Player = GameManager.singleton.originalP1;
-            if (GameManager.singleton.turn > GameManager.singleton.maxTurns) {
+            if (GameManager.singleton.maxTurns > 0 && GameManager.singleton.turn > GameManager.singleton.maxTurns) {
                 return;
             }
 

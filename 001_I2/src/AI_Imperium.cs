@@ -1305,7 +1305,7 @@ public class AI_Imperium : I_ArtificialIntelligence
         {
             AI = GameManager.singleton.originalP2;
             Player = GameManager.singleton.originalP1;
-            if (GameManager.singleton.turn > GameManager.singleton.maxTurns)
+            if (GameManager.singleton.maxTurns > 0 && GameManager.singleton.turn > GameManager.singleton.maxTurns)
             {
                 return;
             }

@@ -832,7 +832,7 @@ public class AI_Necron : I_ArtificialIntelligence
             Player = GameManager.singleton.originalP1;
 
             // No actions once the turn count is past maxTurns.
-            if (GameManager.singleton.turn > GameManager.singleton.maxTurns)
+            if (GameManager.singleton.maxTurns > 0 && GameManager.singleton.turn > GameManager.singleton.maxTurns)
             {
                 return;
             }

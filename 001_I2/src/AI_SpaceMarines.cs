@@ -1176,7 +1176,7 @@ public class AI_SpaceMarines : I_ArtificialIntelligence
         {
             AI = GameManager.singleton.originalP2;
             Player = GameManager.singleton.originalP1;
-            if (GameManager.singleton.turn > GameManager.singleton.maxTurns)
+            if (GameManager.singleton.maxTurns > 0 && GameManager.singleton.turn > GameManager.singleton.maxTurns)
             {
                 return;
             }

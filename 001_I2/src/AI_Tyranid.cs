@@ -1170,7 +1170,7 @@ public class AI_Tyranid : I_ArtificialIntelligence {
 			Player = GameManager.singleton.originalP1;
 
 			// Nothing is played after the final turn.
-			if (GameManager.singleton.turn > GameManager.singleton.maxTurns) {
+			if (GameManager.singleton.maxTurns > 0 && GameManager.singleton.turn > GameManager.singleton.maxTurns) {
 				return;
 			}
 

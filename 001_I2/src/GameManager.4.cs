@@ -493,7 +493,7 @@ public partial class GameManager : Photon.MonoBehaviour
 
         }
         //UI
-        if (turn <= maxTurns)
+        if (maxTurns <= 0 || turn <= maxTurns)
             uiManager.setTurnPhase();
         // Reinforcements can arrive only at the start of a turn (ships) or at the ordnance phase
         // (waves); the non-human side uses the tyranid reinforcement sets.
