@@ -1652,7 +1652,7 @@ public abstract class I_ArtificialIntelligence : MonoBehaviour
                 shipHits = Physics.SphereCastAll(ship.transform.position, (ship.GetComponent<ShipProfile>().baseSize / 2), ship.transform.forward, ship.GetComponent<ShipProfile>().Speed);
                 foreach (RaycastHit hit in shipHits)
                 {
-                    if (unit != hit.collider.gameObject && GameManager.singleton.currentPlayer.units.Contains(hit.collider.gameObject))
+                    if (ship != hit.collider.gameObject && GameManager.singleton.currentPlayer.units.Contains(hit.collider.gameObject))
                     {
                         return true;
                     }
