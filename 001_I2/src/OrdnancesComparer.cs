@@ -26,12 +26,12 @@ public class OrdnancesComparer : IComparer<GameObject>
       return 1;
     }
     //torpedo waves are the last to be sorted
-	if (lhs.GetComponent<OrdnanceWave>().torpedoeWave)
+	if (lhs.GetComponent<OrdnanceWave>().torpedoeWave && !rhs.GetComponent<OrdnanceWave>().torpedoeWave)
 		{
 			  return 1;
 		}
 	//first non torpedoe ordnance type
-	if (lhs.GetComponent<OrdnanceWave>().torpedoeWave && rhs.GetComponent<OrdnanceWave>().torpedoeWave)
+	if (!lhs.GetComponent<OrdnanceWave>().torpedoeWave && rhs.GetComponent<OrdnanceWave>().torpedoeWave)
 	{
 			  return -1;
 	}
