@@ -30,6 +30,23 @@ public class AITurnTests : GameTest
         Assert.True(ai2.units[0].GetComponent<CurrentState>().startedFire, cruiser + " did not fire");
         Assert.Contains(ai2.units.Skip(1), s => s.GetComponent<CurrentState>().startedFire);
     }
+
+    [Fact]
+    public void TheAIsWavesSortWithTheTorpedoesLastByDistanceHoweverManyThereAre()
+    {
+        var waves = new List<GameObject>();
+        for (int i = 0; i < 20; i++)
+        {
+            OrdnanceWave wave = new GameObject("wave" + i).AddComponent<OrdnanceWave>();
+            wave.torpedoeWave = i % 5 == 0;
+            wave.distanceToTarget = 100 - i;
+            waves.Add(wave.gameObject);
+        }
+
+        waves.Sort(new OrdnancesDistComparer());
+        Assert.Equal(new[] { "wave15", "wave10", "wave5", "wave0" }, waves.Skip(16).Select(w => w.name));
+        Assert.All(waves.Take(16), w => Assert.False(w.GetComponent<OrdnanceWave>().torpedoeWave));
+    }
 }
 
 /// <summary>

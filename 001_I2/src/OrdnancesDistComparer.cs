@@ -28,7 +28,7 @@ public class OrdnancesDistComparer : IComparer<GameObject>
     //all waves that are not torpedos are before torpedo waves
     if (!lhs.GetComponent<OrdnanceWave>().torpedoeWave)
 		{
-			  return -1;
+			  return rhs.GetComponent<OrdnanceWave>().torpedoeWave ? -1 : 0;
 		}
 	// all waves that are torpedos are after non torpedo waves
 	if (!rhs.GetComponent<OrdnanceWave>().torpedoeWave)
@@ -39,6 +39,10 @@ public class OrdnancesDistComparer : IComparer<GameObject>
 	if (lhs.GetComponent<OrdnanceWave>().distanceToTarget < rhs.GetComponent<OrdnanceWave>().distanceToTarget)
     {
       return -1;
+    }
+    if (lhs.GetComponent<OrdnanceWave>().distanceToTarget == rhs.GetComponent<OrdnanceWave>().distanceToTarget)
+    {
+      return 0;
     }
     return 1;
   }
