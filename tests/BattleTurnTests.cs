@@ -154,6 +154,34 @@ public class BattleTurnTests : GameTest
         Assert.Equal(side != null, gm.availableTargets.Contains(murder));
     }
 
+    [Fact]
+    public void TwoBatteriesOnOneTargetGetACombinedButtonThatLeavesTheOtherWeaponsTheirOwn()
+    {
+        GameManager gm = LunarReadyToShoot();
+        ShipProfile lunar = BattleScene.P1.units[0].GetComponent<ShipProfile>();
+        GameObject murder = BattleScene.P2.units[0];
+        GameObject starboardBattery = lunar.starboardWeapons.Find(w => w.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.battery);
+        GameObject portBattery = lunar.portsideWeapons.Find(w => w.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.battery);
+        GameObject lance = lunar.starboardWeapons.Find(w => w.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.lance);
+        murder.GetComponent<CurrentState>().targettedBy = new System.Collections.Generic.List<GameObject> { starboardBattery, portBattery, lance };
+
+        gm.shipUI.showWeaponTarget(murder);
+        Frames(30);
+
+        Assert.Same(lance, BattleTurn.Weapon("Sub_shot/weapon_3").linkedWeapon);
+        weaponUI combined = BattleTurn.Weapon("Sub_shot/weapon_4");
+        Assert.True(combined.linkedWeapon.GetComponent<ShipWeapon>().generatedWeapon);
+        Assert.Equal(new[] { starboardBattery, portBattery }, combined.linkedWeapons);
+
+        // with the panel's four slots taken, the combined button takes the last battery's
+        GameObject portLance = lunar.portsideWeapons.Find(w => w.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.lance);
+        murder.GetComponent<CurrentState>().targettedBy = new System.Collections.Generic.List<GameObject> { starboardBattery, lance, portBattery, portLance };
+        gm.shipUI.showWeaponTarget(murder);
+        Frames(30);
+        Assert.Same(portLance, BattleTurn.Weapon("Sub_shot/weapon_4").linkedWeapon);
+        Assert.Equal(new[] { starboardBattery, portBattery }, BattleTurn.Weapon("Sub_shot/weapon_3").linkedWeapons);
+    }
+
     /// <summary>The hits a shot of the Lunar's starboard battery has rolled, as the roller hands them to every client.</summary>
     static void Hits(GameManager gm, GameObject target, int hits)
     {

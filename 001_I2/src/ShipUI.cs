@@ -225,11 +225,11 @@ public class ShipUI : MonoBehaviour
     {
 
         // If the central image is showing, the panel is closed and reopened on the validate
-        // section through a coroutine, and the button setup below is skipped.
-        if (this.gameObject.transform.Find("Image").Find("Image").gameObject.activeSelf)
+        // section through a coroutine, and only the final activation below is skipped.
+        bool viaSwitch = this.gameObject.transform.Find("Image").Find("Image").gameObject.activeSelf;
+        if (viaSwitch)
         {
             switchFromSmthToDisplay();
-            return;
         }
         else
         {
@@ -260,7 +260,10 @@ public class ShipUI : MonoBehaviour
             this.gameObject.transform.Find("Image").Find("Sub_validate").Find("helpMonoCancel").gameObject.SetActive(false);
         }
 
-        this.gameObject.transform.Find("Image").Find("Sub_validate").gameObject.SetActive(true);
+        if (!viaSwitch)
+        {
+            this.gameObject.transform.Find("Image").Find("Sub_validate").gameObject.SetActive(true);
+        }
     }
 
     public void switchFromSmthToDisplay()
@@ -572,10 +575,14 @@ public class ShipUI : MonoBehaviour
                 // owner from the current unit, not from each contributing weapon.
                 shipWeapon.side = allBattery[0].GetComponent<ShipWeapon>().side;
 
-                // The combined battery goes in the slot right after the last battery found: for
-                // batteries at indices 0 and 2, cumulatedPosition is 2 and the panel is
-                // "weapon_4".
-                string pannel = "weapon_" + (cumulatedPosition + 2).ToString();
+                // The combined battery goes in the slot right after the last targeting weapon:
+                // for three weapons in the list the panel is "weapon_4". When the panel has no
+                // slot left, it takes the last battery's own slot.
+                string pannel = "weapon_" + (target.GetComponent<CurrentState>().targettedBy.Count + 1).ToString();
+                if (this.gameObject.transform.Find("Image").Find("Sub_shot").Find(pannel) == null)
+                {
+                    pannel = "weapon_" + (cumulatedPosition + 1).ToString();
+                }
                 GameManager.singleton.getWeaponStats(target, newBattery);
 
                 this.gameObject.transform.Find("Image").Find("Sub_shot").Find(pannel).gameObject.GetComponent<Image>().sprite = cumulatedSprite;
@@ -673,8 +680,12 @@ public class ShipUI : MonoBehaviour
                 shipWeapon.side = allBattery[0].GetComponent<ShipWeapon>().side;
 
                 // Slot placement follows the same rule as the ship case: one past the last
-                // battery's index.
-                string pannel = "weapon_" + (cumulatedPosition + 2).ToString();
+                // targeting weapon's slot.
+                string pannel = "weapon_" + (target.GetComponent<OrdnanceWave>().targettedBy.Count + 1).ToString();
+                if (this.gameObject.transform.Find("Image").Find("Sub_shot").Find(pannel) == null)
+                {
+                    pannel = "weapon_" + (cumulatedPosition + 1).ToString();
+                }
                 GameManager.singleton.getWeaponStats(target, newBattery);
 
                 this.gameObject.transform.Find("Image").Find("Sub_shot").Find(pannel).gameObject.GetComponent<Image>().sprite = cumulatedSprite;
