@@ -115,7 +115,7 @@ sealed class CampaignMap
         return go;
     }
 
-    GameObject ShipCard(string ship, int points, ArmyList.faction faction, ShipProfile.shipCategory category)
+    public GameObject ShipCard(string ship, int points, ArmyList.faction faction, ShipProfile.shipCategory category)
     {
         var profile = Prefab(ship, typeof(ShipProfile)).GetComponent<ShipProfile>();
         profile.faction = faction;

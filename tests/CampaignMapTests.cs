@@ -77,6 +77,23 @@ public class CampaignMapTests : GameTest
     }
 
     [Fact]
+    public void PreviousPressedWhileAnAddedCardSlidesAwayShowsTheLastCardLeft()
+    {
+        var scene = CampaignMap.Build();
+        scene.player.shipCards.Add(scene.ShipCard("Dictator", 220, ArmyList.faction.imperium, ShipProfile.shipCategory.cruiser));
+        scene.player.shipCards.Add(scene.ShipCard("Gothic", 180, ArmyList.faction.imperium, ShipProfile.shipCategory.cruiser));
+        Engine.Frame();
+        GameObject.Find("MS_01").GetComponent<Mission>().OnPointerDown(null);
+        scene.detail.launchAssault();
+        Engine.Frame();
+
+        scene.builder.addCardToArmy();
+        Engine.Frame();
+        scene.builder.switchToPrevious();
+        Assert.Same(scene.builder.shipCardList[scene.builder.shipCardList.Count - 1], scene.builder.shipCard);
+    }
+
+    [Fact]
     public void AfterARestartTheMapOpensAtItsTurnWithItsFleetsAndCards()
     {
         var scene = CampaignMap.Build(playerFleets: 2);

@@ -609,7 +609,7 @@ public class armyCardsCreator : MonoBehaviour
     {
         int index = shipCardList.IndexOf(shipCard);
         // Browsing wraps around from the first card to the last.
-        if (index == 0)
+        if (index <= 0)
         {
             index = shipCardList.Count - 1;
         }

@@ -508,7 +508,7 @@ public class cardManager : MonoBehaviour {
     private void switchToNextShip()
     {
         // If shipCard is not in the list, IndexOf returns -1 and the next index becomes 0, the
-        // first card. Going to the previous card (line 488) with -1 instead gives -2 and throws.
+        // first card. Going to the previous card with -1 wraps to the last card.
         int current = shipCardList.IndexOf(shipCard);
         if (current == shipCardList.Count - 1)
         {
@@ -541,7 +541,7 @@ public class cardManager : MonoBehaviour {
     private void switchToPreviousShip()
     {
         int current = shipCardList.IndexOf(shipCard);
-        if (current == 0)
+        if (current <= 0)
         {
             current = shipCardList.Count - 1;
         }
