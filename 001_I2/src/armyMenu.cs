@@ -69,11 +69,11 @@ public class armyMenu : MonoBehaviour
 		//army menu
 
 		//moves camera to second army card
-		if(Input.GetKeyDown("a") && armyUI.activeSelf && !this.cameraZooming){
+		if(Input.GetKeyDown("a") && armyUI.activeSelf && !this.cameraZooming && this.armyCards.Count > 0){
 
 			StartCoroutine(this.nextArmyCard());
 
-		}else if(Input.GetKeyDown("q") && armyUI.activeSelf && !this.cameraZooming){
+		}else if(Input.GetKeyDown("q") && armyUI.activeSelf && !this.cameraZooming && this.armyCards.Count > 0){
 			
 			StartCoroutine(this.previousArmyCard());
 
@@ -117,7 +117,7 @@ public class armyMenu : MonoBehaviour
 					this.cancelBoostRemoval();
 					return;
 			
-				}else if(this.tempSwipe.x < Screen.width/2 && length >= Screen.height/5 && (Vector2.Angle(dif, Vector2.up*-1) < 30) ){ //upper swipe
+				}else if(!this.cameraZooming && this.armyCards.Count > 0 && this.tempSwipe.x < Screen.width/2 && length >= Screen.height/5 && (Vector2.Angle(dif, Vector2.up*-1) < 30) ){ //upper swipe
 			
 					this.tempSwipe = Vector2.zero;
 					this.swipeTime = 0f;
@@ -126,7 +126,7 @@ public class armyMenu : MonoBehaviour
 				
 					StartCoroutine(this.previousArmyCard());
 				
-				}else if(this.tempSwipe.x < Screen.width/2 && length >= Screen.height/5 && (Vector2.Angle(dif, Vector2.up) < 30) ){ //lower swipe
+				}else if(!this.cameraZooming && this.armyCards.Count > 0 && this.tempSwipe.x < Screen.width/2 && length >= Screen.height/5 && (Vector2.Angle(dif, Vector2.up) < 30) ){ //lower swipe
 			
 					this.tempSwipe = Vector2.zero;
 					this.swipeTime = 0f;
@@ -135,7 +135,7 @@ public class armyMenu : MonoBehaviour
 				
 					StartCoroutine(this.nextArmyCard());
 				
-				}else if(this.tempSwipe.x < Screen.width/2 && this.armyCards.Count > 0 && length >= Screen.width/10 && (Vector2.Angle(dif, Vector2.right*-1) < 30) ){//right to left
+				}else if(!this.cameraZooming && this.tempSwipe.x < Screen.width/2 && this.armyCards.Count > 0 && length >= Screen.width/10 && (Vector2.Angle(dif, Vector2.right*-1) < 30) ){//right to left
 			
 					//adds card to army	
 				
