@@ -33,6 +33,8 @@ public class battleCardUI : MonoBehaviour {
 
 	List<GameObject> shipList = new List<GameObject>();
 
+	bool sliding;
+
 	GameObject boostCard;
 
 	float decalageX;
@@ -46,6 +48,14 @@ public class battleCardUI : MonoBehaviour {
 		previewCam = GameManager.singleton.previewCam;
 	}
 	
+	void OnDisable () {
+		if(sliding) {
+			sliding = false;
+			this.transform.Find("SideCard").gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 0);
+			GameManager.singleton.CanAct = true;
+		}
+	}
+
 	// Update is called once per frame
 	void Update () {
 		if(shipPreview != null) {
@@ -539,6 +549,7 @@ public class battleCardUI : MonoBehaviour {
 	/// </summary>
 	IEnumerator changeCardToNext() {
 		GameManager.singleton.CanAct = false;
+		sliding = true;
 		float timer = 0;
 		showInfo();
 		this.transform.Find("SideCard").gameObject.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
@@ -563,8 +574,9 @@ public class battleCardUI : MonoBehaviour {
 		this.transform.Find("SideCard").Find("Order").Find("Text").gameObject.SetActive(false);
 		this.transform.Find("SideCard").Find("Order").Find("Text").gameObject.SetActive(true);
 
-		// CanAct is only restored when the coroutine completes. If this object is disabled
-		// mid-slide the coroutine stops and input stays blocked.
+		// CanAct is restored when the coroutine completes. If this object is disabled
+		// mid-slide, OnDisable restores it instead.
+		sliding = false;
 		GameManager.singleton.CanAct = true;
 	}
 
@@ -574,7 +586,7 @@ public class battleCardUI : MonoBehaviour {
 			return;
 		int index = shipList.IndexOf(profile.gameObject);
 		// Stepping back from the first ship wraps to the last.
-		if(index == 0) {
+		if(index <= 0) {
 			index = shipList.Count - 1;
 		} else {
 			index--;
@@ -588,6 +600,7 @@ public class battleCardUI : MonoBehaviour {
 
 	IEnumerator changeCardToPrevious() {
 		GameManager.singleton.CanAct = false;
+		sliding = true;
 		float timer = 0;
 		showInfo();
 		this.transform.Find("SideCard").gameObject.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
@@ -607,6 +620,7 @@ public class battleCardUI : MonoBehaviour {
 		this.transform.Find("SideCard").Find("Critical").Find("Text").gameObject.SetActive(true);
 		this.transform.Find("SideCard").Find("Order").Find("Text").gameObject.SetActive(false);
 		this.transform.Find("SideCard").Find("Order").Find("Text").gameObject.SetActive(true);
+		sliding = false;
 		GameManager.singleton.CanAct = true;
 	}
 
