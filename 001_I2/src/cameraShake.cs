@@ -28,6 +28,7 @@ public class cameraShake : MonoBehaviour
 			OriginalPos = transform.position;	// Save the camera's current position so we have something to return to after the shake is cancelled
 			isShakeRunning = true;
 			float currentShakeIntensity = shakeIntensity;
+			float decayRate = shakeIntensity/duration;
 			
 			while(currentShakeIntensity > 0)
 			{
@@ -39,7 +40,7 @@ public class cameraShake : MonoBehaviour
 				}
 				// Intensity falls linearly to zero over duration seconds; intensity 5 gives 0.5
 				// units at the start.
-				currentShakeIntensity -= (shakeIntensity/duration) * Time.deltaTime;	// Countdown based on how long we last want the shake to go on for
+				currentShakeIntensity -= decayRate * Time.deltaTime;	// Countdown based on how long we last want the shake to go on for
 				yield return null;
 			}
 			isShakeRunning = false;
