@@ -411,7 +411,7 @@ public partial class GameManager : Photon.MonoBehaviour  {
             yield return new WaitForSeconds(0.3f);
             // In a volley, selectedWeapons[0] decides whether turrets turn and how fast; every
             // weapon lerps its own start and end rotation over that same timer.
-            if (selectedWeapons[0].GetComponent<ShipWeapon>().weaponObjects[0].CompareTag("tourelle"))
+            if (selectedWeapons[0].GetComponent<ShipWeapon>().weaponObjects.Count > 0 && selectedWeapons[0].GetComponent<ShipWeapon>().weaponObjects[0].CompareTag("tourelle"))
             {
                 SFXManager.singleton.source.PlayOneShot(SFXManager.singleton.otherSFX[0]);
                 Quaternion wantedDirection = Quaternion.LookRotation(targetShip.transform.position - shootingShip.transform.position, Vector3.up);
@@ -442,7 +442,7 @@ public partial class GameManager : Photon.MonoBehaviour  {
                     yield return null;
                 }
             }
-            if (PhotonNetwork.offlineMode || currentPlayer.externalID == PhotonNetwork.player.ID)
+            if ((PhotonNetwork.offlineMode || currentPlayer.externalID == PhotonNetwork.player.ID) && weaponProfile != null)
             {
                 Vector3 cameraPos = shipPosition + (new Vector3(mainCam.transform.position.x, 0, mainCam.transform.position.z) - shipPosition).normalized * ((shootingShip.GetComponent<ShipProfile>().baseSize / 2) + 2);
                 // In a volley, weaponProfile may be null, so this switch depends on it being set.
