@@ -20,10 +20,11 @@ public class handMovement : MonoBehaviour {
 		Vector2 v2 = Vector2.Lerp(originPosition,finalPosition,pointerTimer);
 		gameObject.GetComponent<UnityEngine.UI.Image>().rectTransform.anchoredPosition = v2;
 
-		// The timer may overshoot slightly past 0 or 1 before flipping; Lerp clamps, so the image
-		// rests at the end for that frame.
+		// The timer may overshoot past 0 or 1; Lerp clamps, so the image rests at the end for that
+		// frame, and the timer is brought back to that end and turns toward the other.
 		if(pointerTimer > 1 || pointerTimer < 0 ){
-			descending = !descending;
+			descending = pointerTimer < 0;
+			pointerTimer = Mathf.Clamp01(pointerTimer);
 		}
 	}
 }
