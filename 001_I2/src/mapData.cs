@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 
@@ -10,6 +11,35 @@ public class mapData:MonoBehaviour {
 	public ContainedMapData savedMapData;
 
 	public static mapData MapData;
+
+	private sealed class SaveDataBinder : SerializationBinder {
+		private static readonly HashSet<Type> allowedTypes = new HashSet<Type> {
+			typeof(string),
+			typeof(ContainedMapData),
+			typeof(ContainedMapData.missionData),
+			typeof(ContainedMapData.boostCardData),
+			typeof(ContainedMapData.shipCardData),
+			typeof(ContainedMapData.fleetData),
+			typeof(List<ContainedMapData.missionData>),
+			typeof(List<int[]>),
+			typeof(List<ContainedMapData.boostCardData>),
+			typeof(List<ContainedMapData.shipCardData>),
+			typeof(List<string>),
+			typeof(List<ContainedMapData.fleetData>)
+		};
+
+		public override Type BindToType(string assemblyName, string typeName){
+			Type type = Type.GetType (typeName + ", " + assemblyName);
+			Type element = type;
+			while (element != null && element.IsArray) {
+				element = element.GetElementType ();
+			}
+			if (element == null || !(element.IsPrimitive || allowedTypes.Contains (element))) {
+				throw new SerializationException ("Unexpected type in map data: " + typeName);
+			}
+			return type;
+		}
+	}
 
 	public void Awake(){
 
@@ -53,6 +83,7 @@ public class mapData:MonoBehaviour {
 		}
 		if (File.Exists (Application.persistentDataPath + mapName)) {
 			BinaryFormatter formatter = new BinaryFormatter ();
+			formatter.Binder = new SaveDataBinder ();
 			FileStream fileStream = File.Open (Application.persistentDataPath + mapName, FileMode.Open);
 
 			savedMapData = (ContainedMapData)formatter.Deserialize (fileStream);
