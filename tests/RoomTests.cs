@@ -64,6 +64,22 @@ public class RoomTests : GameTest
         Assert.Null(PhotonNetwork.room);
     }
 
+    [Fact]
+    public void ASavedFleetThatNamesACardNoLongerListedIsLoadedWithoutIt()
+    {
+        var screen = new RoomScreen();
+        saveArmyDescription.ArmyDescription.armiesSaved.armySaved[0].cardPrefabNames.Add("gone");
+        saveArmyDescription.ArmyDescription.Save();
+        Frames(1);
+        roomMaking.singleton.createBFGRoom(true);
+        screen.passwordField.text = "1234";
+        roomMaking.singleton.validatePassword();
+        screen.ChooseFleet();
+
+        Assert.Equal(new[] { "Lunar" }, GameObject.Find("ArmyListP1").GetComponent<ArmyList>().shipPrefabs);
+        Assert.True(screen.waiting.activeSelf);
+    }
+
     [Theory]
     [InlineData(0, 0, 0, 0, "A B")]
     [InlineData(0, 0, 0, 1, "C D")]

@@ -942,8 +942,7 @@ public class genericArmyCreator : MonoBehaviour
         lockSelection = new int[] { 0, 0, 0, 0, 0 };
         foreach (GameObject card in selectedCards)
         {
-            // The null check skips entries left empty, for example a saved card name that matched
-            // no card on load.
+            // The null check skips entries left empty.
             if (card && card.GetComponent<ShipCard>().prefabLinks[0].GetComponent<ShipProfile>().prettyCategory == ShipProfile.EprettyCategory.escort)
                 lockSelection[0]++;
             else if (card && card.GetComponent<ShipCard>().prefabLinks[0].GetComponent<ShipProfile>().prettyCategory == ShipProfile.EprettyCategory.lightCruiser)
@@ -2164,13 +2163,15 @@ public class genericArmyCreator : MonoBehaviour
         foreach (string cardName in saveData.cardPrefabNames)
         {
             GameObject temp = shipCardList.Find(cacard => cacard.name == cardName || cacard.GetComponent<ShipCard>().cardID == cardName);
-            // A name with no matching card adds null to selectedCards. The null check in
-            // updateLockedFilters skips such entries.
+            // A name with no matching card is left out.
             if (temp == null)
             {
                 Debug.Log("what the fuck");
             }
-            selectedCards.Add(temp);
+            else
+            {
+                selectedCards.Add(temp);
+            }
         }
 
         setCardListAccordingToFilters();

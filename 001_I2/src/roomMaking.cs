@@ -499,7 +499,8 @@ public class roomMaking : MonoBehaviour
             GameObject foundCard = shipCardList.Find(cacard => cacard.name == cardName || cacard.GetComponent<ShipCard>().cardID == cardName);
             if (foundCard == null)
                 Debug.Log("what the fuck");
-            selectedCards.Add(foundCard);
+            else
+                selectedCards.Add(foundCard);
         }
 
         hideLoadPanel();
