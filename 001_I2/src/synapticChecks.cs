@@ -50,9 +50,8 @@ public class synapticChecks : MonoBehaviour {
             {
                 foreach (GameObject enemyShip in player.units)
                 {
-                    // This tests the ship passed in, not enemyShip, so if that ship is a hulk no
-                    // enemies are collected at all.
-                    if (!ship.GetComponent<ShipProfile>().isHulk)
+                    // Destroyed units can leave null entries; those and hulks are skipped.
+                    if (enemyShip && !enemyShip.GetComponent<ShipProfile>().isHulk)
                         listOfEnnemyUnits.Add(enemyShip);
                 }
             }
