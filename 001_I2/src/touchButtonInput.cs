@@ -72,8 +72,10 @@ public class touchButtonInput : MonoBehaviour, IPointerEnterHandler, IPointerUpH
         if (gameObject.GetComponent<Button>().interactable)
         {
             // This clicks the current selection, which may be a different button the pointer slid
-            // onto after the press; that object must have a Button.
-            if (GameObject.Find("EventSystem").GetComponent<EventSystem>().currentSelectedGameObject != null)
+            // onto after the press, unless the EventSystem already clicks this button on release;
+            // that object must have a Button.
+            if (GameObject.Find("EventSystem").GetComponent<EventSystem>().currentSelectedGameObject != null
+                && !(GameObject.Find("EventSystem").GetComponent<EventSystem>().currentSelectedGameObject == gameObject && eventData.eligibleForClick))
             {
                 GameObject.Find("EventSystem").GetComponent<EventSystem>().currentSelectedGameObject.GetComponent<Button>().OnPointerClick(eventData); ;
             }

@@ -27,5 +27,8 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
 
         public InputButton button { get; set; }
+
+        /// <summary>Whether the release may still click the pressed object.</summary>
+        public bool eligibleForClick { get; set; }
     }
 }
