@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 5: the AI's turn, as initPhase hands it to I_ArtificialIntelligence.CustomUpdate.</summary>
+/// <summary>The AI's turn, as initPhase hands it to I_ArtificialIntelligence.CustomUpdate.</summary>
 public class AITurnTests : GameTest
 {
     [Theory]

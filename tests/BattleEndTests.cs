@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Job 7: the end of a battle: its winner, the stats screen, surrender, and the way back to the menu.</summary>
+/// <summary>The end of a battle: its winner, the stats screen, surrender, and the way back to the menu.</summary>
 public class BattleEndTests : GameTest, IDisposable
 {
     static readonly (bool, missionObjective.objectiveType)[] BestPoints =

@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Job 6: a battle is saved as it is played, and resumed from the menu as it was left.</summary>
+/// <summary>A battle is saved as it is played, and resumed from the menu as it was left.</summary>
 public class BattleSaveTests : GameTest, IDisposable
 {
     void IDisposable.Dispose()

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Job 3 (battle half): from the fleets the builder leaves, the battle level is set up to turn 1.</summary>
+/// <summary>From the fleets the builder leaves, the battle level is set up to turn 1.</summary>
 public class BattleStartTests : GameTest
 {
     static bool InZone(GameObject ship, Rect zone) { return zone.Contains(new Vector2(ship.transform.position.x, ship.transform.position.z)); }

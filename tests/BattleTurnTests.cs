@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 4: a battle turn, played by two players at one device (hot-seat) through the handlers of the ship panel's
+/// A battle turn, played by two players at one device (hot-seat) through the handlers of the ship panel's
 /// buttons: orders, movement, shooting and ordnance; then the rules the turn rests on.
 /// </summary>
 public class BattleTurnTests : GameTest

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 8: the campaign map (Cryptus unless told), through MapManager as the game joins it.</summary>
+/// <summary>The campaign map (Cryptus unless told), through MapManager as the game joins it.</summary>
 public class CampaignMapTests : GameTest
 {
     public CampaignMapTests()

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Job 9: a challenge run, from the fleet builder through its battles to the next one or back to the menu.</summary>
+/// <summary>A challenge run, from the fleet builder through its battles to the next one or back to the menu.</summary>
 public class ChallengeTests : GameTest, IDisposable
 {
     static readonly string[] battles = { "CH_IM_1", "CH_SM_2", "CH_TY_3", "CH_NC_4", "CH_CH_1" };

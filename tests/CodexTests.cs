@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 13: the codex page for the phase, the help texts, and the ship card viewer with its boost cards and filters.</summary>
+/// <summary>The codex page for the phase, the help texts, and the ship card viewer with its boost cards and filters.</summary>
 public class CodexTests : GameTest
 {
     static GameManager Skirmish(bool toTurnOne = true)

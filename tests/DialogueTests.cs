@@ -6,7 +6,7 @@ using Xunit;
 using static Dialogue;
 using static DialogueFixture;
 
-/// <summary>Job 14: scripted dialogues started by the level's events, cutscenes skipped to the next level, subtitles.</summary>
+/// <summary>Scripted dialogues started by the level's events, cutscenes skipped to the next level, subtitles.</summary>
 public class DialogueTests : GameTest
 {
     static GameManager Skirmish()

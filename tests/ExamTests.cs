@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 15: the training exams, from the menu's list to an exam won and the re-rolls it gives.</summary>
+/// <summary>The training exams, from the menu's list to an exam won and the re-rolls it gives.</summary>
 public class ExamTests : GameTest, IDisposable
 {
     public ExamTests() { ChallengeLevels.Follow(); }

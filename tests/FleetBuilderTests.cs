@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using static FleetBuilderFixture;
 
-/// <summary>Job 2: build, save, load and delete a fleet in genericArmyCreator; job 3: its hand-over to the battle.</summary>
+/// <summary>Build, save, load and delete a fleet in genericArmyCreator; its hand-over to the battle.</summary>
 public class FleetBuilderTests : GameTest
 {
     static readonly PointerEventData click = new PointerEventData(null);
@@ -195,7 +195,7 @@ public class FleetBuilderTests : GameTest
         Assert.All(builder.shipCardList, c => Assert.StartsWith("imp_", c.name));
     }
 
-    // --- job 3: the hand-over to the battle ---
+    // --- the hand-over to the battle ---
 
     [Fact]
     public void ASkirmishHandsBothFleetsToTheBattleThroughTheLoadingScreen()

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 10: the multiplayer room on the Photon stand-in; then the password check and the room list filter.</summary>
+/// <summary>The multiplayer room on the Photon stand-in; then the password check and the room list filter.</summary>
 public class RoomTests : GameTest
 {
     [Fact]

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 16: the credits and victory screens; job 17: the AI test launcher.</summary>
+/// <summary>The credits and victory screens; the AI test launcher.</summary>
 public class ScreensTests : GameTest
 {
     [Fact]

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 1: the loading screen opens the level named in nextLevelName.levelName; job 12: the language switch.</summary>
+/// <summary>The loading screen opens the level named in nextLevelName.levelName; the language switch.</summary>
 public class StartTests : GameTest
 {
     [Fact]

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using static FleetBuilderFixture;
 
-/// <summary>Job 11: buying a faction in the store (StoreManager with the stand-in store, which answers unpaid).</summary>
+/// <summary>Buying a faction in the store (StoreManager with the stand-in store, which answers unpaid).</summary>
 public class StoreTests : GameTest
 {
     const string Necron = "xgt78gh_57obl==";
