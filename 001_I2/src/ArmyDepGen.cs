@@ -568,8 +568,7 @@ public class ArmyDepGen : MonoBehaviour
     /// </summary>
     static public float[] vector3ToFloat(Vector3 vec)
     {
-        float[] floatTable = { vec.x, vec.y, vec.z };
-        return floatTable;
+        return new float[] { vec.x, vec.y, vec.z };
     }
 
     /// <summary>
@@ -585,8 +584,7 @@ public class ArmyDepGen : MonoBehaviour
         }
         else
         {
-            Vector3 vec = new Vector3(floatTable[0], floatTable[1], floatTable[2]);
-            return vec;
+            return new Vector3(floatTable[0], floatTable[1], floatTable[2]);
         }
     }
 }

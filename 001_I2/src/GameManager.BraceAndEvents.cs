@@ -503,27 +503,23 @@ public partial class GameManager : Photon.MonoBehaviour
     /// </summary>
     public float[] colorToFloat(Color col)
     {
-        float[] badaboum = new float[4] { col.r, col.g, col.b, col.a };
-        return badaboum;
+        return new float[4] { col.r, col.g, col.b, col.a };
     }
     public Color floatToColor(float[] floatTable)
     {
         // Any array not of length 4 gives white instead of throwing.
         if (floatTable.Length != 4) { return Color.white; }
-        Color color = new Color(floatTable[0], floatTable[1], floatTable[2], floatTable[3]);
-        return color;
+        return new Color(floatTable[0], floatTable[1], floatTable[2], floatTable[3]);
     }
     public float[] vector3ToFloat(Vector3 vec)
     {
-        float[] badaboum = new float[3] { vec.x, vec.y, vec.z };
-        return badaboum;
+        return new float[3] { vec.x, vec.y, vec.z };
     }
     public Vector3 floatToVector3(float[] floatTable)
     {
         // Any array not of length 3 gives the zero vector.
         if (floatTable.Length != 3) { return Vector3.zero; }
-        Vector3 color = new Vector3(floatTable[0], floatTable[1], floatTable[2]);
-        return color;
+        return new Vector3(floatTable[0], floatTable[1], floatTable[2]);
     }
     #endregion
 

@@ -168,8 +168,7 @@ public partial class GameManager : Photon.MonoBehaviour
                         Int32.Parse(shipUI.gameObject.transform.Find("Image").Find("Sub_special_weapons").Find("ordnance_pannel").Find("Text").gameObject.GetComponent<Text>().text));
         // Subtracts the craft already picked, so each later wave in the same selection gets only
         // what is left. Example: cap 6 with 4 picked gives 2.
-        int intReturn = wmax - ordnancesSelected;
-        return intReturn;
+        return wmax - ordnancesSelected;
     }
 
     public void clearAndPrepareOrdnances()

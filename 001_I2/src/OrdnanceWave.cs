@@ -222,7 +222,7 @@ public class OrdnanceWave : MonoBehaviour
     //Get all fighters in this wave
     public List<GameObject> getFighters()
     {
-        List<GameObject> le_list = ordnances.FindAll(ord =>
+        return ordnances.FindAll(ord =>
         {
             if (ord == null) { return false; }
             else
@@ -230,63 +230,57 @@ public class OrdnanceWave : MonoBehaviour
                 return ord.GetComponent<OrdnanceProfile>().type == OrdnanceProfile.ordnanceType.fighter;
             }
         });
-        return le_list;
     }
 
     //Get all bombers in this wave
     public List<GameObject> getBombers()
     {
-        List<GameObject> le_list = ordnances.FindAll(ord =>
+        return ordnances.FindAll(ord =>
         {
             if (ord == null) { return false; }
             else { return ord.GetComponent<OrdnanceProfile>().type == OrdnanceProfile.ordnanceType.bomber; }
         });
-        return le_list;
     }
 
     //Get all assaults in this wave
     public List<GameObject> getAssaults()
     {
-        List<GameObject> le_list = ordnances.FindAll(ord =>
+        return ordnances.FindAll(ord =>
         {
             if (ord == null) { return false; }
 
             else { return ord.GetComponent<OrdnanceProfile>().type == OrdnanceProfile.ordnanceType.assault; }
         });
-        return le_list;
     }
 
     //Get all thunderhawks in this wave
     public List<GameObject> getThunderhawks()
     {
-        List<GameObject> le_list = ordnances.FindAll(ord =>
+        return ordnances.FindAll(ord =>
         {
             if (ord == null) { return false; }
             else return ord.GetComponent<OrdnanceProfile>().type == OrdnanceProfile.ordnanceType.thunderhawk;
         });
-        return le_list;
     }
 
     //Get all torpedoes in this wave
     public List<GameObject> getTorpedoes()
     {
-        List<GameObject> le_list = ordnances.FindAll(ord =>
+        return ordnances.FindAll(ord =>
         {
             if (ord == null) { return false; }
             return ord.GetComponent<OrdnanceProfile>().type == OrdnanceProfile.ordnanceType.torpedoe;
         });
-        return le_list;
     }
 
     //Get all boardingTorpedoes in this wave
     public List<GameObject> getBoardingTorp()
     {
-        List<GameObject> le_list = ordnances.FindAll(ord =>
+        return ordnances.FindAll(ord =>
         {
             if (ord == null) { return false; }
             return ord.GetComponent<OrdnanceProfile>().type == OrdnanceProfile.ordnanceType.boardingTorpedoe;
         });
-        return le_list;
     }
 
     //Called at the begining of each turn, reinit the wave's movement, and its turning capabilities
