@@ -54,7 +54,7 @@ public class CurrentState : Photon.MonoBehaviour{
 	}
 
 	public void setReticule(Color color){
-		GameObject reticule = (GameObject)Instantiate (Resources.Load<GameObject> ("UI/reticule"));
+		GameObject reticule = Instantiate (Resources.Load<GameObject> ("UI/reticule"));
 		reticule.GetComponent<reticule> ().owningShip = this.gameObject;
 		reticule.transform.GetChild (0).gameObject.GetComponent<UnityEngine.UI.Image> ().color = color;
 		reticule.transform.GetChild (1).GetChild (0).GetComponent<UnityEngine.UI.Image> ().color = color;

@@ -53,7 +53,7 @@ public class GameCreator : MonoBehaviour
         }
         if (GameObject.Find("tempSpace") == null)
         {
-            GameObject tempSpace = (GameObject)Instantiate(Resources.Load("BASE/tempSpace") as GameObject);
+            GameObject tempSpace = Instantiate(Resources.Load("BASE/tempSpace") as GameObject);
             tempSpace.name = "tempSpace";
         }
 

@@ -174,7 +174,7 @@ public partial class GameManager : Photon.MonoBehaviour
 
                     // The circle is parented with worldPositionStays false and then zeroed, so it
                     // sits at the ship's origin.
-                    GameObject temp = Instantiate(Resources.Load<GameObject>("UI/squadronCircle"), Vector3.zero, Quaternion.identity) as GameObject;
+                    GameObject temp = Instantiate(Resources.Load<GameObject>("UI/squadronCircle"), Vector3.zero, Quaternion.identity);
                     temp.transform.SetParent(ship.transform, false);
                     temp.transform.localPosition = Vector3.zero;
                     temp.name = "squadronCircle";
@@ -297,7 +297,7 @@ public partial class GameManager : Photon.MonoBehaviour
                         tempSquadron.GetComponent<Squadron>().totalPointValue += ship.GetComponent<ShipProfile>().pointValue;
                         ship.GetComponent<ShipProfile>().squadron = tempSquadron;
 
-                        GameObject temp = Instantiate(Resources.Load<GameObject>("UI/squadronCircle"), Vector3.zero, Quaternion.identity) as GameObject;
+                        GameObject temp = Instantiate(Resources.Load<GameObject>("UI/squadronCircle"), Vector3.zero, Quaternion.identity);
                         temp.transform.SetParent(ship.transform, false);
                         temp.transform.localPosition = Vector3.zero;
                         temp.name = "squadronCircle";
@@ -411,7 +411,7 @@ public partial class GameManager : Photon.MonoBehaviour
                     squadron.GetComponent<Squadron>().originalNumberOfShips++;
                     squadron.GetComponent<Squadron>().totalPointValue += ship.GetComponent<ShipProfile>().pointValue;
                     ship.GetComponent<ShipProfile>().squadron = squadron;
-                    GameObject temp = Instantiate(Resources.Load<GameObject>("UI/squadronCircle"), Vector3.zero, Quaternion.identity) as GameObject;
+                    GameObject temp = Instantiate(Resources.Load<GameObject>("UI/squadronCircle"), Vector3.zero, Quaternion.identity);
                     temp.transform.SetParent(ship.transform, false);
                     temp.transform.localPosition = Vector3.zero;
                     temp.name = "squadronCircle";

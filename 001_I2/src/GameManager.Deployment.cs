@@ -425,7 +425,7 @@ public partial class GameManager : Photon.MonoBehaviour
         // baseSize 3.9 loads "UI/base_3", so a prefab must exist for each whole size.
         int circleSize = (int)(ship.GetComponent<ShipProfile>().baseSize);
 
-        GameObject compass = Instantiate(Resources.Load<GameObject>("UI/base_" + circleSize), Vector3.zero, ship.transform.rotation) as GameObject;
+        GameObject compass = Instantiate(Resources.Load<GameObject>("UI/base_" + circleSize), Vector3.zero, ship.transform.rotation);
         compass.transform.forward = Vector3.up * -1;
         compass.transform.SetParent(ship.transform, false);
         // The line's second point is set to minus the model's local height, so the line reaches
@@ -470,7 +470,7 @@ public partial class GameManager : Photon.MonoBehaviour
         squadron.GetComponent<Squadron>().totalPointValue += ship.GetComponent<ShipProfile>().pointValue;
         ship.GetComponent<ShipProfile>().squadron = squadron;
 
-        GameObject sq = Instantiate(Resources.Load<GameObject>("UI/squadronCircle"), Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject sq = Instantiate(Resources.Load<GameObject>("UI/squadronCircle"), Vector3.zero, Quaternion.identity);
         sq.transform.SetParent(ship.transform, false);
         sq.transform.localPosition = Vector3.zero;
         sq.name = "squadronCircle";

@@ -215,7 +215,7 @@ public partial class GameManager : Photon.MonoBehaviour
 		// players.
 		foreach (ContainedBattleData.PlayerData pd in containerData.players)
 		{
-			g1=(GameObject)PhotonNetwork.Instantiate("GCPlayer", Vector3.zero, Quaternion.identity,0);
+			g1=PhotonNetwork.Instantiate("GCPlayer", Vector3.zero, Quaternion.identity,0);
 			GCPlayer component=g1.GetComponent<GCPlayer>();
 			component.units.Clear();
 			component.ordnanceWaves.Clear();
@@ -255,7 +255,7 @@ public partial class GameManager : Photon.MonoBehaviour
 				// waveRelationship entry, so objectives or reinforcements that refer to it fail
 				// their lookup.
 				if(owd.ordnances.Count>0){
-					g1=(GameObject)PhotonNetwork.Instantiate("ordnanceWave", Vector3.zero, Quaternion.identity,0);
+					g1=PhotonNetwork.Instantiate("ordnanceWave", Vector3.zero, Quaternion.identity,0);
 					waveRelationship.Add(owd.waveID,g1);
 					OrdnanceWave component=g1.GetComponent<OrdnanceWave>();
 					//player1 reinforcement got ownerID=666 because not existing at the time of save
@@ -275,7 +275,7 @@ public partial class GameManager : Photon.MonoBehaviour
 					component.reinforcement=owd.reinforcement;
 					foreach (ContainedBattleData.OrdnanceData od in owd.ordnances)
 					{	
-						GameObject newOrd=(GameObject)PhotonNetwork.Instantiate(od.resourceName, Vector3.zero, Quaternion.identity,0);
+						GameObject newOrd=PhotonNetwork.Instantiate(od.resourceName, Vector3.zero, Quaternion.identity,0);
 						OrdnanceProfile bomber=newOrd.GetComponent<OrdnanceProfile>();
 						//only wave owner can shoot on the wave (used forblast marker)
 						bomber.owner=component.owner;
@@ -301,7 +301,7 @@ public partial class GameManager : Photon.MonoBehaviour
 					}
 				}
 				else{
-					g1=(GameObject)PhotonNetwork.Instantiate("orbitalMine", Vector3.zero, Quaternion.identity,0);
+					g1=PhotonNetwork.Instantiate("orbitalMine", Vector3.zero, Quaternion.identity,0);
 					OrdnanceWave component=g1.GetComponent<OrdnanceWave>();
 					players[owd.ownerID].ordnanceWaves.Add(g1);
 					component.owner=players[owd.ownerID];
@@ -322,7 +322,7 @@ public partial class GameManager : Photon.MonoBehaviour
 		foreach (ContainedBattleData.ShipData sd in containerData.ships)
 		{
 			try{
-				g1=(GameObject)PhotonNetwork.Instantiate(sd.resourceName, Vector3.zero, Quaternion.identity,0);
+				g1=PhotonNetwork.Instantiate(sd.resourceName, Vector3.zero, Quaternion.identity,0);
 				// Add throws on a duplicate shipID, so a repeated id drops the later ship.
 				shipRelationship.Add(sd.shipID,g1);
 				ShipProfile profile=g1.GetComponent<ShipProfile>();
@@ -402,7 +402,7 @@ public partial class GameManager : Photon.MonoBehaviour
 					//else create new squadron and add relationship
 					else
 					{
-						g2=(GameObject)PhotonNetwork.Instantiate("squadron", Vector3.zero, Quaternion.identity,0);
+						g2=PhotonNetwork.Instantiate("squadron", Vector3.zero, Quaternion.identity,0);
 						squadronRelationship.Add(sd.squadron,g2);
 						profile.squadron=g2;
 						Squadron sq=g2.GetComponent<Squadron>();
@@ -513,14 +513,14 @@ public partial class GameManager : Photon.MonoBehaviour
 					if(dd.resourceName=="blast_marker")
 					{
 						string prefix = lowQuality?"blast_marker_low":"blast_marker";
-						GameObject blastMarker=(GameObject)PhotonNetwork.InstantiateSceneObject(prefix, Vector3.zero, Quaternion.identity,0,null);
+						GameObject blastMarker=PhotonNetwork.InstantiateSceneObject(prefix, Vector3.zero, Quaternion.identity,0,null);
 						blastMarker.transform.position =floatToVector3(dd.position);
 						blastMarker.transform.eulerAngles =floatToVector3(dd.rotation);
 						// Ships around each restored blast marker are updated on all clients.
 						base.gameObject.GetPhotonView().RPC("updateShipAroundBlast",PhotonTargets.All,blastMarker.GetPhotonView().viewID);
 					}
 					else{
-						GameObject decorum=(GameObject)PhotonNetwork.InstantiateSceneObject(dd.resourceName, Vector3.zero, Quaternion.identity,0,null);
+						GameObject decorum=PhotonNetwork.InstantiateSceneObject(dd.resourceName, Vector3.zero, Quaternion.identity,0,null);
 						decorum.transform.position =floatToVector3(dd.position);
 						decorum.transform.eulerAngles =floatToVector3(dd.rotation);
 
@@ -587,7 +587,7 @@ public partial class GameManager : Photon.MonoBehaviour
 		foreach (ContainedBattleData.BoardingData bd in containerData.boardings)
 		{
 			try{
-				g1=(GameObject) PhotonNetwork.Instantiate ("Boarding", Vector3.zero, Quaternion.identity,0);
+				g1=PhotonNetwork.Instantiate ("Boarding", Vector3.zero, Quaternion.identity,0);
 				GameObject ship1=shipRelationship[bd.ship1];
 				GameObject ship2=shipRelationship[bd.ship2];
 				g1.GetComponent<boarding>().initialize(ship1,ship2);

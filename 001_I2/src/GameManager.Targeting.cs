@@ -127,7 +127,7 @@ public partial class GameManager : Photon.MonoBehaviour
                     }
                     else
                     {
-                        GameObject lineTarget = (GameObject)Instantiate(Resources.Load<GameObject>("UI/lineTarget"));
+                        GameObject lineTarget = Instantiate(Resources.Load<GameObject>("UI/lineTarget"));
                         lineTarget.transform.SetParent(linesToTarget.transform);
                         lineTarget.transform.SetAsFirstSibling();
                         lineRenderer = (lineTarget.GetComponent<GCLineRenderer>());
@@ -153,7 +153,7 @@ public partial class GameManager : Photon.MonoBehaviour
                     }
                     else
                     {
-                        GameObject lineTarget = (GameObject)Instantiate(Resources.Load<GameObject>("UI/lineTarget"));
+                        GameObject lineTarget = Instantiate(Resources.Load<GameObject>("UI/lineTarget"));
                         lineTarget.transform.SetParent(linesToTarget.transform);
                         lineTarget.transform.SetAsFirstSibling();
                         lineRenderer = (lineTarget.GetComponent<GCLineRenderer>());

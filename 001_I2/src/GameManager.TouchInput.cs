@@ -460,7 +460,7 @@ public partial class GameManager : Photon.MonoBehaviour
 		if(clear){
 			ordnanceNodes.Clear();
 		}
-		GameObject nde = Instantiate(node, position, Quaternion.identity) as GameObject;	//Instantiate a node, increment the counter and let it find its order
+		GameObject nde = Instantiate(node, position, Quaternion.identity);	//Instantiate a node, increment the counter and let it find its order
 		ordnanceNodes.Add(nde);
 		drawOrdnanceCircle(currentUnit, true);
 	}
@@ -533,7 +533,7 @@ public partial class GameManager : Photon.MonoBehaviour
 								// Remaining movement is speed minus movedThisTurn, measured from
 								// the last node, or from the wave if there are no nodes.
 								if(distance <= currentUnit.GetComponent<OrdnanceWave>().speed - currentUnit.GetComponent<OrdnanceWave>().movedThisTurn){
-									GameObject nde = Instantiate(node, checkHit.point, Quaternion.identity) as GameObject;	//Instantiate a node, increment the counter and let it find its order
+									GameObject nde = Instantiate(node, checkHit.point, Quaternion.identity);	//Instantiate a node, increment the counter and let it find its order
 									ordnanceNodes.Add(nde);
 									drawOrdnanceCircle(currentUnit,true);
 									return;
@@ -542,7 +542,7 @@ public partial class GameManager : Photon.MonoBehaviour
 									Vector3 previousNode = ordnanceNodes.Count > 0 ? ordnanceNodes[ordnanceNodes.Count-1].transform.position : currentUnit.transform.position; 
 									Vector3 dir =  checkHit.point - previousNode;
 									Vector3 set = previousNode + dir.normalized *(currentUnit.GetComponent<OrdnanceWave>().speed - currentUnit.GetComponent<OrdnanceWave>().movedThisTurn);
-									GameObject nde = Instantiate(node, set, Quaternion.identity) as GameObject;	//Instantiate a node, increment the counter and let it find its order
+									GameObject nde = Instantiate(node, set, Quaternion.identity);	//Instantiate a node, increment the counter and let it find its order
 									ordnanceNodes.Add(nde);
 									drawOrdnanceCircle(currentUnit,true);
 									return;

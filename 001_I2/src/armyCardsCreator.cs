@@ -190,7 +190,7 @@ public class armyCardsCreator : MonoBehaviour
     {
         hideInfo();
 
-        shipPreview = (GameObject)Instantiate(profile.shipPreview);
+        shipPreview = Instantiate(profile.shipPreview);
         shipPreview.transform.position = MapManager.singleton.previewCam.transform.position + MapManager.singleton.previewCam.transform.forward * 10 + Vector3.up;
         shipPreview.transform.localEulerAngles = new Vector3(0, 90, -30);
 
@@ -364,7 +364,7 @@ public class armyCardsCreator : MonoBehaviour
             }
             foreach (string ordn in weap.ordnances)
             {
-                GameObject ord = (GameObject)Instantiate(prefabOrdnanceIcon);
+                GameObject ord = Instantiate(prefabOrdnanceIcon);
                 ord.GetComponent<Image>().sprite = getOrdSpriteById(ordn);
                 ord.transform.SetParent(gameObject.transform.Find("BaseCard").Find(tx).Find("OrdTypes"), false);
             }
