@@ -894,7 +894,7 @@ public class AI_Tyranid : I_ArtificialIntelligence {
 
 			if (sw.type == ShipWeapon.weaponType.battery
 				|| sw.type == ShipWeapon.weaponType.bombardment
-				|| sw.type == 0
+				|| sw.type == ShipWeapon.weaponType.lance
 				|| sw.type == ShipWeapon.weaponType.nova) {
 				return false;
 			}

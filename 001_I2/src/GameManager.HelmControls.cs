@@ -82,15 +82,15 @@ public partial class GameManager : Photon.MonoBehaviour {
             // Ring search from the ship after the current one. It stops when it comes back to the
             // current ship, or to index 0 if nothing was selected.
             currentShip = currentShip >= s.ships.Count - 1 ? 0 : currentShip + 1;
-            while (s.ships [(int)currentShip].GetComponent<CurrentState> ().actionTaken) {
+            while (s.ships [currentShip].GetComponent<CurrentState> ().actionTaken) {
                 currentShip = currentShip >= s.ships.Count - 1 ? 0 : currentShip + 1;
-                if (  ( currentUnit==null && currentShip==0)  || (currentUnit!=null && s.ships [(int)currentShip] == currentUnit)) {
+                if (  ( currentUnit==null && currentShip==0)  || (currentUnit!=null && s.ships [currentShip] == currentUnit)) {
                     result = null;
                     break;
                 }
             }
-            if (s.ships [(int)currentShip] != currentUnit)
-                result = s.ships [(int)currentShip];
+            if (s.ships [currentShip] != currentUnit)
+                result = s.ships [currentShip];
         }
         if (!CanAct || result != null && !canSelectShip (result))
             return;

@@ -326,7 +326,7 @@ public partial class GameManager : Photon.MonoBehaviour  {
                             // Weapon type 0 shows a lance beam unless the faction is tyranids;
                             // gauss always does. && binds before ||, so the tyranid test applies
                             // only to type 0.
-                            if ((int)weaponProfile.type == 0 && shootingShip.GetComponent<ShipProfile>().faction != ArmyList.faction.tyranids || weaponProfile.type == ShipWeapon.weaponType.gauss)
+                            if (weaponProfile.type == ShipWeapon.weaponType.lance && shootingShip.GetComponent<ShipProfile>().faction != ArmyList.faction.tyranids || weaponProfile.type == ShipWeapon.weaponType.gauss)
                             {
                                 createLanceLaser(go.transform.GetChild(0).transform.GetChild(0).gameObject, targetShip);
                             }
@@ -339,7 +339,7 @@ public partial class GameManager : Photon.MonoBehaviour  {
                         {
                             go.transform.GetChild(0).GetComponent<ParticleSystem>().Play();
                             go.transform.GetChild(0).GetComponent<AudioSource>().Play();
-                            if ((int)weaponProfile.type == 0 && shootingShip.GetComponent<ShipProfile>().faction != ArmyList.faction.tyranids || weaponProfile.type == ShipWeapon.weaponType.gauss)
+                            if (weaponProfile.type == ShipWeapon.weaponType.lance && shootingShip.GetComponent<ShipProfile>().faction != ArmyList.faction.tyranids || weaponProfile.type == ShipWeapon.weaponType.gauss)
                             {
                                 createLanceLaser(go.transform.GetChild(0).gameObject, targetShip);
                             }
@@ -353,7 +353,7 @@ public partial class GameManager : Photon.MonoBehaviour  {
 
                         // Tyranid type-0 shots are 0.8 s apart per weapon object; all others are
                         // 0.2 s apart.
-                        yield return new WaitForSeconds((int)weaponProfile.type == 0 && shootingShip.GetComponent<ShipProfile>().faction == ArmyList.faction.tyranids ? 0.8f : 0.2f);
+                        yield return new WaitForSeconds(weaponProfile.type == ShipWeapon.weaponType.lance && shootingShip.GetComponent<ShipProfile>().faction == ArmyList.faction.tyranids ? 0.8f : 0.2f);
                         
                     }
                 }
@@ -364,7 +364,7 @@ public partial class GameManager : Photon.MonoBehaviour  {
                 // above stays as it is.
                 if (shootingShip.GetComponent<ShipProfile>().currentOrder == orders.lockOn && weaponProfile.type != ShipWeapon.weaponType.sepulchre)
                 {
-                    yield return new WaitForSeconds(weaponProfile.type == ShipWeapon.weaponType.lightningarc ? 1.8f : (int)weaponProfile.type == 0 && shootingShip.GetComponent<ShipProfile>().faction == ArmyList.faction.tyranids ? 1.2f : 0.5f);
+                    yield return new WaitForSeconds(weaponProfile.type == ShipWeapon.weaponType.lightningarc ? 1.8f : weaponProfile.type == ShipWeapon.weaponType.lance && shootingShip.GetComponent<ShipProfile>().faction == ArmyList.faction.tyranids ? 1.2f : 0.5f);
                     foreach (GameObject go in selectedWeapon.GetComponent<ShipWeapon>().weaponObjects)
                     {
                         if (weaponProfile.type == ShipWeapon.weaponType.bombardment)
@@ -376,7 +376,7 @@ public partial class GameManager : Photon.MonoBehaviour  {
                             go.transform.GetChild(0).transform.GetChild(0).GetComponent<ParticleSystem>().Play();
                             go.transform.GetChild(0).transform.GetChild(0).GetComponent<AudioSource>().Play();
 
-                            if ((int)weaponProfile.type == 0 && shootingShip.GetComponent<ShipProfile>().faction != ArmyList.faction.tyranids || weaponProfile.type == ShipWeapon.weaponType.gauss)
+                            if (weaponProfile.type == ShipWeapon.weaponType.lance && shootingShip.GetComponent<ShipProfile>().faction != ArmyList.faction.tyranids || weaponProfile.type == ShipWeapon.weaponType.gauss)
                             {
                                 createLanceLaser(go.transform.GetChild(0).transform.GetChild(0).gameObject, targetShip);
                             }
@@ -390,7 +390,7 @@ public partial class GameManager : Photon.MonoBehaviour  {
                         {
                             go.transform.GetChild(0).GetComponent<ParticleSystem>().Play();
                             go.transform.GetChild(0).GetComponent<AudioSource>().Play();
-                            if ((int)weaponProfile.type == 0 && shootingShip.GetComponent<ShipProfile>().faction != ArmyList.faction.tyranids || weaponProfile.type == ShipWeapon.weaponType.gauss)
+                            if (weaponProfile.type == ShipWeapon.weaponType.lance && shootingShip.GetComponent<ShipProfile>().faction != ArmyList.faction.tyranids || weaponProfile.type == ShipWeapon.weaponType.gauss)
                             {
                                 createLanceLaser(go.transform.GetChild(0).gameObject, targetShip);
                             }
@@ -399,7 +399,7 @@ public partial class GameManager : Photon.MonoBehaviour  {
                                 createLightningArcFX(go.transform.GetChild(0).gameObject, targetShip);
                             }
                         }
-                        yield return new WaitForSeconds((int)weaponProfile.type == 0 && shootingShip.GetComponent<ShipProfile>().faction == ArmyList.faction.tyranids ? 0.8f : 0.2f);
+                        yield return new WaitForSeconds(weaponProfile.type == ShipWeapon.weaponType.lance && shootingShip.GetComponent<ShipProfile>().faction == ArmyList.faction.tyranids ? 0.8f : 0.2f);
 
                     }
                 }
@@ -510,7 +510,7 @@ public partial class GameManager : Photon.MonoBehaviour  {
                         go2.transform.GetChild(0).transform.GetChild(0).GetComponent<ParticleSystem>().Play();
                         go2.transform.GetChild(0).transform.GetChild(0).GetComponent<AudioSource>().Play();
 
-                        if ((int)tempPro.type == 0 && shootingShip.GetComponent<ShipProfile>().faction != ArmyList.faction.tyranids || tempPro.type == ShipWeapon.weaponType.gauss)
+                        if (tempPro.type == ShipWeapon.weaponType.lance && shootingShip.GetComponent<ShipProfile>().faction != ArmyList.faction.tyranids || tempPro.type == ShipWeapon.weaponType.gauss)
                         {
                             createLanceLaser(go2.transform.GetChild(0).transform.GetChild(0).gameObject, targetShip);
                         }
@@ -524,7 +524,7 @@ public partial class GameManager : Photon.MonoBehaviour  {
                     {
                         go2.transform.GetChild(0).GetComponent<ParticleSystem>().Play();
                         go2.transform.GetChild(0).GetComponent<AudioSource>().Play();
-                        if ((int)tempPro.type == 0 && shootingShip.GetComponent<ShipProfile>().faction != ArmyList.faction.tyranids || tempPro.type == ShipWeapon.weaponType.gauss)
+                        if (tempPro.type == ShipWeapon.weaponType.lance && shootingShip.GetComponent<ShipProfile>().faction != ArmyList.faction.tyranids || tempPro.type == ShipWeapon.weaponType.gauss)
                         {
                             createLanceLaser(go2.transform.GetChild(0).gameObject, targetShip);
                         }
@@ -533,7 +533,7 @@ public partial class GameManager : Photon.MonoBehaviour  {
                             createLightningArcFX(go2.transform.GetChild(0).gameObject, targetShip);
                         }
                     }
-                    yield return new WaitForSeconds((int)tempPro.type == 0 && shootingShip.GetComponent<ShipProfile>().faction == ArmyList.faction.tyranids ? 0.8f : 0.2f);
+                    yield return new WaitForSeconds(tempPro.type == ShipWeapon.weaponType.lance && shootingShip.GetComponent<ShipProfile>().faction == ArmyList.faction.tyranids ? 0.8f : 0.2f);
 
 
                 }
@@ -541,7 +541,7 @@ public partial class GameManager : Photon.MonoBehaviour  {
             }
             if (shootingShip.GetComponent<ShipProfile>().currentOrder == orders.lockOn)
             {
-                yield return new WaitForSeconds(selectedWeapons[0].GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.lightningarc? 1.8f : (int)selectedWeapons[0].GetComponent<ShipWeapon>().type == 0 && shootingShip.GetComponent<ShipProfile>().faction == ArmyList.faction.tyranids ? 1.2f : 0.5f);
+                yield return new WaitForSeconds(selectedWeapons[0].GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.lightningarc? 1.8f : selectedWeapons[0].GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.lance && shootingShip.GetComponent<ShipProfile>().faction == ArmyList.faction.tyranids ? 1.2f : 0.5f);
 
                 for (int i = 0; i < selectedWeapons.Count; i++)
                 {
@@ -562,7 +562,7 @@ public partial class GameManager : Photon.MonoBehaviour  {
                             go2.transform.GetChild(0).transform.GetChild(0).GetComponent<ParticleSystem>().Play();
                             go2.transform.GetChild(0).transform.GetChild(0).GetComponent<AudioSource>().Play();
 
-                            if ((int)tempPro.type == 0 && shootingShip.GetComponent<ShipProfile>().faction != ArmyList.faction.tyranids || tempPro.type == ShipWeapon.weaponType.gauss)
+                            if (tempPro.type == ShipWeapon.weaponType.lance && shootingShip.GetComponent<ShipProfile>().faction != ArmyList.faction.tyranids || tempPro.type == ShipWeapon.weaponType.gauss)
                             {
                                 createLanceLaser(go2.transform.GetChild(0).transform.GetChild(0).gameObject, targetShip);
                             }
@@ -575,7 +575,7 @@ public partial class GameManager : Photon.MonoBehaviour  {
                         {
                             go2.transform.GetChild(0).GetComponent<ParticleSystem>().Play();
                             go2.transform.GetChild(0).GetComponent<AudioSource>().Play();
-                            if ((int)tempPro.type == 0 && shootingShip.GetComponent<ShipProfile>().faction != ArmyList.faction.tyranids || tempPro.type == ShipWeapon.weaponType.gauss)
+                            if (tempPro.type == ShipWeapon.weaponType.lance && shootingShip.GetComponent<ShipProfile>().faction != ArmyList.faction.tyranids || tempPro.type == ShipWeapon.weaponType.gauss)
                             {
                                 createLanceLaser(go2.transform.GetChild(0).gameObject, targetShip);
                             }
@@ -584,7 +584,7 @@ public partial class GameManager : Photon.MonoBehaviour  {
                                 createLightningArcFX(go2.transform.GetChild(0).gameObject, targetShip);
                             }
                         }
-                        yield return new WaitForSeconds((int)tempPro.type == 0 && shootingShip.GetComponent<ShipProfile>().faction == ArmyList.faction.tyranids ? 0.8f : 0.2f);
+                        yield return new WaitForSeconds(tempPro.type == ShipWeapon.weaponType.lance && shootingShip.GetComponent<ShipProfile>().faction == ArmyList.faction.tyranids ? 0.8f : 0.2f);
 
                     }
 

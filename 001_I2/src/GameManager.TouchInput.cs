@@ -500,7 +500,7 @@ public partial class GameManager : Photon.MonoBehaviour
 						Vector3 localTarget = novaShip.transform.InverseTransformPoint(checkHit.point);
 						// Atan2(x, z) in the ship's local space gives the bearing from its bow.
 						// The ±45° test keeps the template in a 90° forward arc.
-						float angleInDegrees = Mathf.Atan2(localTarget.x, localTarget.z) * 180/Mathf.PI;
+						float angleInDegrees = Mathf.Atan2(localTarget.x, localTarget.z) * Mathf.Rad2Deg;
 						
 						// The template only moves when the point is 30 to 150 units away and
 						// inside the forward arc. Otherwise it stays put.

@@ -85,7 +85,7 @@ public class rangeLine : MonoBehaviour {
 		line.points.Clear();
 		var x = -accuracyF;
 		// Arc starts at 45 degrees plus the offset; the default -45 gives 0 to 90 degrees.
-		float angleDebut = Mathf.PI / 4 + (Mathf.PI / 180 * angleDecalage) ;
+		float angleDebut = Mathf.PI / 4 + (Mathf.Deg2Rad * angleDecalage) ;
 		for (var i = 0; i < roundedXPercentage; i++) {
 			x += accuracyF;
 			var toZeroX = range * Mathf.Cos(angleDebut + x);
