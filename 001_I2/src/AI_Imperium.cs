@@ -483,8 +483,8 @@ public class AI_Imperium : I_ArtificialIntelligence
             }
             if (ship)
             {
-                bool hasNovaa = hasNova(ship);
-                if (hasNovaa)
+                bool shipHasNova = hasNova(ship);
+                if (shipHasNova)
                 {
                     GameManager.singleton.novaShip = ship;
                     GameManager.singleton.prepareNovaCannon();

@@ -392,17 +392,17 @@ public class AI_SpaceMarines : I_ArtificialIntelligence
             {
                 if (target.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.cruiser)
                 {
-                    int loca = 0;
+                    int cruisersNearby = 0;
                     foreach (GameObject c in targets)
                     {
-                        if (target != c && Vector3.Distance(target.transform.position, c.transform.position) < 30f) { loca++; }
+                        if (target != c && Vector3.Distance(target.transform.position, c.transform.position) < 30f) { cruisersNearby++; }
                     }
                     // A strict greater-than keeps the first cruiser found when counts are tied.
                     // Starting resCount at -1 lets a cruiser with no neighbours still be chosen.
-                    if (loca > resCount)
+                    if (cruisersNearby > resCount)
                     {
                         res = target;
-                        resCount = loca;
+                        resCount = cruisersNearby;
                     }
                 }
             }

@@ -448,11 +448,11 @@ public partial class GameManager : Photon.MonoBehaviour
 		}
 		// Those same boardings are then cleaned up locally and removed over the network.
 		// removeBoarding returns early for objects that cleanBoarding has already destroyed.
-		List<GameObject> actualBoardingss = boardings.FindAll (boardd => boardd.GetComponent<boarding> ().ship2 == board.ship2);
-		for (int i = 0; i < actualBoardingss.Count; i++) {
-			if(actualBoardingss[i] != null) {
-				cleanBoarding (actualBoardingss[i].GetComponent<boarding>().ship1);
-				this.gameObject.GetPhotonView ().RPC ("removeBoarding", PhotonTargets.All, actualBoardingss[i].GetPhotonView ().viewID);
+		List<GameObject> sameTargetBoardings = boardings.FindAll (boardd => boardd.GetComponent<boarding> ().ship2 == board.ship2);
+		for (int i = 0; i < sameTargetBoardings.Count; i++) {
+			if(sameTargetBoardings[i] != null) {
+				cleanBoarding (sameTargetBoardings[i].GetComponent<boarding>().ship1);
+				this.gameObject.GetPhotonView ().RPC ("removeBoarding", PhotonTargets.All, sameTargetBoardings[i].GetPhotonView ().viewID);
 			}
 		}
 

@@ -19,24 +19,24 @@ public partial class GameManager : Photon.MonoBehaviour
     {
         // Copy and clear braceShip before the first yield, so a new brace request set during the
         // wait is not mixed up with this one.
-        GameObject bracounet = braceShip;
+        GameObject bracingShip = braceShip;
         braceShip = null;
         bonusDice = 0;
         bonusLD = 0;
-        if (orderCheck(bracounet, false))
+        if (orderCheck(bracingShip, false))
         {
             // The 1.6 s pause runs only for a human owner; AI owners resolve at once. Same in the
             // fail branch.
-            if (bracounet.GetComponent<ShipProfile>().owner != null && bracounet.GetComponent<ShipProfile>().owner.human)
+            if (bracingShip.GetComponent<ShipProfile>().owner != null && bracingShip.GetComponent<ShipProfile>().owner.human)
             {
                 yield return new WaitForSeconds(1.6f);
             }
             DiceUI.singleton.fadeAllDice(true);
             // A squadron braces or fails as one: every ship in it gets the same RPCs, not just the
             // ship that was asked.
-            if (bracounet.GetComponent<ShipProfile>().squadron != null)
+            if (bracingShip.GetComponent<ShipProfile>().squadron != null)
             {
-                foreach (GameObject ship in bracounet.GetComponent<ShipProfile>().squadron.GetComponent<Squadron>().ships)
+                foreach (GameObject ship in bracingShip.GetComponent<ShipProfile>().squadron.GetComponent<Squadron>().ships)
                 {
                     // Order 6 is set on every client before the success flag, matching the
                     // single-ship branch below.
@@ -46,28 +46,28 @@ public partial class GameManager : Photon.MonoBehaviour
             }
             else
             {
-                gameObject.GetPhotonView().RPC("shipSetOrder", PhotonTargets.All, bracounet.GetPhotonView().viewID, 6);
-                gameObject.GetPhotonView().RPC("setBraceSuccess", PhotonTargets.All, bracounet.GetPhotonView().viewID);
+                gameObject.GetPhotonView().RPC("shipSetOrder", PhotonTargets.All, bracingShip.GetPhotonView().viewID, 6);
+                gameObject.GetPhotonView().RPC("setBraceSuccess", PhotonTargets.All, bracingShip.GetPhotonView().viewID);
             }
             shipUI.hideAllSubs();
         }
         else
         {
-            if (bracounet.GetComponent<ShipProfile>().owner != null && bracounet.GetComponent<ShipProfile>().owner.human)
+            if (bracingShip.GetComponent<ShipProfile>().owner != null && bracingShip.GetComponent<ShipProfile>().owner.human)
             {
                 yield return new WaitForSeconds(1.6f);
             }
             DiceUI.singleton.fadeAllDice(true);
-            if (bracounet.GetComponent<ShipProfile>().squadron != null)
+            if (bracingShip.GetComponent<ShipProfile>().squadron != null)
             {
-                foreach (GameObject ship in bracounet.GetComponent<ShipProfile>().squadron.GetComponent<Squadron>().ships)
+                foreach (GameObject ship in bracingShip.GetComponent<ShipProfile>().squadron.GetComponent<Squadron>().ships)
                 {
                     gameObject.GetPhotonView().RPC("setBraceFail", PhotonTargets.All, ship.GetPhotonView().viewID);
                 }
             }
             else
             {
-                gameObject.GetPhotonView().RPC("setBraceFail", PhotonTargets.All, bracounet.GetPhotonView().viewID);
+                gameObject.GetPhotonView().RPC("setBraceFail", PhotonTargets.All, bracingShip.GetPhotonView().viewID);
             }
             shipUI.hideAllSubs();
         }
@@ -132,11 +132,11 @@ public partial class GameManager : Photon.MonoBehaviour
     {
         // Unlike routineBrace, braceShip is not cleared here; a success only drops the local copy,
         // and a failure clears it through setAllIsLostFail.
-        GameObject bracounet = singleton.braceShip;
-        if (moraleCheck(bracounet, false))
+        GameObject bracingShip = singleton.braceShip;
+        if (moraleCheck(bracingShip, false))
         {
             yield return new WaitForSeconds(1.6f);
-            gameObject.GetPhotonView().RPC("setAllIsLostSuccess", PhotonTargets.All, bracounet.GetPhotonView().viewID);
+            gameObject.GetPhotonView().RPC("setAllIsLostSuccess", PhotonTargets.All, bracingShip.GetPhotonView().viewID);
             shipUI.hideAllSubs();
             yield return new WaitForSeconds(1);
             // Range(0, 2) on ints excludes 2, so each catastrophic result has even odds.
@@ -144,21 +144,21 @@ public partial class GameManager : Photon.MonoBehaviour
             if (rand == 0)
             {
                 // Catastrophique 3
-                calculateExplosion(bracounet, Dice.cumulatedDices(6, 3), bracounet.GetComponent<ShipProfile>().HullPoints / 2, 0);
-                instantiateBlastMarkersAtShipPosition(bracounet, bracounet.GetComponent<ShipProfile>().HullPoints / 2);
-                gameObject.GetPhotonView().RPC("inflictCatastrophic", PhotonTargets.All, bracounet.GetPhotonView().viewID, 3);
+                calculateExplosion(bracingShip, Dice.cumulatedDices(6, 3), bracingShip.GetComponent<ShipProfile>().HullPoints / 2, 0);
+                instantiateBlastMarkersAtShipPosition(bracingShip, bracingShip.GetComponent<ShipProfile>().HullPoints / 2);
+                gameObject.GetPhotonView().RPC("inflictCatastrophic", PhotonTargets.All, bracingShip.GetPhotonView().viewID, 3);
             }
             else
             {
                 // Catastrophique 4
-                calculateExplosion(bracounet, Dice.cumulatedDices(6, 3), bracounet.GetComponent<ShipProfile>().HullPoints, 0);
-                instantiateBlastMarkersAtShipPosition(bracounet, bracounet.GetComponent<ShipProfile>().HullPoints);
-                gameObject.GetPhotonView().RPC("inflictCatastrophic", PhotonTargets.All, bracounet.GetPhotonView().viewID, 4);
+                calculateExplosion(bracingShip, Dice.cumulatedDices(6, 3), bracingShip.GetComponent<ShipProfile>().HullPoints, 0);
+                instantiateBlastMarkersAtShipPosition(bracingShip, bracingShip.GetComponent<ShipProfile>().HullPoints);
+                gameObject.GetPhotonView().RPC("inflictCatastrophic", PhotonTargets.All, bracingShip.GetPhotonView().viewID, 4);
             }
             // The 8 s wait lets the explosion play out before boarding and the AI brace state are
             // released.
             yield return new WaitForSeconds(8);
-            bracounet = null;
+            bracingShip = null;
             boardingInProgress = false;
             // The AI flag is reset on both outcomes so an AI-controlled game does not stay stuck
             // in the brace phase.
@@ -170,7 +170,7 @@ public partial class GameManager : Photon.MonoBehaviour
         else
         {
             yield return new WaitForSeconds(1.6f);
-            gameObject.GetPhotonView().RPC("setAllIsLostFail", PhotonTargets.All, bracounet.GetPhotonView().viewID);
+            gameObject.GetPhotonView().RPC("setAllIsLostFail", PhotonTargets.All, bracingShip.GetPhotonView().viewID);
             shipUI.hideAllSubs();
             if (GetComponent<I_ArtificialIntelligence>() != null)
             {

@@ -327,14 +327,14 @@ public partial class GameManager : Photon.MonoBehaviour{
 		colliders.AddRange(Physics.OverlapSphere (targetPos, 0.75f));
 		// The marker's own collider is removed from the overlap test; afterwards only "mapObject"
 		// colliders count.
-		colliders.RemoveAll (colcol => colcol.gameObject == tempDamage || !colcol.gameObject.CompareTag ("mapObject"));
+		colliders.RemoveAll (hitCollider => hitCollider.gameObject == tempDamage || !hitCollider.gameObject.CompareTag ("mapObject"));
 		// The marker moves 0.8 to the camera's right until no map object lies within 0.75 of it.
 		// If map objects keep going in that direction, this loop does not end.
 		while (colliders.Count > 0) {
 			targetPos += mainCam.transform.right.normalized * 0.8f;
 			colliders.Clear ();
 			colliders.AddRange (Physics.OverlapSphere (targetPos, 0.75f));
-			colliders.RemoveAll (colcol => !colcol.gameObject.CompareTag ("mapObject"));
+			colliders.RemoveAll (hitCollider => !hitCollider.gameObject.CompareTag ("mapObject"));
 		}
 		tempDamage.transform.position = targetPos;
 	}

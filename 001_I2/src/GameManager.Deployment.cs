@@ -487,13 +487,13 @@ public partial class GameManager : Photon.MonoBehaviour
 
     void colorBases()
     {
-        foreach (GameObject basee in players[0].units)
+        foreach (GameObject unit in players[0].units)
         {
-            basee.transform.Find("Compass").Find("hp_circle").GetComponent<Image>().color = players[0].color;
-            if (basee.GetComponent<ShipProfile>().faction == ArmyList.faction.spaceMarines)
+            unit.transform.Find("Compass").Find("hp_circle").GetComponent<Image>().color = players[0].color;
+            if (unit.GetComponent<ShipProfile>().faction == ArmyList.faction.spaceMarines)
             {
                 List<MeshRenderer> meshes = new List<MeshRenderer>();
-                basee.transform.GetComponentsInChildren<MeshRenderer>(true, meshes);
+                unit.transform.GetComponentsInChildren<MeshRenderer>(true, meshes);
                 foreach (MeshRenderer mesh in meshes)
                 {
                     // Renderer.materials gives per-renderer material instances, so setting
@@ -504,15 +504,15 @@ public partial class GameManager : Photon.MonoBehaviour
                     }
                 }
             }
-            basee.transform.Find("Compass").gameObject.GetComponent<baseUI>().updateData();
+            unit.transform.Find("Compass").gameObject.GetComponent<baseUI>().updateData();
         }
-        foreach (GameObject basee in players[1].units)
+        foreach (GameObject unit in players[1].units)
         {
-            basee.transform.Find("Compass").Find("hp_circle").GetComponent<Image>().color = players[1].color;
-            if (basee.GetComponent<ShipProfile>().faction == ArmyList.faction.spaceMarines)
+            unit.transform.Find("Compass").Find("hp_circle").GetComponent<Image>().color = players[1].color;
+            if (unit.GetComponent<ShipProfile>().faction == ArmyList.faction.spaceMarines)
             {
                 List<MeshRenderer> meshes = new List<MeshRenderer>();
-                basee.transform.GetComponentsInChildren<MeshRenderer>(true, meshes);
+                unit.transform.GetComponentsInChildren<MeshRenderer>(true, meshes);
                 foreach (MeshRenderer mesh in meshes)
                 {
                     foreach (Material mat in mesh.materials)
@@ -521,7 +521,7 @@ public partial class GameManager : Photon.MonoBehaviour
                     }
                 }
             }
-            basee.transform.Find("Compass").gameObject.GetComponent<baseUI>().updateData();
+            unit.transform.Find("Compass").gameObject.GetComponent<baseUI>().updateData();
         }
 
         foreach (GameObject waves in players[0].ordnanceWaves)

@@ -462,11 +462,11 @@ public partial class GameManager : Photon.MonoBehaviour
             string blastMarkerType = lowQuality ? "blast_marker_low" : "blast_marker";
             // The marker faces away from the ship, and the scene object is owned by the room
             // rather than a player, so it stays after the placer leaves.
-            GameObject tempo = PhotonNetwork.InstantiateSceneObject(blastMarkerType, spawnPos, Quaternion.LookRotation(direction * -1), 0, null);
+            GameObject blastMarker = PhotonNetwork.InstantiateSceneObject(blastMarkerType, spawnPos, Quaternion.LookRotation(direction * -1), 0, null);
 
             // Every client refreshes the ship compasses near the new marker so the blast counts
             // shown on each base are updated.
-            photonView.RPC("updateShipAroundBlast", PhotonTargets.All, tempo.GetPhotonView().viewID);
+            photonView.RPC("updateShipAroundBlast", PhotonTargets.All, blastMarker.GetPhotonView().viewID);
         }
     }
 
@@ -511,9 +511,9 @@ public partial class GameManager : Photon.MonoBehaviour
         Vector3 tempPos = ship.transform.position;
         Quaternion tempQuat = ship.transform.rotation;
         string blastMarkerType = lowQuality ? "blast_marker_low" : "blast_marker";
-        GameObject tempo = PhotonNetwork.InstantiateSceneObject(blastMarkerType, tempPos, tempQuat, 0, null);
+        GameObject blastMarker = PhotonNetwork.InstantiateSceneObject(blastMarkerType, tempPos, tempQuat, 0, null);
 
-        photonView.RPC("updateShipAroundBlast", PhotonTargets.All, tempo.GetPhotonView().viewID);
+        photonView.RPC("updateShipAroundBlast", PhotonTargets.All, blastMarker.GetPhotonView().viewID);
 
         numberOfBlasts--;
         float rotationAngle = 65f;
@@ -576,9 +576,9 @@ public partial class GameManager : Photon.MonoBehaviour
             if (10 > ratioIter)
             {
                 blastMarkerType = lowQuality ? "blast_marker_low" : "blast_marker";
-                GameObject tempo2 = PhotonNetwork.InstantiateSceneObject(blastMarkerType, tempPos, Quaternion.LookRotation(alignementDirection), 0, null);
+                GameObject alignedBlastMarker = PhotonNetwork.InstantiateSceneObject(blastMarkerType, tempPos, Quaternion.LookRotation(alignementDirection), 0, null);
 
-                photonView.RPC("updateShipAroundBlast", PhotonTargets.All, tempo2.GetPhotonView().viewID);
+                photonView.RPC("updateShipAroundBlast", PhotonTargets.All, alignedBlastMarker.GetPhotonView().viewID);
             }
         }
     }
@@ -590,9 +590,9 @@ public partial class GameManager : Photon.MonoBehaviour
             return;
         }
         string blastMarkerType = lowQuality ? "blast_marker_low" : "blast_marker";
-        GameObject tempo = PhotonNetwork.InstantiateSceneObject(blastMarkerType, pos, Quaternion.identity, 0, null);
+        GameObject blastMarker = PhotonNetwork.InstantiateSceneObject(blastMarkerType, pos, Quaternion.identity, 0, null);
 
-        photonView.RPC("updateShipAroundBlast", PhotonTargets.All, tempo.GetPhotonView().viewID);
+        photonView.RPC("updateShipAroundBlast", PhotonTargets.All, blastMarker.GetPhotonView().viewID);
     }
 
     /// <summary>
@@ -812,7 +812,7 @@ public partial class GameManager : Photon.MonoBehaviour
                                 // The raycast finds the minefield edge facing the ship. The mine
                                 // appears 2 units inside that edge, on the ship's side, at table
                                 // height.
-                                RaycastHit tempHit = tempHits.Find((RaycastHit hitounet) => { return hitounet.collider.gameObject == mineField; });
+                                RaycastHit tempHit = tempHits.Find((RaycastHit hit) => { return hit.collider.gameObject == mineField; });
                                 if (tempHit.collider == null)
                                 {
                                     tempHit.point = mineField.GetComponent<BoxCollider>().ClosestPoint(ship.transform.position);

@@ -635,23 +635,23 @@ public partial class GameManager : Photon.MonoBehaviour
 					eventsManager.BFGEvents.Remove(eve);
 					continue;
 				}
-				int imap=0;
+				int targetPassIndex=0;
 				foreach (Dialogue.dialoguePass dp in dia.dialoguePasses)
 				{
 					if(dp.passType==Dialogue.IDialoguePassType.pointage || dp.passType==Dialogue.IDialoguePassType.surbrillance || dp.passType==Dialogue.IDialoguePassType.zoom){
-						// mapIndex 6666 or an id that cannot be resolved clears the target. imap
+						// mapIndex 6666 or an id that cannot be resolved clears the target. targetPassIndex
 						// counts only passes that point, highlight or zoom, so it must follow the
 						// saved order of those passes.
-						if(!toRetrieve.ordnance[imap] && toRetrieve.mapIndex[imap]!=6666 && shipRelationship.ContainsKey(toRetrieve.mapIndex[imap])){
-							dp.target=shipRelationship[toRetrieve.mapIndex[imap]];
+						if(!toRetrieve.ordnance[targetPassIndex] && toRetrieve.mapIndex[targetPassIndex]!=6666 && shipRelationship.ContainsKey(toRetrieve.mapIndex[targetPassIndex])){
+							dp.target=shipRelationship[toRetrieve.mapIndex[targetPassIndex]];
 						}
-						else if(toRetrieve.ordnance[imap] && toRetrieve.mapIndex[imap]!=6666 && waveRelationship.ContainsKey(toRetrieve.mapIndex[imap])){
-							dp.target=waveRelationship[toRetrieve.mapIndex[imap]];
+						else if(toRetrieve.ordnance[targetPassIndex] && toRetrieve.mapIndex[targetPassIndex]!=6666 && waveRelationship.ContainsKey(toRetrieve.mapIndex[targetPassIndex])){
+							dp.target=waveRelationship[toRetrieve.mapIndex[targetPassIndex]];
 						}
 						else{
 							dp.target=null;
 						}
-						imap++;
+						targetPassIndex++;
 					}
 				}
 			}

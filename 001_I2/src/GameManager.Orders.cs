@@ -24,18 +24,18 @@ public partial class GameManager : Photon.MonoBehaviour
             // Factions 4 and 6 use the sound set of faction 1, and faction 5 uses the set of
             // faction 3. The result indexes SFXManager.orderSFX, so any new faction value needs a
             // mapping here or a matching entry there.
-            int identif = (int)ship.GetComponent<ShipProfile>().faction;
-            if (identif == 4 || identif == 6) { identif = 1; }
-            else if (identif == 5) { identif = 3; }
+            int soundBank = (int)ship.GetComponent<ShipProfile>().faction;
+            if (soundBank == 4 || soundBank == 6) { soundBank = 1; }
+            else if (soundBank == 5) { soundBank = 3; }
             // Clip index is the order minus one, so allAheadFull (1) plays clip 0.
             int orderNb = orderID - 1;
-            if (identif == 3)
+            if (soundBank == 3)
             {
                 orderNb = Random.Range(0, 3);
             }//for tyranids, choice should be random
             // Skipped while another clip plays, so a squadron getting one RPC per ship plays the
             // order voice once, not once per ship.
-            if (!SFXManager.singleton.source.isPlaying) { SFXManager.singleton.source.PlayOneShot(SFXManager.singleton.orderSFX[identif].SFXclips[orderNb]); }
+            if (!SFXManager.singleton.source.isPlaying) { SFXManager.singleton.source.PlayOneShot(SFXManager.singleton.orderSFX[soundBank].SFXclips[orderNb]); }
             // The brace sound ignores the isPlaying check and always plays for order 6.
             if (orderID == 6)
             {
@@ -77,7 +77,7 @@ public partial class GameManager : Photon.MonoBehaviour
 		List<Collider> collisions = new List<Collider>();
 		collisions.AddRange(Physics.OverlapSphere(spawnPoint, 0.5f));
 		// Only mapObject colliders count as blockers, and the icon's own collider is ignored.
-		collisions.RemoveAll(colcol => colcol.gameObject == tempDamage || !colcol.gameObject.CompareTag("mapObject"));
+		collisions.RemoveAll(hitCollider => hitCollider.gameObject == tempDamage || !hitCollider.gameObject.CompareTag("mapObject"));
 		// Steps 0.6 units to the camera's right until the 0.5 radius sphere is free of mapObjects,
 		// so icons on neighbouring ships don't stack. Three blocked tries end 1.8 units right.
 		while (collisions.Count > 0)
@@ -85,7 +85,7 @@ public partial class GameManager : Photon.MonoBehaviour
 			spawnPoint += mainCam.transform.right.normalized * 0.6f;
 			collisions.Clear();
 			collisions.AddRange(Physics.OverlapSphere(spawnPoint, 0.5f));
-			collisions.RemoveAll(colcol => !colcol.gameObject.CompareTag("mapObject"));
+			collisions.RemoveAll(hitCollider => !hitCollider.gameObject.CompareTag("mapObject"));
 		}
 		tempDamage.transform.position = spawnPoint;
 	}

@@ -162,13 +162,13 @@ public partial class GameManager : Photon.MonoBehaviour
         // In group mode the cap is the squadron total from getSquadronOrdnanceForce; in solo mode
         // it is parsed from the number shown on the special-weapon panel. Int32.Parse throws if
         // that label is empty or not numeric.
-        int wmax = squadOrdnanceGroup ? (selectedWeapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.torpedoe ?
+        int ordnanceCap = squadOrdnanceGroup ? (selectedWeapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.torpedoe ?
                         squadTorpForce : squadCraftForce) : (selectedWeapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.torpedoe ?
                         Int32.Parse(shipUI.gameObject.transform.Find("Image").Find("Sub_special_weapons").Find("torpedoe_pannel").Find("Text").gameObject.GetComponent<Text>().text) :
                         Int32.Parse(shipUI.gameObject.transform.Find("Image").Find("Sub_special_weapons").Find("ordnance_pannel").Find("Text").gameObject.GetComponent<Text>().text));
         // Subtracts the craft already picked, so each later wave in the same selection gets only
         // what is left. Example: cap 6 with 4 picked gives 2.
-        return wmax - ordnancesSelected;
+        return ordnanceCap - ordnancesSelected;
     }
 
     public void clearAndPrepareOrdnances()
@@ -207,9 +207,9 @@ public partial class GameManager : Photon.MonoBehaviour
 
         // Must be read before preparedWave is cleared, since the panel's Max labels show this
         // value.
-        int wmax = getOrdnancesMax();
+        int ordnanceCap = getOrdnancesMax();
 
-        ordnancesMax = wmax;
+        ordnancesMax = ordnanceCap;
         removeTargets();
         preparedWave.Clear();
 

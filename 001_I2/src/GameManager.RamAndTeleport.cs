@@ -15,22 +15,22 @@ public partial class GameManager : Photon.MonoBehaviour {
 		currentUnit.GetComponent<CurrentState>().triedToRam = true;
 
 		// Starts at 2 and moves by one step for the size gap between the two ship categories.
-		int REmod = 2;
+		int ramModifier = 2;
 		
 		//Différentiel de catégorie de vaisseau
 		switch(currentUnit.GetComponent<ShipProfile>().ShipCategory){
-		case ShipProfile.shipCategory.defense:  REmod++;	break;
+		case ShipProfile.shipCategory.defense:  ramModifier++;	break;
 		case ShipProfile.shipCategory.battleship:
 			if(targettedShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.cruiser ||
-				targettedShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.escorter)	REmod++;
+				targettedShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.escorter)	ramModifier++;
 			break;
 		case ShipProfile.shipCategory.cruiser:
-			if(targettedShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.escorter)		    REmod++;
-			else if(targettedShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.escorter)	REmod--;
+			if(targettedShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.escorter)		    ramModifier++;
+			else if(targettedShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.escorter)	ramModifier--;
 			break;
 		case ShipProfile.shipCategory.escorter:
 			if(targettedShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.cruiser ||
-				targettedShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.battleship)		REmod--;
+				targettedShip.GetComponent<ShipProfile>().ShipCategory == ShipProfile.shipCategory.battleship)		ramModifier--;
 			break;
 		}
 		

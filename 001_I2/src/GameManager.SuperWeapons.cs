@@ -575,11 +575,11 @@ public partial class GameManager : Photon.MonoBehaviour
             // faction is read from the player's first unit.
             if(shootingPlayer.units.Count>0 && shootingPlayer.units[0].GetComponent<ShipProfile>().faction == ArmyList.faction.imperium)
             {
-                List<MeshRenderer> rendos = new List<MeshRenderer>();
-                ordnance.transform.GetComponentsInChildren<MeshRenderer>(true, rendos);
-                foreach (MeshRenderer rendo in rendos)
+                List<MeshRenderer> meshRenderers = new List<MeshRenderer>();
+                ordnance.transform.GetComponentsInChildren<MeshRenderer>(true, meshRenderers);
+                foreach (MeshRenderer meshRenderer in meshRenderers)
                 {
-                    rendo.material.SetFloat("_secondus", 1.0f);
+                    meshRenderer.material.SetFloat("_secondus", 1.0f);
                 }
             }
 

@@ -210,8 +210,8 @@ public partial class GameManager : Photon.MonoBehaviour
     [PunRPC]
     void syncMovedThisTurn(int shipViewID, float moved)
     {
-        GameObject mesShips = PhotonView.Find(shipViewID).gameObject;
-        mesShips.GetComponent<CurrentState>().movedThisTurn = moved;
+        GameObject ship = PhotonView.Find(shipViewID).gameObject;
+        ship.GetComponent<CurrentState>().movedThisTurn = moved;
     }
 
     /// <summary>
@@ -708,10 +708,10 @@ public partial class GameManager : Photon.MonoBehaviour
             {
                 if (currentPlayer.human)
                 {
-                    foreach (GameObject shipsss in currentUnit.GetComponent<ShipProfile>().squadron.GetComponent<Squadron>().ships)
+                    foreach (GameObject squadronShip in currentUnit.GetComponent<ShipProfile>().squadron.GetComponent<Squadron>().ships)
                     {
-						shipsss.GetComponent<CurrentState>().setAvailable(false);
-                        photonView.RPC("shipActionTaken", PhotonTargets.All, shipsss.GetPhotonView().viewID);
+						squadronShip.GetComponent<CurrentState>().setAvailable(false);
+                        photonView.RPC("shipActionTaken", PhotonTargets.All, squadronShip.GetPhotonView().viewID);
                     }
 					shipUI.hideAllSubs();
                     selectNextShip();

@@ -54,13 +54,13 @@ public static class InputManager
     /// </summary>
     public static bool move()
     {
-		bool falow=false;
+		bool mouseMoved=false;
 		if(Input.mousePosition!=previousMousePos)
-			falow=true;
+			mouseMoved=true;
 		previousMousePos=Input.mousePosition;
         // Only positive touch deltas above 2 count, so a finger moving left or down does not
         // register here.
-        if ((Input.touchCount > 0 && Input.touches[0].phase == TouchPhase.Moved && (Input.touches[0].deltaPosition.x > 2 || Input.touches[0].deltaPosition.y > 2)) || (Input.GetMouseButton(0) && falow))
+        if ((Input.touchCount > 0 && Input.touches[0].phase == TouchPhase.Moved && (Input.touches[0].deltaPosition.x > 2 || Input.touches[0].deltaPosition.y > 2)) || (Input.GetMouseButton(0) && mouseMoved))
         {
 			
             return true;

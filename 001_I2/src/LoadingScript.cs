@@ -11,11 +11,11 @@ public class LoadingScript : MonoBehaviour
     private RectTransform wyrm;
 
     //Private var
-    int ldtsIndex = 0;
+    int dotIndex = 0;
     /// <summary>
     /// The first entry shows no dots, so the animation runs from none up to three dots and back.
     /// </summary>
-    string[] ldts = { "", ".", "..", "..." };
+    string[] loadingDots = { "", ".", "..", "..." };
     float ldtsTimer = 0;
 
     private void Awake()
@@ -23,7 +23,7 @@ public class LoadingScript : MonoBehaviour
         loadingText = GameObject.Find("Text").GetComponent<Text>();
         wyrm = GameObject.Find("Wyrm").GetComponent<RectTransform>();
 
-        loadingText.text = ldts[ldtsIndex];
+        loadingText.text = loadingDots[dotIndex];
     }
 
     private IEnumerator Start()
@@ -43,9 +43,9 @@ public class LoadingScript : MonoBehaviour
         if (ldtsTimer > 0.25f)
         {
             ldtsTimer = 0;
-            // Loops the index 0..3 over ldts, advancing every 0.25 s.
-            ldtsIndex = ldtsIndex == 3 ? 0 : ldtsIndex + 1;
-            loadingText.text = ScriptLocalization.Get("UI/loading").ToUpper() + ldts[ldtsIndex];
+            // Loops the index 0..3 over loadingDots, advancing every 0.25 s.
+            dotIndex = dotIndex == 3 ? 0 : dotIndex + 1;
+            loadingText.text = ScriptLocalization.Get("UI/loading").ToUpper() + loadingDots[dotIndex];
         }
     }
 }

@@ -91,7 +91,7 @@ public class Squadron : MonoBehaviour {
                     squadGroups.Add(new List<GameObject>() { squadShip });
 
                 } else {
-                    List<List<GameObject>> groupsConnectToShip = squadGroups.FindAll(delegate (List<GameObject> groupigroup) { return groupigroup.Intersect(orderedList).Any(); });
+                    List<List<GameObject>> groupsConnectToShip = squadGroups.FindAll(delegate (List<GameObject> squadGroup) { return squadGroup.Intersect(orderedList).Any(); });
                     //if connected to an actual group
                     if (groupsConnectToShip.Count == 1 && !groupsConnectToShip[0].Contains(squadShip)) {
                         groupsConnectToShip[0].Add(squadShip);
@@ -188,7 +188,7 @@ public class Squadron : MonoBehaviour {
 
                 return false;
             } else {
-                List<List<GameObject>> groupsConnectToShip = squadGroups.FindAll(delegate (List<GameObject> groupigroup) { return groupigroup.Intersect(orderedList).Any(); });
+                List<List<GameObject>> groupsConnectToShip = squadGroups.FindAll(delegate (List<GameObject> squadGroup) { return squadGroup.Intersect(orderedList).Any(); });
                 //if connected to an actual group
                 if (groupsConnectToShip.Count == 1 && !groupsConnectToShip[0].Contains(squadShip)) {
                     groupsConnectToShip[0].Add(squadShip);

@@ -692,7 +692,7 @@ public class battleCardUI : MonoBehaviour {
 			// list was built with.
 			for(int k=0; k<profile.boostCards.Count; k++) {
 				this.gameObject.transform.Find("bonusButtons").GetChild(k).gameObject.SetActive(true);
-				this.gameObject.transform.Find("bonusButtons").GetChild(k).Find("equiped").Find("Text").gameObject.GetComponent<Text>().text = I2.Loc.ScriptLocalization.Get("cardName/"+switchFromTrucToMachin(profile.boostCards[k]));
+				this.gameObject.transform.Find("bonusButtons").GetChild(k).Find("equiped").Find("Text").gameObject.GetComponent<Text>().text = I2.Loc.ScriptLocalization.Get("cardName/"+boostCardKey(profile.boostCards[k]));
 			}
 		} else {
 			this.gameObject.transform.Find("boostCards").Find("Text").gameObject.GetComponent<Text>().text = "Equipment";
@@ -709,7 +709,7 @@ public class battleCardUI : MonoBehaviour {
 	/// Maps a boost card enum to the key shared by its localisation entries and its Resources
 	/// prefab under "BoostCards/". Any unlisted card falls back to "ld_1".
 	/// </summary>
-	string switchFromTrucToMachin(ShipProfile.EBoostCard card) {
+	string boostCardKey(ShipProfile.EBoostCard card) {
 		switch (card) {
             case ShipProfile.EBoostCard.crew1_gunnery :
 				return "crew_1" ;
@@ -778,7 +778,7 @@ public class battleCardUI : MonoBehaviour {
 		this.gameObject.transform.Find("BaseBCard").gameObject.SetActive(true);
 		// The card prefab is loaded and instantiated on each click. The previous instance is
 		// destroyed first, so only one card object exists at a time.
-		boostCard = Object.Instantiate(Resources.Load<GameObject>("BoostCards/"+switchFromTrucToMachin(profile.boostCards[index])));
+		boostCard = Object.Instantiate(Resources.Load<GameObject>("BoostCards/"+boostCardKey(profile.boostCards[index])));
 		this.gameObject.transform.Find("BaseBCard").Find("Name").gameObject.GetComponent<Text>().text = I2.Loc.ScriptLocalization.Get("cardName/"+boostCard.GetComponent<BoostCard>().cardID);
 		this.gameObject.transform.Find("BaseBCard").Find("Category").gameObject.GetComponent<Text>().text = getBoostCategoryType(boostCard.GetComponent<BoostCard>().cardType);
 		this.gameObject.transform.Find("BaseBCard").Find("Icon").gameObject.SetActive(true);
