@@ -548,9 +548,9 @@ public partial class GameManager : Photon.MonoBehaviour {
 
 			// The flag is never reset here, so a second endBattle in the same scene does not start
 			// another end-of-mission coroutine.
-			if(!security)
+			if(!missionEndStarted)
 			{
-				security = true;
+				missionEndStarted = true;
 				StartCoroutine(waitForEndOfMission(victoriousPlayer == originalP1));
 			}
 		} else if(mode.gameModeVar == gameMode.EGameMode.examen)

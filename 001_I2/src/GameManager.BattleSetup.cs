@@ -39,14 +39,14 @@ public partial class GameManager : Photon.MonoBehaviour
 
         // This is true only for a networked client that is not the master. Some campaign scenes
         // force it to true regardless of who is master.
-        bool secsec = !PhotonNetwork.offlineMode && !PhotonNetwork.isMasterClient;
+        bool secondPlayer = !PhotonNetwork.offlineMode && !PhotonNetwork.isMasterClient;
         if (this.mode.gameModeVar == gameMode.EGameMode.campaign)
         {
             if (SceneManager.GetActiveScene().name.StartsWith("MS")
                 || SceneManager.GetActiveScene().name.StartsWith("MB")
                 || SceneManager.GetActiveScene().name.StartsWith("battle"))
             {
-                secsec = true;
+                secondPlayer = true;
             }
         }
 
@@ -67,8 +67,8 @@ public partial class GameManager : Photon.MonoBehaviour
         }
 
 
-        // The local player is blue offline or when secsec is false, and yellow otherwise.
-        if (PhotonNetwork.offlineMode || !secsec)
+        // The local player is blue offline or when secondPlayer is false, and yellow otherwise.
+        if (PhotonNetwork.offlineMode || !secondPlayer)
         {
             tempPlayer.GetComponent<GCPlayer>().color = blueColor;
         }
@@ -86,7 +86,7 @@ public partial class GameManager : Photon.MonoBehaviour
         // The RPC targets All, including this client, so the local players list grows only through
         // this call. The 0 passed as the ID offline sorts this player ahead of the second local
         // player, which gets 1.
-        gameObject.GetPhotonView().RPC("addPlayer", PhotonTargets.All, tempPlayer.GetPhotonView().viewID, PhotonNetwork.offlineMode ? 0 : PhotonNetwork.player.ID, playerName, secsec, armyP1 != null ? armyP1.numberOfShips : 0, reroll);
+        gameObject.GetPhotonView().RPC("addPlayer", PhotonTargets.All, tempPlayer.GetPhotonView().viewID, PhotonNetwork.offlineMode ? 0 : PhotonNetwork.player.ID, playerName, secondPlayer, armyP1 != null ? armyP1.numberOfShips : 0, reroll);
 
         GameObject tempShip;
 
@@ -205,14 +205,14 @@ public partial class GameManager : Photon.MonoBehaviour
             tempPlayer = PhotonNetwork.Instantiate("GCPlayer", Vector3.zero, Quaternion.identity, 0);
             tempPlayer.GetComponent<GCPlayer>().color = yellowColor;
 
-            // The second player gets the opposite secsec of the first, except in campaign scenes
+            // The second player gets the opposite secondPlayer of the first, except in campaign scenes
             // whose name starts with "MS".
-            secsec = true;
+            secondPlayer = true;
             if (this.mode.gameModeVar == gameMode.EGameMode.campaign)
             {
                 if (SceneManager.GetActiveScene().name.StartsWith("MS"))
                 {
-                    secsec = false;
+                    secondPlayer = false;
                 }
             }
 
@@ -231,7 +231,7 @@ public partial class GameManager : Photon.MonoBehaviour
             }
 
             // Passing externalID 1 keeps this player sorted after the first one, which got 0.
-            gameObject.GetPhotonView().RPC("addPlayer", PhotonTargets.All, tempPlayer.GetPhotonView().viewID, PhotonNetwork.offlineMode ? 1 : PhotonNetwork.player.ID, PhotonNetwork.offlineMode ? ScriptLocalization.UI.Player + " " + ScriptLocalization.UI.Two : PhotonNetwork.player.name, secsec, armyP2 != null ? armyP2.numberOfShips : 0, reroll);
+            gameObject.GetPhotonView().RPC("addPlayer", PhotonTargets.All, tempPlayer.GetPhotonView().viewID, PhotonNetwork.offlineMode ? 1 : PhotonNetwork.player.ID, PhotonNetwork.offlineMode ? ScriptLocalization.UI.Player + " " + ScriptLocalization.UI.Two : PhotonNetwork.player.name, secondPlayer, armyP2 != null ? armyP2.numberOfShips : 0, reroll);
 
             // In these modes the offline second player is computer-controlled.
             if (mode.gameModeVar == gameMode.EGameMode.campaign || mode.gameModeVar == gameMode.EGameMode.examen || mode.gameModeVar == gameMode.EGameMode.skirmish || mode.gameModeVar == gameMode.EGameMode.challenge)
@@ -767,7 +767,7 @@ public partial class GameManager : Photon.MonoBehaviour
 
         Rect tableRect = new Rect(-tableWidth, -tableLenght, tableWidth << 1, tableLenght << 1);
 
-        List<Rect> respect4Anomalies = new List<Rect>();
+        List<Rect> terrainCells = new List<Rect>();
 
         Vector2 dimRect = new Vector2(3, 2);//3 columns, 2 rows
 
@@ -784,13 +784,13 @@ public partial class GameManager : Photon.MonoBehaviour
             for (int y = 0; y < dimRect.y; y++)
             {
                 Rect newRect = new Rect(xRect + wRect * x, yRect + hRect * y, wRect, hRect);
-                respect4Anomalies.Add(newRect);
+                terrainCells.Add(newRect);
             }
         }
 
 
 
-        foreach (Rect wall in respect4Anomalies)
+        foreach (Rect cell in terrainCells)
         {
             // Type 0 is ice asteroids, type 1 is rock asteroids and type 2 is cloud. Network and
             // hotseat battles pick a random type for each cell. The campaign "battle" scene picks the type
@@ -841,7 +841,7 @@ public partial class GameManager : Photon.MonoBehaviour
             {
 
                 // The rect's y axis maps to world z.
-                Vector3 randomPos = new Vector3(UnityEngine.Random.Range(wall.xMin, wall.xMax), 0, UnityEngine.Random.Range(wall.yMin, wall.yMax));
+                Vector3 randomPos = new Vector3(UnityEngine.Random.Range(cell.xMin, cell.xMax), 0, UnityEngine.Random.Range(cell.yMin, cell.yMax));
 
                 PhotonNetwork.Instantiate(groundName, randomPos, Quaternion.Euler(new Vector3(0, UnityEngine.Random.Range(0f, 360f), 0)), 0);
             }

@@ -398,7 +398,7 @@ public partial class GameManager : Photon.MonoBehaviour //Singleton
 
         // CanAct stays false for the whole move and is set back to true only when the loop ends.
         CanAct = false;
-        bool something = false;
+        bool pathBlocked = false;
 
         // The sweep uses the base radius along the whole planned path to find anything that needs
         // a slow, checked move.
@@ -426,14 +426,14 @@ public partial class GameManager : Photon.MonoBehaviour //Singleton
                         continue;
                     }
                 }
-                something = true;
+                pathBlocked = true;
                 break;
             }
         }
         float speed = 12;
         // With a clear path, the ship moves fast and its collider is turned off, so it triggers no
         // contacts on the way.
-        if (!something)
+        if (!pathBlocked)
         {
             speed = 50;
             currentUnit.GetComponent<CapsuleCollider>().enabled = false;
@@ -462,7 +462,7 @@ public partial class GameManager : Photon.MonoBehaviour //Singleton
             ShowMovement(currentUnit);
             updateCamPosition(currentUnit.transform.position);
             // Contact checks run only when the sweep found something.
-            if (something)
+            if (pathBlocked)
             {
                 // Ramming is tried once per rammed ship. ramEncountered stops the same ship from
                 // being rammed again on later frames.
@@ -584,7 +584,7 @@ public partial class GameManager : Photon.MonoBehaviour //Singleton
             movementOver = true;
             yield break;
         }
-        if (!something)
+        if (!pathBlocked)
         {
             selectTimer = 0;
         }

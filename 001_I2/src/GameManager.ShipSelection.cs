@@ -44,42 +44,42 @@ public partial class GameManager : Photon.MonoBehaviour
 			nextTurnButton = false;
 		}
 		mainCameraFocusPoint = getCameraFocusPoint();
-		CurrentState component = ship.GetComponent<CurrentState>();
-		ShipProfile component2 = ship.GetComponent<ShipProfile>();
+		CurrentState state = ship.GetComponent<CurrentState>();
+		ShipProfile profile = ship.GetComponent<ShipProfile>();
 		// The selection sound plays only in phases 0 to 2 and phase 4, and never for a hulk.
-		if ((turnPhase <= 2 || turnPhase == 4) && !component2.isHulk)
+		if ((turnPhase <= 2 || turnPhase == 4) && !profile.isHulk)
 		{
-			int num = (int)component2.faction;
-			int num2 = 4;
+			int soundBank = (int)profile.faction;
+			int clipCount = 4;
 			// Four selection clips by default, five when either original player's first unit is
 			// tyranid. An empty unit list skips that player's check instead of throwing.
 			if ((originalP1.units.Count > 0 && originalP1.units[0].GetComponent<ShipProfile>().faction == ArmyList.faction.tyranids) || (originalP2.units.Count > 0 && originalP2.units[0].GetComponent<ShipProfile>().faction == ArmyList.faction.tyranids))
 			{
-				num2 = 5;
+				clipCount = 5;
 			}
 			// Faction values 4, 5 and 6 reuse other sound banks, and 5 and 6 also override the
 			// clip count, which overrides the tyranid widening above. Other values index
 			// selectionSFX directly, so the array must cover every faction value that reaches
 			// here.
-			switch (num)
+			switch (soundBank)
 			{
 			case 4:
-				num = 1;
+				soundBank = 1;
 				break;
 			case 5:
-				num = 3;
-				num2 = 2;
+				soundBank = 3;
+				clipCount = 2;
 				break;
 			case 6:
-				num = 1;
-				num2 = 3;
+				soundBank = 1;
+				clipCount = 3;
 				break;
 			}
-			// Picks a clip index in [0, num2), since the integer Random.Range excludes its upper
+			// Picks a clip index in [0, clipCount), since the integer Random.Range excludes its upper
 			// bound. With a faction value of 5, bank 3 is used and the index is 0 or 1, so that
 			// bank needs at least two clips.
-			int num3 = UnityEngine.Random.Range(0, num2);
-			SFXManager.singleton.source.PlayOneShot(SFXManager.singleton.selectionSFX[num].SFXclips[num3]);
+			int clipIndex = UnityEngine.Random.Range(0, clipCount);
+			SFXManager.singleton.source.PlayOneShot(SFXManager.singleton.selectionSFX[soundBank].SFXclips[clipIndex]);
 		}
 		currentUnit = ship;
 		showShipSelectedText(false, ship);
@@ -110,11 +110,11 @@ public partial class GameManager : Photon.MonoBehaviour
 			}
 			removeClose();
 			calculateBoards();
-			uiManager.gameObject.transform.Find("squadronMode").gameObject.SetActive(!component2.notInSquadron);
+			uiManager.gameObject.transform.Find("squadronMode").gameObject.SetActive(!profile.notInSquadron);
 			uiManager.gameObject.transform.Find("squadronMode").gameObject.GetComponent<Text>().text = I2.Loc.ScriptLocalization.UI.SQUADRON;
 			// Hulks return before the order, movement bar and range display below. Only a human
 			// player gets moveHulk here.
-			if (component2.isHulk)
+			if (profile.isHulk)
 			{
 				if (currentPlayer.human)
 				{
@@ -124,7 +124,7 @@ public partial class GameManager : Photon.MonoBehaviour
 			}
 			// A ship with all-ahead distance left skips order selection entirely and is moved to
 			// its maximum at once. This does not apply to necrons or AI players.
-			if (component2.allAheadDistance > 0 && component2.faction != ArmyList.faction.necron && currentPlayer.human)
+			if (profile.allAheadDistance > 0 && profile.faction != ArmyList.faction.necron && currentPlayer.human)
 			{
 				shipUI.displayMvt();
 				canAct = true;
@@ -134,7 +134,7 @@ public partial class GameManager : Photon.MonoBehaviour
 			// A ship with no speed, or one that is boarding, is marked as having acted. Defenses
 			// stay available so they can still be chosen later. Only a human player is
 			// advanced automatically to the next ship.
-			if (component2.Speed <= 0f || ship.GetComponent<CurrentState>().boarding)
+			if (profile.Speed <= 0f || ship.GetComponent<CurrentState>().boarding)
 			{
 				ship.GetComponent<CurrentState>().actionTaken = true;
 				if (ship.GetComponent<ShipProfile>().ShipCategory != ShipProfile.shipCategory.defense)
@@ -147,7 +147,7 @@ public partial class GameManager : Photon.MonoBehaviour
 					selectNextShip();
 				}
 			}
-			else if (component2.faction == ArmyList.faction.tyranids && component2.ShipClass == ShipProfile.shipClass.HIVESHIP && component.canUseSynapticControl)
+			else if (profile.faction == ArmyList.faction.tyranids && profile.ShipClass == ShipProfile.shipClass.HIVESHIP && state.canUseSynapticControl)
 			{
 				if (mode.gameModeVar == gameMode.EGameMode.examen)
 				{
@@ -161,13 +161,13 @@ public partial class GameManager : Photon.MonoBehaviour
 					}
 				}
 				shipUI.hideAllSubs();
-				shipUI.showSynaptic(getInstinctiveBehavior(ship), true, component.instinctiveBehaviourBypassed);
+				shipUI.showSynaptic(getInstinctiveBehavior(ship), true, state.instinctiveBehaviourBypassed);
 			}
-			else if (component2.faction == ArmyList.faction.tyranids && !component.instinctiveBehaviourBypassed)
+			else if (profile.faction == ArmyList.faction.tyranids && !state.instinctiveBehaviourBypassed)
 			{
 				// If the squadron has already resolved its instinct, a human player follows it
 				// directly and returns, which skips the movement bar coroutine.
-				if (currentPlayer.human && component2.squadron != null && component2.squadron.GetComponent<Squadron>().instinctiveDone)
+				if (currentPlayer.human && profile.squadron != null && profile.squadron.GetComponent<Squadron>().instinctiveDone)
 				{
 					showRanges(ship);
 					shipUI.hideAllSubs();
@@ -185,7 +185,7 @@ public partial class GameManager : Photon.MonoBehaviour
 				// Orders are offered only when no sepulchre critical is present, the player may
 				// still give orders, the ship has none yet, it is in its squadron, and that
 				// squadron has not been ordered.
-				if (!ship.GetComponent<ShipProfile>().criticalDamages.Contains(criticalDamage.sepulchreOrder) && currentPlayer.canGiveOrder && component2.currentOrder == orders.none && !component2.outOfSquadron && (component2.squadron == null || !component2.squadron.GetComponent<Squadron>().orderGiven))
+				if (!ship.GetComponent<ShipProfile>().criticalDamages.Contains(criticalDamage.sepulchreOrder) && currentPlayer.canGiveOrder && profile.currentOrder == orders.none && !profile.outOfSquadron && (profile.squadron == null || !profile.squadron.GetComponent<Squadron>().orderGiven))
 				{
 					givingOrder = true;
 					shipUI.displayOrders();
@@ -207,7 +207,7 @@ public partial class GameManager : Photon.MonoBehaviour
 			// Stopped by name before restarting, so at most one movement bar runs when the
 			// selection changes. It is restarted only for human-owned ships.
 			StopCoroutine("movementBar");
-			if (component2.owner.human)
+			if (profile.owner.human)
 			{
 				StartCoroutine("movementBar", ship);
 			}
@@ -229,29 +229,29 @@ public partial class GameManager : Photon.MonoBehaviour
 				selectNextShip();
 				return;
 			}
-			uiManager.gameObject.transform.Find("squadronMode").gameObject.SetActive(!component2.notInSquadron);
+			uiManager.gameObject.transform.Find("squadronMode").gameObject.SetActive(!profile.notInSquadron);
 			clearWeapons();
 
 			// The morale test for target choice runs once per ship. For a squadron it runs once
 			// per squadron, because every member is flagged done.
-			if (!component.moraleForTargetsDone && currentUnit.GetComponent<ShipProfile>().hasLongRangeWeapon)
+			if (!state.moraleForTargetsDone && currentUnit.GetComponent<ShipProfile>().hasLongRangeWeapon)
 			{
 				// Tyranids skip the morale roll and copy the selected ship's current shootAnywhere
 				// to the squadron. Other factions roll it in checkAllTargetsOrNot.
-				if (component2.faction == ArmyList.faction.tyranids)
+				if (profile.faction == ArmyList.faction.tyranids)
 				{
-					if (component2.squadron != null)
+					if (profile.squadron != null)
 					{
 						squadronIsGrouped = squadronGrouped(ship.GetComponent<ShipProfile>().squadron);
-						foreach (GameObject i in component2.squadron.GetComponent<Squadron>().ships)
+						foreach (GameObject i in profile.squadron.GetComponent<Squadron>().ships)
 						{
-							i.GetComponent<CurrentState>().shootAnywhere = component.shootAnywhere;
+							i.GetComponent<CurrentState>().shootAnywhere = state.shootAnywhere;
 							i.GetComponent<CurrentState>().moraleForTargetsDone = true;
 						}
 					}
 					else
 					{
-						component.moraleForTargetsDone = true;
+						state.moraleForTargetsDone = true;
 					}
 					if (currentUnit.GetComponent<ShipProfile>().notInSquadron)
 					{
@@ -739,8 +739,8 @@ public partial class GameManager : Photon.MonoBehaviour
 					// The wave sound follows the faction of its first ordnance and plays at double
 					// pitch. The pitch is set back to 1 when hiding, and the ship branch never
 					// changes it.
-					OrdnanceProfile component = ship.GetComponent<OrdnanceWave>().ordnances[0].GetComponent<OrdnanceProfile>();
-					if (component.faction == ArmyList.faction.tyranids)
+					OrdnanceProfile ordnanceProfile = ship.GetComponent<OrdnanceWave>().ordnances[0].GetComponent<OrdnanceProfile>();
+					if (ordnanceProfile.faction == ArmyList.faction.tyranids)
 					{
 						SFXManager.singleton.gameObject.transform.GetChild(0).gameObject.GetComponent<AudioSource>().clip = SFXManager.singleton.engineSFX[2];
 						SFXManager.singleton.gameObject.transform.GetChild(0).gameObject.GetComponent<AudioSource>().pitch = 2f;

@@ -407,7 +407,7 @@ public partial class GameManager : Photon.MonoBehaviour
 	public Color orangeColor = new Color(0.95f, 0.3f, 0.01f, 1f);
 
 	private bool repairing;
-	private bool security;
+	private bool missionEndStarted;
 
 	// stats screen
 	private GameObject statsScreen;

@@ -443,30 +443,30 @@ public class ShipProfile : MonoBehaviour
     {
         get
         {
-            foreach (GameObject current in this.frontWeapons)
+            foreach (GameObject weapon in this.frontWeapons)
             {
-                if (current.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.lance)
+                if (weapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.lance)
                 {
                     return true;
                 }
             }
-            foreach (GameObject current2 in this.dorsalWeapons)
+            foreach (GameObject weapon in this.dorsalWeapons)
             {
-                if (current2.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.lance)
+                if (weapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.lance)
                 {
                     return true;
                 }
             }
-            foreach (GameObject current3 in this.portsideWeapons)
+            foreach (GameObject weapon in this.portsideWeapons)
             {
-                if (current3.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.lance)
+                if (weapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.lance)
                 {
                     return true;
                 }
             }
-            foreach (GameObject current4 in this.starboardWeapons)
+            foreach (GameObject weapon in this.starboardWeapons)
             {
-                if (current4.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.lance)
+                if (weapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.lance)
                 {
                     return true;
                 }
@@ -479,10 +479,10 @@ public class ShipProfile : MonoBehaviour
     {
         get
         {
-            foreach (GameObject current in this.dorsalWeapons)
+            foreach (GameObject weapon in this.dorsalWeapons)
             {
                 // Only dorsal portals count, and one that has already fired this turn is ignored.
-                if (current.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.portal && !current.GetComponent<ShipWeapon>().weaponShot)
+                if (weapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.portal && !weapon.GetComponent<ShipWeapon>().weaponShot)
                 {
                     return true;
                 }
@@ -508,16 +508,16 @@ public class ShipProfile : MonoBehaviour
     {
         if (this.faction == ArmyList.faction.tyranids && !this.Crippled)
         {
-            foreach (GameObject current in this.frontWeapons)
+            foreach (GameObject weapon in this.frontWeapons)
             {
-                if ((current.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.claws || current.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.tentacle) && !current.GetComponent<ShipWeapon>().weaponShot)
+                if ((weapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.claws || weapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.tentacle) && !weapon.GetComponent<ShipWeapon>().weaponShot)
                 {
                     return true;
                 }
             }
-            foreach (GameObject current2 in this.dorsalWeapons)
+            foreach (GameObject weapon in this.dorsalWeapons)
             {
-                if ((current2.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.claws || current2.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.tentacle) && !current2.GetComponent<ShipWeapon>().weaponShot)
+                if ((weapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.claws || weapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.tentacle) && !weapon.GetComponent<ShipWeapon>().weaponShot)
                 {
                     return true;
                 }
@@ -530,9 +530,9 @@ public class ShipProfile : MonoBehaviour
     {
         get
         {
-            foreach (GameObject current in this.dorsalWeapons)
+            foreach (GameObject weapon in this.dorsalWeapons)
             {
-                if (current.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.lance)
+                if (weapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.lance)
                 {
                     return true;
                 }
@@ -545,9 +545,9 @@ public class ShipProfile : MonoBehaviour
     {
         get
         {
-            foreach (GameObject current in this.dorsalWeapons)
+            foreach (GameObject weapon in this.dorsalWeapons)
             {
-                if (current.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.battery)
+                if (weapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.battery)
                 {
                     return true;
                 }
@@ -560,9 +560,9 @@ public class ShipProfile : MonoBehaviour
     {
         get
         {
-            foreach (GameObject current in this.dorsalWeapons)
+            foreach (GameObject weapon in this.dorsalWeapons)
             {
-                if (current.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.ordnance || current.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.torpedoe)
+                if (weapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.ordnance || weapon.GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.torpedoe)
                 {
                     return true;
                 }
@@ -580,7 +580,7 @@ public class ShipProfile : MonoBehaviour
     {
         for (int i = 0; i < this.frontWeapons.Count; i++)
         {
-            string name = this.frontWeapons[i].name;
+            string weaponName = this.frontWeapons[i].name;
             this.frontWeapons[i] = UnityEngine.Object.Instantiate<GameObject>(this.frontWeapons[i]);
             this.frontWeapons[i].GetComponent<ShipWeapon>().owningShip = base.gameObject;
             // Arc codes used by the weapon: 0 front, 1 starboard, 2 portside, 3 dorsal.
@@ -593,7 +593,7 @@ public class ShipProfile : MonoBehaviour
                 {
                     // Hiveships also take "FRONT_claws", and cruiser claws take any child whose
                     // name contains "claws". So one model part can be added to several weapons.
-                    if (base.gameObject.transform.Find("modele3D").GetChild(j).gameObject.name.StartsWith(name) || (this.ShipClass == ShipProfile.shipClass.HIVESHIP && base.gameObject.transform.Find("modele3D").GetChild(j).gameObject.name == "FRONT_claws") || (this.ShipClass == ShipProfile.shipClass.CRUISER && this.frontWeapons[i].GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.claws && base.gameObject.transform.Find("modele3D").GetChild(j).gameObject.name.Contains("claws")))
+                    if (base.gameObject.transform.Find("modele3D").GetChild(j).gameObject.name.StartsWith(weaponName) || (this.ShipClass == ShipProfile.shipClass.HIVESHIP && base.gameObject.transform.Find("modele3D").GetChild(j).gameObject.name == "FRONT_claws") || (this.ShipClass == ShipProfile.shipClass.CRUISER && this.frontWeapons[i].GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.claws && base.gameObject.transform.Find("modele3D").GetChild(j).gameObject.name.Contains("claws")))
                     {
                         this.frontWeapons[i].GetComponent<ShipWeapon>().weaponObjects.Add(base.gameObject.transform.Find("modele3D").GetChild(j).gameObject);
                     }
@@ -604,7 +604,7 @@ public class ShipProfile : MonoBehaviour
                 this.hasLongRangeWeapon = true;
                 for (int k = 0; k < base.gameObject.transform.Find("modele3D").Find("weapons").childCount; k++)
                 {
-                    if (base.gameObject.transform.Find("modele3D").Find("weapons").GetChild(k).gameObject.name.StartsWith(name))
+                    if (base.gameObject.transform.Find("modele3D").Find("weapons").GetChild(k).gameObject.name.StartsWith(weaponName))
                     {
                         this.frontWeapons[i].GetComponent<ShipWeapon>().weaponObjects.Add(base.gameObject.transform.Find("modele3D").Find("weapons").GetChild(k).gameObject);
                         // For turrets tagged "tourelle" only the first child is hidden, so the
@@ -625,13 +625,13 @@ public class ShipProfile : MonoBehaviour
         for (int l = 0; l < this.starboardWeapons.Count; l++)
         {
             this.hasLongRangeWeapon = true;
-            string name2 = this.starboardWeapons[l].name;
+            string weaponName = this.starboardWeapons[l].name;
             this.starboardWeapons[l] = UnityEngine.Object.Instantiate<GameObject>(this.starboardWeapons[l]);
             this.starboardWeapons[l].GetComponent<ShipWeapon>().owningShip = base.gameObject;
             this.starboardWeapons[l].GetComponent<ShipWeapon>().side = 1;
             for (int m = 0; m < base.gameObject.transform.Find("modele3D").Find("weapons").childCount; m++)
             {
-                if (base.gameObject.transform.Find("modele3D").Find("weapons").GetChild(m).gameObject.name.StartsWith(name2))
+                if (base.gameObject.transform.Find("modele3D").Find("weapons").GetChild(m).gameObject.name.StartsWith(weaponName))
                 {
                     this.starboardWeapons[l].GetComponent<ShipWeapon>().weaponObjects.Add(base.gameObject.transform.Find("modele3D").Find("weapons").GetChild(m).gameObject);
                     if (base.gameObject.transform.Find("modele3D").Find("weapons").GetChild(m).gameObject.CompareTag("tourelle"))
@@ -648,13 +648,13 @@ public class ShipProfile : MonoBehaviour
         for (int n = 0; n < this.portsideWeapons.Count; n++)
         {
             this.hasLongRangeWeapon = true;
-            string name3 = this.portsideWeapons[n].name;
+            string weaponName = this.portsideWeapons[n].name;
             this.portsideWeapons[n] = UnityEngine.Object.Instantiate<GameObject>(this.portsideWeapons[n]);
             this.portsideWeapons[n].GetComponent<ShipWeapon>().owningShip = base.gameObject;
             this.portsideWeapons[n].GetComponent<ShipWeapon>().side = 2;
             for (int num = 0; num < base.gameObject.transform.Find("modele3D").Find("weapons").childCount; num++)
             {
-                if (base.gameObject.transform.Find("modele3D").Find("weapons").GetChild(num).gameObject.name.StartsWith(name3))
+                if (base.gameObject.transform.Find("modele3D").Find("weapons").GetChild(num).gameObject.name.StartsWith(weaponName))
                 {
                     this.portsideWeapons[n].GetComponent<ShipWeapon>().weaponObjects.Add(base.gameObject.transform.Find("modele3D").Find("weapons").GetChild(num).gameObject);
                     if (base.gameObject.transform.Find("modele3D").Find("weapons").GetChild(num).gameObject.CompareTag("tourelle"))
@@ -670,7 +670,7 @@ public class ShipProfile : MonoBehaviour
         }
         for (int num2 = 0; num2 < this.dorsalWeapons.Count; num2++)
         {
-            string name4 = this.dorsalWeapons[num2].name;
+            string weaponName = this.dorsalWeapons[num2].name;
             this.dorsalWeapons[num2] = UnityEngine.Object.Instantiate<GameObject>(this.dorsalWeapons[num2]);
             this.dorsalWeapons[num2].GetComponent<ShipWeapon>().owningShip = base.gameObject;
             this.dorsalWeapons[num2].GetComponent<ShipWeapon>().side = 3;
@@ -678,7 +678,7 @@ public class ShipProfile : MonoBehaviour
             {
                 for (int num3 = 0; num3 < base.gameObject.transform.Find("modele3D").childCount; num3++)
                 {
-                    if (base.gameObject.transform.Find("modele3D").GetChild(num3).gameObject.name.StartsWith(name4) || (this.ShipClass == ShipProfile.shipClass.HIVESHIP && base.gameObject.transform.Find("modele3D").GetChild(num3).gameObject.name == "FRONT_claws") || (this.ShipClass == ShipProfile.shipClass.CRUISER && this.dorsalWeapons[num2].GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.claws && base.gameObject.transform.Find("modele3D").GetChild(num3).gameObject.name.Contains("claws")))
+                    if (base.gameObject.transform.Find("modele3D").GetChild(num3).gameObject.name.StartsWith(weaponName) || (this.ShipClass == ShipProfile.shipClass.HIVESHIP && base.gameObject.transform.Find("modele3D").GetChild(num3).gameObject.name == "FRONT_claws") || (this.ShipClass == ShipProfile.shipClass.CRUISER && this.dorsalWeapons[num2].GetComponent<ShipWeapon>().type == ShipWeapon.weaponType.claws && base.gameObject.transform.Find("modele3D").GetChild(num3).gameObject.name.Contains("claws")))
                     {
                         this.dorsalWeapons[num2].GetComponent<ShipWeapon>().weaponObjects.Add(base.gameObject.transform.Find("modele3D").GetChild(num3).gameObject);
                     }
@@ -689,7 +689,7 @@ public class ShipProfile : MonoBehaviour
                 this.hasLongRangeWeapon = true;
                 for (int num4 = 0; num4 < base.gameObject.transform.Find("modele3D").Find("weapons").childCount; num4++)
                 {
-                    if (base.gameObject.transform.Find("modele3D").Find("weapons").GetChild(num4).gameObject.name.StartsWith(name4))
+                    if (base.gameObject.transform.Find("modele3D").Find("weapons").GetChild(num4).gameObject.name.StartsWith(weaponName))
                     {
                         this.dorsalWeapons[num2].GetComponent<ShipWeapon>().weaponObjects.Add(base.gameObject.transform.Find("modele3D").Find("weapons").GetChild(num4).gameObject);
                         if (base.gameObject.transform.Find("modele3D").Find("weapons").GetChild(num4).gameObject.CompareTag("tourelle"))

@@ -49,9 +49,9 @@ public class braceLoader : MonoBehaviour {
 		
 		while(timer <= 1)
 		{
-			float caca = Mathf.Lerp(targetWidth, 0, timer);
-			transform.Find ("Brace").gameObject.GetComponent<Image>().rectTransform.anchoredPosition = new Vector2 (-caca, 0);
-			transform.Find ("NoBrace").gameObject.GetComponent<Image>().rectTransform.anchoredPosition = new Vector2 (caca, 0);
+			float offset = Mathf.Lerp(targetWidth, 0, timer);
+			transform.Find ("Brace").gameObject.GetComponent<Image>().rectTransform.anchoredPosition = new Vector2 (-offset, 0);
+			transform.Find ("NoBrace").gameObject.GetComponent<Image>().rectTransform.anchoredPosition = new Vector2 (offset, 0);
 			// Timer grows at twice deltaTime, so the slide takes about half a second.
 			timer += Time.deltaTime * 2;
 			yield return null;

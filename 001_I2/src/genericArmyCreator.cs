@@ -2162,7 +2162,7 @@ public class genericArmyCreator : MonoBehaviour
 
         foreach (string cardName in saveData.cardPrefabNames)
         {
-            GameObject temp = shipCardList.Find(cacard => cacard.name == cardName || cacard.GetComponent<ShipCard>().cardID == cardName);
+            GameObject temp = shipCardList.Find(card => card.name == cardName || card.GetComponent<ShipCard>().cardID == cardName);
             // A name with no matching card is left out.
             if (temp == null)
             {

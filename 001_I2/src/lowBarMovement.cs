@@ -31,10 +31,10 @@ public class lowBarMovement : MonoBehaviour
 	IEnumerator resizeToTarget () {
 		float timer = 0f;
 		while(timer <= 1) {
-			float cacaLowBar = Mathf.Lerp(targetLowBar, 0, timer);		
+			float lowBarOffset = Mathf.Lerp(targetLowBar, 0, timer);		
 			// Goes by the sibling named "LowBar", so this script must sit on that object for the
 			// reset to match.
-			transform.parent.Find("LowBar").GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -cacaLowBar);
+			transform.parent.Find("LowBar").GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -lowBarOffset);
 			timer += Time.deltaTime * 3;
 			
 			yield return null;
@@ -53,8 +53,8 @@ public class lowBarMovement : MonoBehaviour
 	IEnumerator resizeToZero () {
 		float timer = 0f;
 		while(timer <= 1) {
-			float caca = Mathf.Lerp(0, targetLowBar, timer);		
-			gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -caca);
+			float offset = Mathf.Lerp(0, targetLowBar, timer);		
+			gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -offset);
 			// Hiding runs at speed 5, about 0.2 s, against 3, about 0.33 s, for showing.
 			timer += Time.deltaTime * 5;
 			

@@ -46,8 +46,8 @@ public class openClose : MonoBehaviour
 		// reached zero.
 		while(timer <= 1) {
 			float curveFloat = cucurve.Evaluate(timer);
-			float caca = Mathf.Lerp(targetWidth, 0, curveFloat);		
-			gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-caca, 0);
+			float offset = Mathf.Lerp(targetWidth, 0, curveFloat);		
+			gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-offset, 0);
 			timer += Time.deltaTime * 3;
 			
 			yield return null;
@@ -60,9 +60,9 @@ public class openClose : MonoBehaviour
 			new Vector3 (1,Mathf.Lerp(0, 1, curveFloat),1);
 			gameObject.transform.Find("Sub_Mvt").Find("Slider").Find("Background").gameObject.GetComponent<RectTransform>().localScale = 
 			new Vector3 (1,Mathf.Lerp(0, 1, curveFloat),1);
-			float cacaSkull = Mathf.Lerp(targetSkull, 0, curveFloat);
-			gameObject.transform.Find("Sub_Mvt").Find("moveMax").GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -cacaSkull);
-			gameObject.transform.Find("Sub_Mvt").Find("backAll").GetComponent<RectTransform>().anchoredPosition = new Vector2(0, cacaSkull);
+			float skullOffset = Mathf.Lerp(targetSkull, 0, curveFloat);
+			gameObject.transform.Find("Sub_Mvt").Find("moveMax").GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -skullOffset);
+			gameObject.transform.Find("Sub_Mvt").Find("backAll").GetComponent<RectTransform>().anchoredPosition = new Vector2(0, skullOffset);
 
 			timer += Time.deltaTime * 3;
 			
@@ -89,8 +89,8 @@ public class openClose : MonoBehaviour
 	IEnumerator resizeToZero () {
 		float timer = 0f;
 		while(timer <= 1) {
-			float caca = Mathf.Lerp(0, targetWidth, timer);		
-			gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-caca, 0);
+			float offset = Mathf.Lerp(0, targetWidth, timer);		
+			gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(-offset, 0);
 			timer += Time.deltaTime * 5;
 			
 			yield return null;

@@ -496,7 +496,7 @@ public class roomMaking : MonoBehaviour
 
         foreach (string cardName in saveData.cardPrefabNames)
         {
-            GameObject foundCard = shipCardList.Find(cacard => cacard.name == cardName || cacard.GetComponent<ShipCard>().cardID == cardName);
+            GameObject foundCard = shipCardList.Find(card => card.name == cardName || card.GetComponent<ShipCard>().cardID == cardName);
             if (foundCard == null)
                 Debug.Log("what the fuck");
             else
@@ -530,9 +530,9 @@ public class roomMaking : MonoBehaviour
 
         int shipSortOrder = 0;
         int squadronIndex = 0;
-        foreach (GameObject cacard in selectedCardsList)
+        foreach (GameObject card in selectedCardsList)
         {
-            ShipCard shipCard = cacard.GetComponent<ShipCard>();
+            ShipCard shipCard = card.GetComponent<ShipCard>();
             if (shipCard.prefabLinks.Count == 1)
             {
                 army.shipPrefabs.Add(shipCard.prefabLinks[0].name);

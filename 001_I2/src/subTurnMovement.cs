@@ -32,9 +32,9 @@ public class subTurnMovement : MonoBehaviour {
         {
             float curveFloat = cucurve.Evaluate(timer);
 
-            float cacaWheel = Mathf.Lerp(targetWheel, Screen.width * 0.175f, curveFloat);
+            float wheelX = Mathf.Lerp(targetWheel, Screen.width * 0.175f, curveFloat);
 
-            gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(cacaWheel, 0f);
+            gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(wheelX, 0f);
             timer += Time.deltaTime * 3;
             yield return null;
         }
@@ -56,9 +56,9 @@ public class subTurnMovement : MonoBehaviour {
         var timer = 0f;
         while (timer <= 1f)
         {
-            float cacaWheel = Mathf.Lerp(Screen.width * 0.175f, targetWheel, timer);
+            float wheelX = Mathf.Lerp(Screen.width * 0.175f, targetWheel, timer);
 
-            gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(cacaWheel, 0f);
+            gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(wheelX, 0f);
             timer += Time.deltaTime * 5;
             yield return null;
         }
