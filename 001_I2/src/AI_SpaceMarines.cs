@@ -253,10 +253,10 @@ public class AI_SpaceMarines : I_ArtificialIntelligence
                     }
                     else
                     {
-                        GameObject gameObject = getClosestEnemyShip(waves);
-                        if (gameObject)
+                        GameObject enemyShip = getClosestEnemyShip(waves);
+                        if (enemyShip)
                         {
-                            closestShip = gameObject;
+                            closestShip = enemyShip;
                         }
                         else
                         {
@@ -266,19 +266,19 @@ public class AI_SpaceMarines : I_ArtificialIntelligence
                 }
                 else if (thunderhawk > 1)
                 {
-                    GameObject gameObject = getClosestEnemyShip(waves);
-                    if (gameObject)
+                    GameObject enemyShip = getClosestEnemyShip(waves);
+                    if (enemyShip)
                     {
-                        closestShip = gameObject;
+                        closestShip = enemyShip;
                     }
                     else
                     {
 
-                        gameObject = getClosestOrdnances(waves);
-                        if (gameObject)
+                        enemyShip = getClosestOrdnances(waves);
+                        if (enemyShip)
                         {
 
-                            closestShip = gameObject;
+                            closestShip = enemyShip;
                         }
                         else
                         {

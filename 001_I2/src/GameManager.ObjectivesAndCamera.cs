@@ -69,13 +69,13 @@ public partial class GameManager : Photon.MonoBehaviour {
     }
 
     /// <summary>
-    /// Returns val1 as a whole percentage of val2, truncated, e.g. 7 of 9 gives "77". A zero or
-    /// negative val2 gives "0" instead of dividing by zero.
+    /// Returns part as a whole percentage of total, truncated, e.g. 7 of 9 gives "77". A zero or
+    /// negative total gives "0" instead of dividing by zero.
     /// </summary>
-    string getPercentage(int val1, int val2)
+    string getPercentage(int part, int total)
     {
-        if (val2 > 0)
-            return ((int)(100f * val1 / val2)).ToString();
+        if (total > 0)
+            return ((int)(100f * part / total)).ToString();
         else
             return "0";
     }
@@ -88,12 +88,12 @@ public partial class GameManager : Photon.MonoBehaviour {
     /// <summary>
     /// Each call adds one row across the four stats columns, keeping them line-aligned.
     /// </summary>
-    void addLineToStats(string s1, string s2, string s3, string s4)
+    void addLineToStats(string description, string succeeded, string tried, string percentage)
     {
-        descFinalText.AppendLine(s1);
-        okFinalText.AppendLine(s2);
-        tryFinalText.AppendLine(s3);
-        percentageFinalText.AppendLine(s4);
+        descFinalText.AppendLine(description);
+        okFinalText.AppendLine(succeeded);
+        tryFinalText.AppendLine(tried);
+        percentageFinalText.AppendLine(percentage);
     }
 
     /// <summary>

@@ -698,37 +698,37 @@ public partial class GameManager : Photon.MonoBehaviour
 			{
 				for (int i = 0; i < ship.GetComponent<OrdnanceWave>().ordnances.Count; i++)
 				{
-					GameObject gameObject = ship.GetComponent<OrdnanceWave>().ordnances[i];
+					GameObject ordnance = ship.GetComponent<OrdnanceWave>().ordnances[i];
 					// One wave member without a motors model ends the whole call, including the
 					// sound change below.
-					if (gameObject == null || gameObject.transform.Find("modele3D") == null || gameObject.transform.Find("modele3D").Find("motors") == null)
+					if (ordnance == null || ordnance.transform.Find("modele3D") == null || ordnance.transform.Find("modele3D").Find("motors") == null)
 					{
 						return;
 					}
-					for (int j = 0; j < gameObject.transform.Find("modele3D").Find("motors").childCount; j++)
+					for (int j = 0; j < ordnance.transform.Find("modele3D").Find("motors").childCount; j++)
 					{
-						if (gameObject.GetComponent<OrdnanceProfile>().faction == ArmyList.faction.tyranids)
+						if (ordnance.GetComponent<OrdnanceProfile>().faction == ArmyList.faction.tyranids)
 						{
 							if (display)
 							{
-								gameObject.transform.Find("modele3D").Find("motors").GetChild(j).gameObject.SetActive(true);
-								gameObject.transform.Find("modele3D").Find("motors").GetChild(j).GetComponent<MeshRenderer>().material.SetFloat("_opacit", 2f);
+								ordnance.transform.Find("modele3D").Find("motors").GetChild(j).gameObject.SetActive(true);
+								ordnance.transform.Find("modele3D").Find("motors").GetChild(j).GetComponent<MeshRenderer>().material.SetFloat("_opacit", 2f);
 							}
 							else
 							{
-								gameObject.transform.Find("modele3D").Find("motors").GetChild(j).GetComponent<MeshRenderer>().material.SetFloat("_opacit", 0f);
-								gameObject.transform.Find("modele3D").Find("motors").GetChild(j).gameObject.SetActive(false);
+								ordnance.transform.Find("modele3D").Find("motors").GetChild(j).GetComponent<MeshRenderer>().material.SetFloat("_opacit", 0f);
+								ordnance.transform.Find("modele3D").Find("motors").GetChild(j).gameObject.SetActive(false);
 							}
 						}
 						else if (display)
 						{
-							gameObject.transform.Find("modele3D").Find("motors").GetChild(j).gameObject.SetActive(true);
-							gameObject.transform.Find("modele3D").Find("motors").GetChild(j).GetComponent<ParticleSystem>().Play();
+							ordnance.transform.Find("modele3D").Find("motors").GetChild(j).gameObject.SetActive(true);
+							ordnance.transform.Find("modele3D").Find("motors").GetChild(j).GetComponent<ParticleSystem>().Play();
 						}
 						else
 						{
-							gameObject.transform.Find("modele3D").Find("motors").GetChild(j).GetComponent<ParticleSystem>().Stop();
-							gameObject.transform.Find("modele3D").Find("motors").GetChild(j).gameObject.SetActive(false);
+							ordnance.transform.Find("modele3D").Find("motors").GetChild(j).GetComponent<ParticleSystem>().Stop();
+							ordnance.transform.Find("modele3D").Find("motors").GetChild(j).gameObject.SetActive(false);
 						}
 					}
 				}
@@ -770,10 +770,10 @@ public partial class GameManager : Photon.MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = PhotonView.Find(shipViewID).gameObject;
-		if (gameObject != null)
+		GameObject ship = PhotonView.Find(shipViewID).gameObject;
+		if (ship != null)
 		{
-			dispReact(gameObject, display);
+			dispReact(ship, display);
 		}
 	}
 }

@@ -507,16 +507,16 @@ public partial class GameManager : Photon.MonoBehaviour
 						if(distanceToTemplate>= 30 && distanceToTemplate <= 150 && angleInDegrees <= 45 && angleInDegrees >= -45){
 							
 							novaTemplate.transform.position = checkHit.point;
-							GCLineRenderer test = novaTemplate.transform.Find("LineForbidden").gameObject.GetComponent<GCLineRenderer>();
-							test.points.Clear();
-							test.points.Add(novaShip.transform.position);
-							test.points.Add(novaTemplate.transform.position);
+							GCLineRenderer forbiddenLine = novaTemplate.transform.Find("LineForbidden").gameObject.GetComponent<GCLineRenderer>();
+							forbiddenLine.points.Clear();
+							forbiddenLine.points.Add(novaShip.transform.position);
+							forbiddenLine.points.Add(novaTemplate.transform.position);
 							
 							if( outOfView(novaShip, novaTemplate, distanceToTemplate))
 							{
-								test.color = Color.red;
+								forbiddenLine.color = Color.red;
 							}else{
-								test.color = blueColor;
+								forbiddenLine.color = blueColor;
 							}
 						}
 					}

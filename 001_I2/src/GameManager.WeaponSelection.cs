@@ -446,18 +446,18 @@ public partial class GameManager : Photon.MonoBehaviour
 	/// </summary>
 	bool shootFrontSolar(GameObject target)
 	{
-		Vector3 angle = target.transform.position - currentUnit.transform.position;
+		Vector3 toTarget = target.transform.position - currentUnit.transform.position;
 		if (solarDirection == shipSide.front) {
-			if (Vector3.Angle (Vector3.forward, angle) <= 45)
+			if (Vector3.Angle (Vector3.forward, toTarget) <= 45)
 				return true;
 		} else if (solarDirection == shipSide.back) {
-			if (Vector3.Angle (Vector3.forward * -1, angle) <= 45)
+			if (Vector3.Angle (Vector3.forward * -1, toTarget) <= 45)
 				return true;
 		} else if (solarDirection == shipSide.right) {
-			if (Vector3.Angle (Vector3.right, angle) <= 45)
+			if (Vector3.Angle (Vector3.right, toTarget) <= 45)
 				return true;
 		} else if (solarDirection == shipSide.left) {
-			if (Vector3.Angle (Vector3.right * -1, angle) <= 45)
+			if (Vector3.Angle (Vector3.right * -1, toTarget) <= 45)
 				return true;
 		}
 		return false;

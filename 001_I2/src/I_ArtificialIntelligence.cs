@@ -651,8 +651,8 @@ public abstract class I_ArtificialIntelligence : MonoBehaviour
 
             // Writes the torpedo count into the ShipUI panel text. This throws if that UI path is
             // missing, and the exception is caught and logged below.
-            GameObject gameObject = GameObject.Find("ShipUI").gameObject;
-            gameObject.transform.Find("Image").Find("Sub_special_weapons").Find("torpedoe_pannel").Find("Text").gameObject.GetComponent<UnityEngine.UI.Text>()
+            GameObject shipUI = GameObject.Find("ShipUI").gameObject;
+            shipUI.transform.Find("Image").Find("Sub_special_weapons").Find("torpedoe_pannel").Find("Text").gameObject.GetComponent<UnityEngine.UI.Text>()
                 .text = availableTorpedoes.ToString();
             GameManager.singleton.clearAndPrepareOrdnances();
             // Adds a single ordnance of kind 0 for the salvo. tNeeded is not read.

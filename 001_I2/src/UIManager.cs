@@ -13,15 +13,15 @@ public class UIManager : MonoBehaviour
     {
         // The NextUnit button is disabled whenever the menu is open and enabled again when it
         // closes.
-        if(transform.gameObject.transform.Find("Menu").gameObject.activeSelf)
+        if(transform.Find("Menu").gameObject.activeSelf)
         {
-            transform.gameObject.transform.Find("Buttons").Find("NextUnit").gameObject.GetComponent<Button>().interactable = true;
-            transform.gameObject.transform.Find("Menu").gameObject.SetActive(false);
+            transform.Find("Buttons").Find("NextUnit").gameObject.GetComponent<Button>().interactable = true;
+            transform.Find("Menu").gameObject.SetActive(false);
         }
         else
         {
-            transform.gameObject.transform.Find("Buttons").Find("NextUnit").gameObject.GetComponent<Button>().interactable = false;
-            transform.gameObject.transform.Find("Menu").gameObject.SetActive(true);
+            transform.Find("Buttons").Find("NextUnit").gameObject.GetComponent<Button>().interactable = false;
+            transform.Find("Menu").gameObject.SetActive(true);
             GameManager.singleton.setObjectiveText();
         }
     }
@@ -31,16 +31,16 @@ public class UIManager : MonoBehaviour
         // Only a human-owned bracing ship gets the prompt, so for an AI ship the BraceUI is
         // neither shown nor hidden here.
         if (!GameManager.singleton.braceShip.GetComponent<ShipProfile>().owner.human) return;
-        transform.gameObject.transform.Find("BraceUI").gameObject.SetActive(display);
+        transform.Find("BraceUI").gameObject.SetActive(display);
         if (display)
         {
-            transform.gameObject.transform.Find("BraceUI").Find("back_text").Find("Text").gameObject.GetComponent<Text>().fontSize = fontSize.getFontSize(false);
-            transform.gameObject.transform.Find("BraceUI").Find("back_text").Find("Text").gameObject.GetComponent<Text>().text = message;
+            transform.Find("BraceUI").Find("back_text").Find("Text").gameObject.GetComponent<Text>().fontSize = fontSize.getFontSize(false);
+            transform.Find("BraceUI").Find("back_text").Find("Text").gameObject.GetComponent<Text>().text = message;
             // Both loading bars restart full before braceLoader.display() runs, so each new prompt
             // begins from a full bar.
-            transform.gameObject.transform.Find("BraceUI").Find("loading_back").Find("loading").gameObject.GetComponent<Image>().fillAmount = 1.0f;
-            transform.gameObject.transform.Find("BraceUI").Find("loading_back (1)").Find("loading_bis").gameObject.GetComponent<Image>().fillAmount = 1.0f;
-            transform.gameObject.transform.Find("BraceUI").gameObject.GetComponent<braceLoader>().display();
+            transform.Find("BraceUI").Find("loading_back").Find("loading").gameObject.GetComponent<Image>().fillAmount = 1.0f;
+            transform.Find("BraceUI").Find("loading_back (1)").Find("loading_bis").gameObject.GetComponent<Image>().fillAmount = 1.0f;
+            transform.Find("BraceUI").gameObject.GetComponent<braceLoader>().display();
         }
     }
 
@@ -48,61 +48,61 @@ public class UIManager : MonoBehaviour
     {
         if (display)
         {
-            transform.gameObject.transform.Find("FirstPlayerUI").Find("Text").gameObject.GetComponent<Text>().fontSize = fontSize.getFontSize(false);
-            transform.gameObject.transform.Find("FirstPlayerUI").Find("Text").gameObject.GetComponent<Text>().text = message;
+            transform.Find("FirstPlayerUI").Find("Text").gameObject.GetComponent<Text>().fontSize = fontSize.getFontSize(false);
+            transform.Find("FirstPlayerUI").Find("Text").gameObject.GetComponent<Text>().text = message;
         }
-        transform.gameObject.transform.Find("FirstPlayerUI").gameObject.SetActive(display);
+        transform.Find("FirstPlayerUI").gameObject.SetActive(display);
     }
 
     public void switchRamming(bool display, string message)
     {
         if (display)
         {
-            transform.gameObject.transform.Find("Ramming").Find("Text").gameObject.GetComponent<Text>().fontSize = fontSize.getFontSize(false);
-            transform.gameObject.transform.Find("Ramming").Find("Text").gameObject.GetComponent<Text>().text = message;
+            transform.Find("Ramming").Find("Text").gameObject.GetComponent<Text>().fontSize = fontSize.getFontSize(false);
+            transform.Find("Ramming").Find("Text").gameObject.GetComponent<Text>().text = message;
             // The main Buttons bar is hidden while the ramming prompt is up and is brought back on
             // close, so the two never show together.
-            transform.gameObject.transform.Find("Buttons").gameObject.SetActive(false);
+            transform.Find("Buttons").gameObject.SetActive(false);
         }
         else
         {
-            transform.gameObject.transform.Find("Buttons").gameObject.SetActive(true);
+            transform.Find("Buttons").gameObject.SetActive(true);
         }
-        transform.gameObject.transform.Find("Ramming").gameObject.SetActive(display);
+        transform.Find("Ramming").gameObject.SetActive(display);
     }
 
     public void switchWaiting(bool display)
     {
-        transform.gameObject.transform.Find("Waiting").Find("Text").gameObject.GetComponent<Text>().fontSize = fontSize.getFontSize(false);
-        transform.gameObject.transform.Find("Waiting").gameObject.SetActive(display);
+        transform.Find("Waiting").Find("Text").gameObject.GetComponent<Text>().fontSize = fontSize.getFontSize(false);
+        transform.Find("Waiting").gameObject.SetActive(display);
     }
 
     public void switchDisengage(bool display)
     {
         if (display)
         {
-            transform.gameObject.transform.Find("DisengageAsk").Find("Text").gameObject.GetComponent<Text>().fontSize = fontSize.getFontSize(false);
+            transform.Find("DisengageAsk").Find("Text").gameObject.GetComponent<Text>().fontSize = fontSize.getFontSize(false);
             // The disengage prompt hides the main Buttons bar in the same way as the ramming
             // prompt.
-            transform.gameObject.transform.Find("Buttons").gameObject.SetActive(false);
+            transform.Find("Buttons").gameObject.SetActive(false);
         }
         else
         {
-            transform.gameObject.transform.Find("Buttons").gameObject.SetActive(true);
+            transform.Find("Buttons").gameObject.SetActive(true);
         }
-        transform.gameObject.transform.Find("DisengageAsk").gameObject.SetActive(display);
+        transform.Find("DisengageAsk").gameObject.SetActive(display);
     }
 
     public void switchToTargetButtons(bool target)
     {
         // Exactly one of NextUnit and NextTarget is active at a time.
-        transform.gameObject.transform.Find("Buttons").Find("NextUnit").gameObject.SetActive(!target);
-        transform.gameObject.transform.Find("Buttons").Find("NextTarget").gameObject.SetActive(target);
+        transform.Find("Buttons").Find("NextUnit").gameObject.SetActive(!target);
+        transform.Find("Buttons").Find("NextTarget").gameObject.SetActive(target);
     }
 
     public void switchToNova(bool target)
     {
-        transform.gameObject.transform.Find("Buttons").Find("NextUnit").gameObject.GetComponent<Button>().interactable = !target;
+        transform.Find("Buttons").Find("NextUnit").gameObject.GetComponent<Button>().interactable = !target;
     }
 
     /// <summary>
@@ -113,13 +113,13 @@ public class UIManager : MonoBehaviour
     {
         if (display)
         {
-            transform.gameObject.transform.Find("DamageRepairUI").gameObject.SetActive(true);
+            transform.Find("DamageRepairUI").gameObject.SetActive(true);
             createDamageButtons();
         }
         else
         {
             deleteDamageButtons();
-            transform.gameObject.transform.Find("DamageRepairUI").gameObject.SetActive(false);
+            transform.Find("DamageRepairUI").gameObject.SetActive(false);
         }
     }
 
@@ -142,7 +142,7 @@ public class UIManager : MonoBehaviour
         // The direction is decided by the button's active state, not its scale. CamButton stays
         // active until a retract finishes, so a toggle during a retract keeps retracting, while a
         // toggle during a deploy switches to a retract.
-        bool display_ = !transform.gameObject.transform.Find("Buttons").Find("Camera").Find("CamButton").gameObject.activeSelf;
+        bool display_ = !transform.Find("Buttons").Find("Camera").Find("CamButton").gameObject.activeSelf;
         if (display_)
         {
             // The coroutines are started by name so they can be stopped by name. Stopping the
@@ -178,18 +178,18 @@ public class UIManager : MonoBehaviour
             go.GetComponent<Button>().image.sprite = GameManager.singleton.getDamageSprite(c);
             // Passing false keeps the prefab's local layout instead of its world position, so the
             // layout inside the Panel decides where the button sits.
-            go.transform.SetParent(transform.gameObject.transform.Find("DamageRepairUI").Find("Panel"), false);
+            go.transform.SetParent(transform.Find("DamageRepairUI").Find("Panel"), false);
         }
         // The counter shows GameManager's repairedDamages with an "x" in front, for example "x2".
-        transform.gameObject.transform.Find("DamageRepairUI").Find("Text").gameObject.GetComponent<Text>().text = "x" + GameManager.singleton.repairedDamages;
+        transform.Find("DamageRepairUI").Find("Text").gameObject.GetComponent<Text>().text = "x" + GameManager.singleton.repairedDamages;
     }
 
     private void deleteDamageButtons()
     {
         // The children are walked from the last index down to 0.
-        for (int i = transform.gameObject.transform.Find("DamageRepairUI").Find("Panel").childCount - 1; i >= 0; i--)
+        for (int i = transform.Find("DamageRepairUI").Find("Panel").childCount - 1; i >= 0; i--)
         {
-           Destroy(transform.gameObject.transform.Find("DamageRepairUI").Find("Panel").GetChild(i).gameObject);
+           Destroy(transform.Find("DamageRepairUI").Find("Panel").GetChild(i).gameObject);
         }
     }
 
@@ -197,18 +197,18 @@ public class UIManager : MonoBehaviour
     {
         float timer = 0.0f;
         float sca = 0.4f;
-        transform.gameObject.transform.Find("Buttons").Find("Camera").Find("CamButton").gameObject.SetActive(true);
+        transform.Find("Buttons").Find("Camera").Find("CamButton").gameObject.SetActive(true);
         // The timer grows by three times the frame time, so the 0.4 to 1.0 grow takes about a
         // third of a second; at 60 fps that is roughly 20 frames.
         while (timer < 1.0f)
         {
             sca = Mathf.Lerp(0.4f, 1.0f , timer );
-            transform.gameObject.transform.Find("Buttons").Find("Camera").Find("CamButton").gameObject.GetComponent<RectTransform>().localScale = new Vector3(sca , sca , 1f );
+            transform.Find("Buttons").Find("Camera").Find("CamButton").gameObject.GetComponent<RectTransform>().localScale = new Vector3(sca , sca , 1f );
             timer += Time.deltaTime * 3f;
             yield return null;
         }
         // The loop exits before timer reaches exactly 1, so the final scale is set outright.
-        transform.gameObject.transform.Find("Buttons").Find("Camera").Find("CamButton").gameObject.GetComponent<RectTransform>().localScale = new Vector3(1f,1f,1f);
+        transform.Find("Buttons").Find("Camera").Find("CamButton").gameObject.GetComponent<RectTransform>().localScale = new Vector3(1f,1f,1f);
     }
 
     IEnumerator retractCamButtons()
@@ -218,14 +218,14 @@ public class UIManager : MonoBehaviour
         while (timer < 1.0f)
         {
             sca = Mathf.Lerp(1f, 0.4f, timer);
-            transform.gameObject.transform.Find("Buttons").Find("Camera").Find("CamButton").gameObject.GetComponent<RectTransform>().localScale = new Vector3(sca, sca, 1f);
+            transform.Find("Buttons").Find("Camera").Find("CamButton").gameObject.GetComponent<RectTransform>().localScale = new Vector3(sca, sca, 1f);
             timer += Time.deltaTime * 3f;
             yield return null;
         }
         // The button is deactivated only once the shrink completes, which is what lets
         // switchCamButton read it as still shown during the animation.
-        transform.gameObject.transform.Find("Buttons").Find("Camera").Find("CamButton").gameObject.GetComponent<RectTransform>().localScale = new Vector3(0.4f, 0.4f, 1f);
-        transform.gameObject.transform.Find("Buttons").Find("Camera").Find("CamButton").gameObject.SetActive(false);
+        transform.Find("Buttons").Find("Camera").Find("CamButton").gameObject.GetComponent<RectTransform>().localScale = new Vector3(0.4f, 0.4f, 1f);
+        transform.Find("Buttons").Find("Camera").Find("CamButton").gameObject.SetActive(false);
     }
 
 
