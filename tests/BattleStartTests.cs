@@ -87,6 +87,21 @@ public class BattleStartTests : GameTest
     }
 
     [Fact]
+    public void InASkirmishAHoldOnAnEnemyShipWhileOneOfHisOwnIsPickedLeavesTheEnemyWhereItIs()
+    {
+        BattleScene.Load(gameMode.EGameMode.skirmish, new[] { BattleScene.Card("IM_Lunar") }, new[] { BattleScene.Card("CH_Murder") });
+        GameObject lunar = BattleScene.P1.units[0], murder = BattleScene.P2.units[0];
+        Vector3 before = murder.transform.position;
+
+        BattleScene.Press(lunar.transform.Find("modele3D").position, 0.8f);
+        Assert.Same(lunar, BattleScene.Manager.deployingShip);
+        BattleScene.DeployByTouch(murder, before + new Vector3(20, 0, 0));
+
+        Assert.NotSame(murder, BattleScene.Manager.deployingShip);
+        Assert.Equal(before, murder.transform.position);
+    }
+
+    [Fact]
     public void GameCreatorLoadsTheArmyDepShipsWhereItSays()
     {
         var creator = new GameObject("GameCreator");

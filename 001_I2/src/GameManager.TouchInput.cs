@@ -234,9 +234,9 @@ public partial class GameManager : Photon.MonoBehaviour
 				float lockDetailTimerSquadron = .7f;
 				if(shipDetailled!=null && Physics.Raycast(clickPosition, out hit,900) ){
 
-					// This repeats the press-time check, without skirmish mode. It keeps the hold
-					// menu from opening for ships the player may not deploy.
-					if(!shipDetailled.GetComponent<ShipProfile>().needsDeployment || (((mode.gameModeVar == gameMode.EGameMode.campaign || mode.gameModeVar == gameMode.EGameMode.examen) && !originalP1.units.Contains(shipDetailled)) || !PhotonNetwork.offlineMode && (getPlayerByPhoton().deploymentDone ||  !getPlayerByPhoton().units.Contains(shipDetailled)))){ //Can't deploy this one
+					// This repeats the press-time check. It keeps the hold menu from opening for
+					// ships the player may not deploy.
+					if(!shipDetailled.GetComponent<ShipProfile>().needsDeployment || (((mode.gameModeVar == gameMode.EGameMode.campaign || mode.gameModeVar == gameMode.EGameMode.examen || mode.gameModeVar == gameMode.EGameMode.skirmish) && !originalP1.units.Contains(shipDetailled)) || !PhotonNetwork.offlineMode && (getPlayerByPhoton().deploymentDone ||  !getPlayerByPhoton().units.Contains(shipDetailled)))){ //Can't deploy this one
 						shipDetailled = null;
 						return;
 					}
