@@ -104,6 +104,15 @@ public class ChallengeTests : GameTest, IDisposable
     }
 
     [Fact]
+    public void AChallengeBattleTakesItsSunsRegionFromTheOrbitAndNotFromARoll()
+    {
+        StartRun();
+        Assert.True(BattleScene.ToTurnOne());
+
+        Assert.Equal(GameManager.spaceRegion.deepSpace, BattleScene.Manager.solarRegion);
+    }
+
+    [Fact]
     public void AShotAtTheSecondShipOfTheEnemyDeploymentTakesThatShipsHullAndNoOthers()
     {
         StartRun();

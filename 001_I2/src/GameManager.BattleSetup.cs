@@ -511,10 +511,10 @@ public partial class GameManager : Photon.MonoBehaviour
 
         colorBases();
 
-        // Only the master, or an offline game, rolls the sun, and the result is sent to the others
-        // through syncSolar.
+        // Outside challenge, only the master, or an offline game, rolls the sun, and the result is
+        // sent to the others through syncSolar.
         if (mode.gameModeVar != gameMode.EGameMode.campaign && mode.gameModeVar != gameMode.EGameMode.examen
-            && (PhotonNetwork.offlineMode || PhotonNetwork.player.isMasterClient))
+            && mode.gameModeVar != gameMode.EGameMode.challenge && (PhotonNetwork.offlineMode || PhotonNetwork.player.isMasterClient))
         {
             // A d6 sets the sun's side: 1 gives left, 6 gives right, 2 or 3 gives front, and 4 or
             // 5 gives back.
